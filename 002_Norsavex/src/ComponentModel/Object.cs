@@ -1,0 +1,15 @@
+namespace Norsavex.ComponentModel
+{
+    /// <summary>
+    /// Called when an attached property changes.
+    /// </summary>
+    public delegate void AttachedPropertyChangedCallback
+        (AttachedPropertyChangedEventArgs e);
+
+    public enum BindingMode
+    {
+        OneWay,
+        OneWayToSource,
+        TwoWay
+    }
+}

@@ -1,0 +1,8 @@
+namespace Norsavex.ComponentModel
+{
+    /// <summary>
+    /// Decides whether a property is written out.
+    /// </summary>
+    public delegate bool ShouldSerializePropertyHandler
+        (IProperty property);
+}

@@ -1,0 +1,10 @@
+namespace Norsavex.Windows.Forms
+{
+    /// <summary>
+    /// An item drawn by its own renderer.
+    /// </summary>
+    public interface IRendereableItem
+    {
+        IButtonItemRenderer Renderer { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Norsavex.Windows.Forms
+{
+    public enum SortOrder
+    {
+        None,
+        Ascending,
+        Descending
+    }
+}

@@ -1,0 +1,12 @@
+namespace Norsavex.Windows.Forms
+{
+    /// <summary>
+    /// A check state that can also be indeterminate.
+    /// </summary>
+    public enum ThreeState
+    {
+        True,
+        False,
+        Indeterminate
+    }
+}

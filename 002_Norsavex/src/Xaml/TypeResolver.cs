@@ -1,0 +1,102 @@
+using System;
+using System.Reflection;
+using Norsavex.Collections.Generic;
+using System.Xml;
+
+namespace Norsavex.Xaml
+{
+    /// <summary>
+    /// Turns a prefix and a name into a type. The prefix becomes an XML namespace through the
+    /// reader's scope, the namespace selects a mapping, and the type is "ClrNamespace.Name" in the
+    /// mapping's assembly.
+    /// </summary>
+    public sealed class TypeResolver : ITypeResolver
+    {
+        private static readonly SafeCache<string, Assembly> Assemblies =
+            new SafeCache<string, Assembly>(GetAssembly);
+
+        private readonly MappingCollection mappings;
+        private readonly IXmlNamespaceResolver xmlResolver;
+        private readonly ITypeResolver customResolver;
+
+        private TypeResolver(MappingCollection mappings, IXmlNamespaceResolver xmlResolver, ITypeResolver customResolver = null)
+        {
+            this.mappings = mappings;
+            this.xmlResolver = xmlResolver;
+            this.customResolver = customResolver;
+        }
+
+        private System.Type ResolveCore(string prefix, string name)
+        {
+            // A prefix the reader does not know gives a null namespace, and so the default
+            // mapping. Any other unmapped namespace throws.
+            var mapping = this.mappings[prefix];
+            if (mapping == null)
+            {
+                throw new XamlDeserializeException("Namespase {0} was not found.".Fmt(prefix));
+            }
+            var assName = mapping.AssemblyName;
+            var asm = Assemblies[assName];
+            if (asm == null)
+            {
+                throw new XamlDeserializeException("Assembly {0} was not loaded.".Fmt(assName));
+            }
+            var fullName = "{0}.{1}".Fmt(mapping.ClrNamespace, name);
+            // GetType is told to throw when the type is missing, and it matches the name
+            // case-sensitively.
+            var ret = asm.GetType(fullName, true, false);
+            if (ret == null)
+            {
+                throw new XamlDeserializeException("Connot find Type {0}.".Fmt(fullName));
+            }
+            return ret;
+        }
+
+        private System.Type CustomResolveCore(string prefix, string name)
+        {
+            if (customResolver != null)
+            {
+                return customResolver.Resolve(prefix, name);
+            }
+            return null;
+        }
+
+        System.Type ITypeResolver.Resolve(string prefix, string name)
+        {
+            var ns = xmlResolver.LookupNamespace(prefix);
+            // The custom resolver is asked first and receives the XML namespace, not the prefix.
+            // When it returns null, the mappings are used.
+            return CustomResolveCore(ns, name) ?? ResolveCore(ns, name);
+        }
+
+        public static ITypeResolver Create(MappingCollection mappings, IXmlNamespaceResolver xmlResolver, ITypeResolver customResolver = null)
+        {
+            return new TypeResolver(mappings, xmlResolver, customResolver);
+        }
+
+        private static Assembly GetAssembly(string name)
+        {
+            // An assembly already loaded in the app domain is matched by simple name, ignoring
+            // case. A load by partial name is tried only when none matches.
+            return GetAssemblyFromDomain(name) ?? LoadAssembly(name);
+        }
+
+        private static Assembly GetAssemblyFromDomain(string name)
+        {
+            var asses = AppDomain.CurrentDomain.GetAssemblies();
+            foreach (var ass in asses)
+            {
+                if (string.Equals(ass.GetName().Name, name, StringComparison.InvariantCultureIgnoreCase))
+                {
+                    return ass;
+                }
+            }
+            return null;
+        }
+
+        private static Assembly LoadAssembly(string name) 
+        {
+            return Assembly.LoadWithPartialName(name);
+        }
+    }
+}

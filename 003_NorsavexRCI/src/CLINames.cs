@@ -1,0 +1,29 @@
+namespace Norsavex.RCI
+{
+  /// <summary>
+  /// Command-line switch names shared between the service and application modes.
+  /// </summary>
+  static class CLINames
+  {
+    public const string Run = "r";
+
+    /// <summary>
+    /// Never passed on by RootSection.GetArguments.
+    /// </summary>
+    public const string DeleteOldFiles = "d";
+
+    public const string ConfigPath = "c";
+
+    public const string RunAsService = "service";
+
+    public const string ServiceForControl = "control";
+
+    public const string ServiceForStream = "stream";
+
+    public const string RunAsApplication = "app";
+
+    public const string AppInWinlogon = "winlogon";
+
+    public const string AppInDefault = "default";
+  }
+}

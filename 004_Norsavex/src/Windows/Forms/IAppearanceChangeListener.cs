@@ -1,0 +1,8 @@
+namespace Norsavex.Windows.Forms {
+    /// <summary>
+    /// Changed is called back after an appearance changes.
+    /// </summary>
+    public interface IAppearanceChangeListener {
+        void Changed();
+    }
+}

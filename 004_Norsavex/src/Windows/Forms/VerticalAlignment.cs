@@ -1,0 +1,11 @@
+namespace Norsavex.Windows.Forms {
+    /// <summary>
+    /// Stretch is 0, so a control fills its height by default.
+    /// </summary>
+    public enum VerticalAlignment {
+        Stretch,
+        Top,
+        Center,
+        Bottom
+    }
+}
