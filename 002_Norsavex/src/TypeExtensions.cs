@@ -483,6 +483,22 @@ namespace Norsavex
         public static int LoWord(this int n) { return (short)(n & 0xffff); }
         public static int HiWord(this int n) { return n >> 16; }
         #endregion
+
+        #region TextBox
+        /// <summary>
+        /// Height of a text box showing lineCount lines: 13 px lines with a border give 20 for one
+        /// line; a borderless box may keep the same inner spacing (spacing).
+        /// </summary>
+        public static int CalculateTextBoxHeight(Font font, int lineCount, bool hasBorder, bool spacing = false)
+        {
+            int height = font.Height * Math.Max(lineCount, 1);
+            if (hasBorder)
+                height += 7;
+            else if (spacing)
+                height += 3;
+            return height;
+        }
+        #endregion
         
         #region Binding
         /// <summary>

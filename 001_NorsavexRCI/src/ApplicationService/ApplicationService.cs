@@ -1,6 +1,5 @@
 using Norsavex.RCI.ApplicationService;
 using System.ServiceProcess;
-using Norsavex.RCI.AppInDefault;
 
 namespace Norsavex.RCI.ApplicationService
 {

@@ -11,6 +11,8 @@ namespace Norsavex.RCI.UI
 	using Norsavex.Collections.Generic;
 	using Norsavex.RCI.Configuration;
 	using Norsavex.RCI.ApplicationService;
+	using Message = Norsavex.RCI.Protocol.Message;
+	using TreeView = Norsavex.Windows.Forms.TreeView;
 
 	sealed class ConnectionFormContext : NotifyPropertyChangedImpl
 	{

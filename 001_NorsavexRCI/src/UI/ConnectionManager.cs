@@ -43,7 +43,7 @@ namespace Norsavex.RCI.UI
 		}
 		public bool HasRemoteIdentificator => cFormCtx.RemoteIdentificator.HasValue;
 
-		private ConnectionFormContext ConnectionFormContext
+		internal ConnectionFormContext ConnectionFormContext
 		{
 			get
 			{

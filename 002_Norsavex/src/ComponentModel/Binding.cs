@@ -10,8 +10,8 @@ namespace Norsavex.ComponentModel
 		/// Sentinels compared by reference: a converter returns DoNothing to skip an update, and a
 		/// source reports NotSet to ask for a reset.
 		/// </summary>
-		public static readonly object DoNothing = new ControlObject("DoNothing");
-		public static readonly object NotSet = new ControlObject("NotSet");
+		public static readonly object DoNothing = new NamedObject("DoNothing");
+		public static readonly object NotSet = new NamedObject("NotSet");
 		private readonly IPropertyConnection connection;
 		private readonly IConnectionProvider connectionProvider;
 		private readonly IValueConverter converter;
@@ -221,22 +221,6 @@ namespace Norsavex.ComponentModel
 		private void SourceValueChanged(object sender, EventArgs e)
 		{
 			Read();
-		}
-
-		[DebuggerDisplay("{name}")]
-		private sealed class ControlObject
-		{
-			private readonly string name;
-
-			public ControlObject(string name)
-			{
-				this.name = name;
-			}
-
-			public override string ToString()
-			{
-				return name ?? string.Empty;
-			}
 		}
 	}
 }

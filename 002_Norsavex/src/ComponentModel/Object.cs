@@ -10,6 +10,8 @@ namespace Norsavex.ComponentModel
     {
         OneWay,
         OneWayToSource,
-        TwoWay
+        TwoWay,
+        // Reads the source once when bound and follows no changes.
+        None
     }
 }

@@ -9,6 +9,22 @@ namespace Norsavex.ComponentModel
         SetItem,
         DeleteItem,
         MoveItem,
-        Reset
+        Reset,
+        Add = InsertItem,
+        Insert = InsertItem,
+        ItemAdded = InsertItem,
+        Change = SetItem,
+        Replace = SetItem,
+        ItemChanged = SetItem,
+        Remove = DeleteItem,
+        ItemRemoved = DeleteItem,
+        Move = MoveItem,
+        Clear = Reset,
+        CollectionInitialized = Reset,
+        /// <summary>
+        /// Not raised by the observable lists; switches that name it take no action for it.
+        /// </summary>
+        CollectionReset,
+        Fetch = CollectionReset
     }
 }

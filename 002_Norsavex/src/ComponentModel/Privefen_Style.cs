@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using Norsavex.Collections.Generic;
 
 namespace Norsavex.ComponentModel {
     public sealed class Style : Norsavex.Xaml.IAddChild<StyleEntry>, Norsavex.Xaml.IAddChild {

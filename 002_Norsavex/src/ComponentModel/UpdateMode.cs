@@ -6,6 +6,17 @@ namespace Norsavex.ComponentModel
     public enum UpdateMode
     {
         Auto,
-        Manual
+        Manual,
+
+        // Automatic: the target's value is pushed to the source on every change.
+        Immediately = Auto,
+        PropertyChanged = Auto,
+        OnPropertyChanged = Auto,
+        OnPropertyChanging = Auto,
+        Always = Auto,
+
+        // On demand: pushed by Sync, e.g. when the control loses focus.
+        LostFocus = Manual,
+        Explicit = Manual
     }
 }

@@ -9,9 +9,10 @@ namespace Norsavex.RCI.Configuration
   public abstract class RootSection : Section
   {
     /// <summary>
-    /// Path of the entry executable; Save writes its JSON beside it with the same base name.
+    /// Path of the entry executable (of this assembly where a host has none); Save writes its JSON
+    /// beside it with the same base name.
     /// </summary>
-    public static string AppPath => Assembly.GetEntryAssembly().Location;
+    public static string AppPath => (Assembly.GetEntryAssembly() ?? typeof(RootSection).Assembly).Location;
     public static string AppFolder { get; } = Path.GetDirectoryName(AppPath);
 
     private CommandLineArguments arguments;

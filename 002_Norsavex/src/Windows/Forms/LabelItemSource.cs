@@ -34,7 +34,7 @@ namespace Norsavex.Windows.Forms
                 // The colon is added only on read; the stored text never holds it.
                 return StringExtensions.Fmt("{0}:", this.text);
             }
-            set => this.CompareExchange(ref text,
+            set => this.AssignPropertyValue(ref text,
                 value,
                 Comparand.Compare,
                 ItemSourcePropertyKeys.Text);

@@ -6,7 +6,7 @@ namespace Norsavex.Windows.Forms {
     using System.Resources;
 
     [GeneratedCode ("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0"), DebuggerNonUserCode]
-    internal class SR {
+    internal partial class SR {
         private static ResourceManager resourceMan;
         private static CultureInfo resourceCulture;
 

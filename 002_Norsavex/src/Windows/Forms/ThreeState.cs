@@ -7,6 +7,13 @@ namespace Norsavex.Windows.Forms
     {
         True,
         False,
-        Indeterminate
+        Indeterminate,
+        First = True,
+        Second = False,
+        Third = Indeterminate,
+        Yes = True,
+        No = False,
+        Checked = True,
+        Unchecked = False
     }
 }

@@ -11,7 +11,7 @@ namespace Norsavex.Windows.Forms {
     public sealed class ToolStripItemSizeStrategyConverter : TypeConverter {
         /// <summary>
         /// The constructor that takes an int? is used for designer serialization; null stands for
-        /// filling.
+        /// Auto.
         /// </summary>
         private static readonly MemberInfo Ctor = typeof (ToolStripItemSizeStrategy).GetConstructor (new[] { typeof (int?) });
 
@@ -56,13 +56,13 @@ namespace Norsavex.Windows.Forms {
                 // Auto.
                 if (s == null) return string.Empty;
 
-                return s.Filling ? "auto" : string.Format (culture, "{0}*", s.Weight);
+                return !s.Filling ? "auto" : string.Format (culture, "{0}*", s.Weight);
             }
 
-            // Filling writes a null argument (new object[1]), which selects the int? constructor
+            // Auto writes a null argument (new object[1]), which selects the int? constructor
             // with null; otherwise the weight is written.
             return destinationType == typeof (InstanceDescriptor) && s != null
-                ? s.Filling ? new InstanceDescriptor (Ctor, new object[1], isComplete: true)
+                ? !s.Filling ? new InstanceDescriptor (Ctor, new object[1], isComplete: true)
                     : new InstanceDescriptor (Ctor, new object[] { s.Weight }, isComplete: true)
                 : base.ConvertTo (context, culture, value, destinationType);
         }

@@ -227,7 +227,7 @@ namespace Norsavex.Windows.Forms {
         /// Sets readiness and handler on the command for the key; a null parameter leaves any
         /// existing parameter unchanged.
         /// </summary>
-        public static ICommandController InitCommandController(this ICommandControllerManager ccm, CommandKey key, Action<object> action, bool ready = false, object param = null) {
+        public static ICommandController InitCommandController(this ICommandControllerManager ccm, CommandKey key, Action<object> action = null, bool ready = false, object param = null) {
             var command = ccm[key];
             command.IsReady = ready;
             command.SetHandler(action);

@@ -84,7 +84,7 @@ namespace Norsavex.Windows.Forms
                 {
                     Enabled = source.Enabled;
                     DesiredWidth = source.DesiredWidth;
-                    DropDownStyle = source.DropDownStyle;
+                    DropDownStyle = source.DropDownStyle == ComboBoxStyle.DropDown ? System.Windows.Forms.ComboBoxStyle.DropDown : System.Windows.Forms.ComboBoxStyle.DropDownList;
                     // Items are filled before the selection is synced, so the source's selected
                     // item can be found in the list.
                     FillItemsSource();

@@ -43,6 +43,15 @@ namespace Norsavex.Windows.Forms
         public bool IsPressed { get { return HasValue(value, ComboBoxStates.Pressed); } }
         public bool IsOpened { get { return HasValue(value, ComboBoxStates.Opened); } }
 
+        /// <summary>
+        /// Classic drop-down button look: disabled is inactive, pressed is pushed.
+        /// </summary>
+        public System.Windows.Forms.ButtonState ToWinFormsButtonState()
+        {
+            if (IsDisabled) { return System.Windows.Forms.ButtonState.Inactive; }
+            return IsPressed ? System.Windows.Forms.ButtonState.Pushed : System.Windows.Forms.ButtonState.Normal;
+        }
+
         public override bool Equals(object obj)
         {
             return obj is ComboBoxState && Equals((ComboBoxState)obj);

@@ -876,7 +876,7 @@ namespace Norsavex.Windows.Forms
 			return null != bindings.Get(name);
 		}
 
-		protected Binding GetBinding(String name)
+		protected Norsavex.ComponentModel.Binding GetBinding(String name)
 		{
 			return bindings.Get(name);
 		}

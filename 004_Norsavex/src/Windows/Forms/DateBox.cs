@@ -311,12 +311,29 @@ namespace Norsavex.Windows.Forms
                     m.Result = (IntPtr) NativeMethods.NcHitTestResult.Client;
                     break;
                 case WindowMessage.NcPaint:
-                    this.OnNcPaint();
+                    // Without a window DC (no Win32) the frame is painted in OnPaint.
+                    if (NativeMethods.HasWin32Api)
+                        this.OnNcPaint();
+                    else
+                        base.WndProc(ref m);
                     break;
                 default:
                     base.WndProc(ref m);
                     break;
             }
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            this.CurrentRenderer.Render(
+                new DrawingContext(e.Graphics, this.ClientRectangle, e.ClipRectangle), this);
+        }
+
+        protected override unsafe Rectangle CalculateInputBounds(Rectangle bounds)
+        {
+            var rect = (NativeMethods.Rect) bounds;
+            this.ExcludeInputArea(&rect);
+            return (Rectangle) rect;
         }
 
         protected virtual void NotifyClose(bool selected)

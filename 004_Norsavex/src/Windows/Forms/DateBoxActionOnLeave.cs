@@ -4,6 +4,7 @@ namespace Norsavex.Windows.Forms {
     /// </summary>
     public enum DateBoxActionOnLeave {
         AutoComplete,
-        Clear
+        Clear,
+        NoChange = AutoComplete
     }
 }

@@ -38,6 +38,12 @@ namespace Norsavex.Windows.Forms {
     public bool IsPressed    => HasValue(value, DateTimeBoxStates.Pressed);
     public bool IsOpened     => HasValue(value, DateTimeBoxStates.Opened);
 
+    /// <summary>
+    /// Classic drop-down button look: disabled is inactive, pressed is pushed.
+    /// </summary>
+    public System.Windows.Forms.ButtonState ToWinFormsButtonState() =>
+      IsDisabled ? System.Windows.Forms.ButtonState.Inactive : IsPressed ? System.Windows.Forms.ButtonState.Pushed : System.Windows.Forms.ButtonState.Normal;
+
     public override bool Equals(object obj)         => obj is DateBoxState dateBoxState && Equals(dateBoxState);
     /// <summary>
     /// Compares the raw flag values, so two states are equal only when every bit matches, not just

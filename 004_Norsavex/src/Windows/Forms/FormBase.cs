@@ -502,7 +502,7 @@ namespace Norsavex.Windows.Forms
 		/// </summary>
 		protected override unsafe void WndProc(ref Message m)
 		{
-			if (m.Msg == WM_GETMINMAXINFO)
+			if (m.Msg == WM_GETMINMAXINFO && NativeMethods.HasWin32Api)
 			{
 				base.WndProc(ref m);
 

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using Norsavex.ComponentModel;
 using Norsavex.Windows.Forms.Rendering;
+using Sorting = Norsavex.Windows.Forms;
 
 namespace Norsavex.Windows.Forms
 {
@@ -43,21 +44,21 @@ namespace Norsavex.Windows.Forms
 		/// Maps the source's order to the Windows Forms glyph. A null source or any other order
 		/// gives None.
 		/// </summary>
-		private SortOrder SortGlyphDirection
+		private System.Windows.Forms.SortOrder SortGlyphDirection
 		{
 			get
 			{
 				if (sortable == null)
-					return SortOrder.None;
+					return System.Windows.Forms.SortOrder.None;
 
 				switch (sortable.Order)
 				{
 					case Sorting.SortOrder.Ascending:
-						return SortOrder.Ascending;
+						return System.Windows.Forms.SortOrder.Ascending;
 					case Sorting.SortOrder.Descending:
-						return SortOrder.Descending;
+						return System.Windows.Forms.SortOrder.Descending;
 				}
-				return SortOrder.None;
+				return System.Windows.Forms.SortOrder.None;
 			}
 		}
 

@@ -27,6 +27,15 @@ namespace Norsavex.Windows.Forms {
             Value = 1;
         }
 
+        /// <summary>
+        /// A strategy of the given type with Value 1; Stack and Table size every type but
+        /// Percent from the item's own layout size.
+        /// </summary>
+        public LayoutSizeStrategy(LayoutSizeType type) {
+            Type = type;
+            Value = 1;
+        }
+
         public LayoutSizeType Type { get; private set; }
 
         public int Value { get; private set; }

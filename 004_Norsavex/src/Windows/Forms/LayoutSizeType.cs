@@ -4,6 +4,7 @@ namespace Norsavex.Windows.Forms {
     /// </summary>
     public enum LayoutSizeType {
         Auto,
-        Percent
+        Percent,
+        Pixel
     }
 }

@@ -987,6 +987,10 @@ namespace Norsavex.Windows.Forms
 
 		private void OnNcPaint()
 		{
+			// Without Win32 there is no window DC and no border was reserved (Tools.NcBorderCalcSize).
+			if (!NativeMethods.HasWin32Api)
+				return;
+
 			var rect = NativeMethods.GetWindowRect(this);
 			rect.Location = Point.Empty;
 

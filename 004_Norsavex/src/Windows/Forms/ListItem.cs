@@ -1,4 +1,3 @@
-using Norsavex.ComponentModel.Formatters;
 
 namespace Norsavex.Windows.Forms
 {

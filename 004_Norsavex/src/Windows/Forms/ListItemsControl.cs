@@ -45,7 +45,7 @@ namespace Norsavex.Windows.Forms
 			this.items			= new ObservableList<object>();
 			// The default connection wraps the local Items list and is reused whenever ItemsSource
 			// returns to null.
-			this.defaultConnection	= BindingContext.CreateEnumerablePropertyConnection(this.items);
+			this.defaultConnection	= Norsavex.ComponentModel.BindingContext.CreateEnumerablePropertyConnection(this.items);
 			this.connection		= defaultConnection;
 			this.WireConnectionEvents(true);
 		}
@@ -281,7 +281,7 @@ namespace Norsavex.Windows.Forms
 		/// direct connection is built.
 		/// </summary>
 		protected virtual IEnumerablePropertyConnection GetEnumerablePropertyConnection() { return this.GetConectionFromBindings() ?? this.CreateConnection(); }
-		private IEnumerablePropertyConnection CreateConnection() { return this.itemsSource == null ? this.defaultConnection : BindingContext.CreateEnumerablePropertyConnection(this.itemsSource); }
+		private IEnumerablePropertyConnection CreateConnection() { return this.itemsSource == null ? this.defaultConnection : Norsavex.ComponentModel.BindingContext.CreateEnumerablePropertyConnection(this.itemsSource); }
 
 		protected void UpdateConnection() { this.Connection	= this.GetEnumerablePropertyConnection(); }
 

@@ -1057,8 +1057,18 @@ namespace Norsavex.Windows.Forms
             itemsView.ProcessResetListItems(resetScroll);
         }
 
+        private void OnNcCalcSize(ref Message m)
+        {
+            base.WndProc(ref m);
+            Tools.NcBorderCalcSize(ref m);
+        }
+
         private void OnNcPaint(ref Message m)
         {
+            // Without Win32 there is no window DC and no border was reserved (Tools.NcBorderCalcSize).
+            if (!NativeMethods.HasWin32Api)
+                return;
+
             Region region = null;
             // A WParam equal to True means the whole frame is drawn. Otherwise it holds an update
             // region in screen coordinates, which is moved into window coordinates and clipped to

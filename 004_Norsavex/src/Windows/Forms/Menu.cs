@@ -6,7 +6,6 @@ using System.Drawing.Design;
 using System.Linq;
 using System.Windows.Forms;
 using Norsavex.ComponentModel;
-using Norsavex.Drawing.Design;
 using Norsavex.Xaml;
 
 namespace Norsavex.Windows.Forms

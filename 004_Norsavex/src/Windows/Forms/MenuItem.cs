@@ -188,8 +188,13 @@ namespace Norsavex.Windows.Forms
         /// <inheritdoc />
         protected override void OnPaint(PaintEventArgs e)
         {
+            // Where WinForms keeps no internal menu layout (Mono), the base class paints the item.
+            if (this.Owner != null && StripHelper.GetInternalLayout(this) == null)
+            {
+                base.OnPaint(e);
+            }
             // Without an owner there is no renderer to draw with, so nothing is painted.
-            if (this.Owner != null)
+            else if (this.Owner != null)
             {
                 var renderer = StripHelper.GetRenderer(this);
                 var g = e.Graphics;

@@ -11,6 +11,8 @@ namespace Norsavex.Windows.Forms {
         Last = 1 << 1,
         Focused = 1 << 3,
         OddYOffset = 1 << 4,
-        Disabled = 1 << 5
+        Disabled = 1 << 5,
+        Even = 1 << 6,
+        LastInParent = 1 << 7
     }
 }

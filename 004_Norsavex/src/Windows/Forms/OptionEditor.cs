@@ -97,7 +97,7 @@ namespace Norsavex.Windows.Forms
 
                     // The deserializer fills this instance, calling AddChild for each element it
                     // reads.
-                    XamlSerializer.Deserialize(reader, this);
+                    XamlSerializer.Deserialize(reader, this, null);
                 }
             }
             finally { stream?.Dispose(); }

@@ -98,12 +98,13 @@ namespace Norsavex.Windows.Forms {
 
         /// <inheritdoc/>
         protected override EditPreferences CreatePreferences() {
+            // 0x20 is ES_PASSWORD: the box shows a password character for every letter.
             return new EditPreferences(
-                isMultiLine: false,
-                hidePasswordChar: true,
-                allowOleDragDrop: false,
-                asciiInput: 32,
-                imeMode: 0
+                borderless: false,
+                autoHorizontalScroll: true,
+                autoVerticalScroll: false,
+                styles: 0x0020,
+                exStyles: 0
             );
         }
 

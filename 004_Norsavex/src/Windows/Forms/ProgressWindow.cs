@@ -173,6 +173,12 @@ namespace Norsavex.Windows.Forms
 			{
 				throw new ApplicationException("The bitmap must be 32ppp with alpha-channel.");
 			}
+			// Without Win32 there are no layered windows: the frame becomes the window's background.
+			if (!HasWin32Api)
+			{
+				BackgroundImage = bitmap;
+				return;
+			}
 			IWin32Window screeWindow = NativeMethods.ScreeWindow;
 			using (DeviceContext deviceContext = NativeMethods.GetDeviceContext(screeWindow))
 			{

@@ -1,4 +1,3 @@
-using Norsavex.Cons;
 using Norsavex.Drawing;
 using System;
 using System.ComponentModel;
@@ -19,7 +18,7 @@ namespace Norsavex.Windows.Forms
     [DefaultEvent("IsCheckedChanged")]
     [ToolboxItem(true)]
     [ToolboxBitmap(typeof(RadioBox), "Images.RadioBox.bmp")]
-    public class RadioBox : ButtonBase, IRadioBox
+    public class RadioBox : ButtonBase, IRadioBox, IAppearancable
     {
         /// <summary>
         /// Indicates whether the check box should be checked when it gets

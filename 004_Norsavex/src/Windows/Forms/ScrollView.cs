@@ -1,5 +1,4 @@
 using Norsavex.ComponentModel;
-using Norsavex.ComponentModel.Formatters;
 using System;
 using System.Drawing;
 using System.Security.Permissions;
@@ -324,8 +323,8 @@ namespace Norsavex.Windows.Forms
         {
             var pos = (Win32.WindowPosition*)m.LParam;
             
-            // resize?
-            if((pos->flags & Win32.WindowPositionFlags.NoSize) == 0)
+            // resize? (Mono sends the message without a WINDOWPOS)
+            if(pos == null || (pos->flags & Win32.WindowPositionFlags.NoSize) == 0)
             {
                 UpdateView();
             }

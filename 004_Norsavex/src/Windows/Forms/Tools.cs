@@ -15,11 +15,14 @@ namespace Norsavex.Windows.Forms
         #region Fields
 
         /// <summary>
-        /// Reads a non-public Control property through reflection. It is resolved once; if the
-        /// framework lacks it, the value is null and IsLayoutSuspended throws.
+        /// Reads a non-public Control property through reflection. It is resolved once; Mono lacks
+        /// it and keeps the suspend count in the field below instead.
         /// </summary>
         private static readonly PropertyInfo IsLayoutSuspendedProperty =
             typeof(Control).GetProperty("IsLayoutSuspended", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        private static readonly FieldInfo LayoutSuspendedField =
+            typeof(Control).GetField("layout_suspended", BindingFlags.Instance | BindingFlags.NonPublic);
 
         #endregion
 
@@ -70,9 +73,28 @@ namespace Norsavex.Windows.Forms
             return height + spacing;
         }
 
-        public static int EmToPixel(int emValue, Font font)
+        public static int EmToPixel(this int emValue, Font font)
         {
             return emValue * font.Height;
+        }
+
+        /// <summary>
+        /// Handles WM_NCCALCSIZE for a control with a border: the proposed client rectangle, the
+        /// first rectangle lParam points to, shrinks by the border on every side.
+        /// </summary>
+        public static void NcBorderCalcSize(ref Message m)
+        {
+            // Without Win32 the frame cannot be painted (no window DC), so no room is kept for it.
+            if (!NativeMethods.HasWin32Api)
+                return;
+
+            var border = BorderHelper.BorderSize;
+            var p = m.LParam;
+            System.Runtime.InteropServices.Marshal.WriteInt32(p, 0, System.Runtime.InteropServices.Marshal.ReadInt32(p, 0) + border.Width);
+            System.Runtime.InteropServices.Marshal.WriteInt32(p, 4, System.Runtime.InteropServices.Marshal.ReadInt32(p, 4) + border.Height);
+            System.Runtime.InteropServices.Marshal.WriteInt32(p, 8, System.Runtime.InteropServices.Marshal.ReadInt32(p, 8) - border.Width);
+            System.Runtime.InteropServices.Marshal.WriteInt32(p, 12, System.Runtime.InteropServices.Marshal.ReadInt32(p, 12) - border.Height);
+            m.Result = IntPtr.Zero;
         }
 
         /// <summary>
@@ -440,6 +462,8 @@ namespace Norsavex.Windows.Forms
 
         public static bool IsLayoutSuspended(this Control control)
         {
+            if (IsLayoutSuspendedProperty == null)
+                return LayoutSuspendedField != null && (int)LayoutSuspendedField.GetValue(control) > 0;
             return (bool)IsLayoutSuspendedProperty.GetValue(control);
         }
     }

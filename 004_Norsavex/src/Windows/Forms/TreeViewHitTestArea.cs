@@ -6,6 +6,7 @@ namespace Norsavex.Windows.Forms {
         NoWhere,
         Button,
         CheckBox,
-        Text
+        Text,
+        None = NoWhere
     }
 }

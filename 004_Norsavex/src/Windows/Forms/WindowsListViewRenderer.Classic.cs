@@ -23,7 +23,7 @@ namespace Norsavex.Windows.Forms
             /// <summary>
             /// Button state value for a hot button.
             /// </summary>
-            private const ButtonState HotButtonState = (ButtonState)4096;
+            private const System.Windows.Forms.ButtonState HotButtonState = (System.Windows.Forms.ButtonState)4096;
 
             /// <summary>
             /// Gets control border color.
@@ -196,7 +196,7 @@ namespace Norsavex.Windows.Forms
             void IListViewPartRenderer.RenderHeaderBackground(DrawingContext drawingContext)
             {
                 // The header strip is a raised button.
-                drawingContext.DrawButton(ButtonState.Normal);
+                drawingContext.DrawButton(System.Windows.Forms.ButtonState.Normal);
             }
 
             /// <summary>
@@ -305,12 +305,12 @@ namespace Norsavex.Windows.Forms
             /// <returns>
             /// ButtonState value.
             /// </returns>
-            private static ButtonState GetHeaderState(ListViewHeaderState state, bool sortable)
+            private static System.Windows.Forms.ButtonState GetHeaderState(ListViewHeaderState state, bool sortable)
             {
                 // A pressed header shows pushed even without hover, unlike the themed renderers.
                 if (state.IsPressed)
                 {
-                    return ButtonState.Pushed;
+                    return System.Windows.Forms.ButtonState.Pushed;
                 }
 
                 if (state.IsHot && sortable)
@@ -318,7 +318,7 @@ namespace Norsavex.Windows.Forms
                     return HotButtonState;
                 }
 
-                return ButtonState.Normal;
+                return System.Windows.Forms.ButtonState.Normal;
             }
 
             /// <summary>
@@ -330,11 +330,11 @@ namespace Norsavex.Windows.Forms
             /// <returns>
             /// ButtonState value.
             /// </returns>
-            private static ButtonState GetHeaderButtonState(ListViewHeaderState state)
+            private static System.Windows.Forms.ButtonState GetHeaderButtonState(ListViewHeaderState state)
             {
                 if (state.IsFilterPressed)
                 {
-                    return ButtonState.Pushed;
+                    return System.Windows.Forms.ButtonState.Pushed;
                 }
 
                 if (state.IsHot)
@@ -342,7 +342,7 @@ namespace Norsavex.Windows.Forms
                     return HotButtonState;
                 }
 
-                return ButtonState.Normal;
+                return System.Windows.Forms.ButtonState.Normal;
             }
 
             /// <summary>

@@ -1,0 +1,26 @@
+namespace Norsavex.RCI.Protocol
+{
+    /// <summary>
+    /// The first byte of every message on the wire. Values are fixed: append new kinds (screen
+    /// frames, file-system requests) at the end with the next free number.
+    /// </summary>
+    public enum MessageType : byte
+    {
+        Register = 1,
+        ConnectionInfo = 2,
+        ConnectionStatus = 3,
+        PasswordChanged = 4,
+        SetPassword = 5,
+        GetClient = 6,
+        BeginRemoteControl = 7,
+        BeginFileTransferControl = 8,
+        RemoteConnectResult = 9,
+        RequestPaymentUrl = 10,
+        ResponsePaymentUrl = 11,
+        RequestLicenseInfo = 12,
+        ResponseLicenseInfo = 13,
+        EndStream = 14,
+        MouseEvent = 15,
+        KeyboardEvent = 16,
+    }
+}

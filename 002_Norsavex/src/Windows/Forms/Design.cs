@@ -1,0 +1,4 @@
+// Namespace for design-time helpers; files import it, and it holds no types yet.
+namespace Norsavex.Windows.Forms.Design
+{
+}
