@@ -18,7 +18,7 @@ namespace Norsavex.Example
 
         public ListsContext(int rowCount)
         {
-            var rows = Enumerable.Range(1, rowCount).Select(i => new RowItem("RowItem " + i, i)).ToList();
+            var rows = Enumerable.Range(1, rowCount).Select(i => new RowItem("Row " + i, i)).ToList();
             Rows = new RowsProvider(rows);
             Columns = new List<ListViewColumnPrototype>
             {

@@ -8,15 +8,15 @@ namespace Norsavex.Example
     /// </summary>
     public class ListsForm : FormBase
     {
-        public ListsForm()
-            : base(new LayoutDataProvider(typeof(ListsForm)))
-        {
-        }
-
+        /// <summary>
+        /// The context is assigned before the layout is read, so the ListView's one-way-to-source
+        /// bindings (columns, data provider) read their first value from it.
+        /// </summary>
         public ListsForm(ListsContext context)
-            : this()
+            : base(null)
         {
             AssignContext(context);
+            InitializeLayout(new LayoutDataProvider(typeof(ListsForm)));
         }
     }
 }

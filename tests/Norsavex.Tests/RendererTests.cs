@@ -149,6 +149,8 @@ namespace Norsavex.Tests
                             inside = true;
                         }
                 Assert.True(inside);
+                // The focus frame runs 2 pixels outside the text area (bounds less padding 4).
+                Assert.NotEqual(Color.White.ToArgb(), bitmap.GetPixel(30, 10).ToArgb() & bitmap.GetPixel(31, 10).ToArgb());
             }
         }
 

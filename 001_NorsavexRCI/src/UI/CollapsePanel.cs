@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using Norsavex.ComponentModel;
 using Norsavex.Windows.Forms;
 
 namespace Norsavex.RCI.UI
@@ -39,6 +40,8 @@ namespace Norsavex.RCI.UI
 		}
 
 		[DefaultValue(false)]
+		[BindingMode(BindingMode.TwoWay)]
+		[UpdateMode(UpdateMode.PropertyChanged)]
 		public bool Collapsed
 		{
 			get => collapsed;
@@ -56,6 +59,9 @@ namespace Norsavex.RCI.UI
 				{
 					LayoutSizeStrategy = expandedStrategy;
 				}
+				// The layout item that holds the panel copied the strategy when it was added.
+				if (ParentInternal is Item item)
+					item.LayoutSizeStrategy = LayoutSizeStrategy;
 				foreach (Control child in Controls)
 				{
 					if (child is ControlBase control)
@@ -159,9 +165,9 @@ namespace Norsavex.RCI.UI
 			}
 			if (collapseVisible)
 			{
-				// The arrow points where the panel goes: towards the button side to collapse, away
-				// from it to expand.
-				var towardsLeft = (buttonSide == CollapseButtonSide.Left) != collapsed;
+				// The arrow points where the panel's edge goes: away from the button side to
+				// collapse, towards it to expand.
+				var towardsLeft = (buttonSide == CollapseButtonSide.Right) != collapsed;
 				TextRenderer.DrawText(e.Graphics, towardsLeft ? "\u00AB" : "\u00BB", Font, button, ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix);
 			}
 		}

@@ -11,11 +11,11 @@ namespace Norsavex.Drawing
     /// </summary>
     public static class Awesome
     {
-        public const string FamilyName = "FontAwesome";
+        private const string FamilyName = "FontAwesome";
 
         private static readonly FontFamily IconFamily = FindFamily();
 
-        public static bool IsInstalled => IconFamily != null;
+        private static bool IsInstalled => IconFamily != null;
 
         /// <summary>
         /// A check mark.

@@ -17,7 +17,6 @@ namespace Norsavex.Drawing
     /// </summary>
     public class DrawingContext
     {
-        private const TextFormatFlags DefaultTextFlags = TextFormatFlags.SingleLine | TextFormatFlags.TextBoxControl | TextFormatFlags.NoPadding;
         private const TextFormatFlags DefaultClipTextFlags = TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine | TextFormatFlags.TextBoxControl
             | TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.PreserveGraphicsTranslateTransform | TextFormatFlags.NoPadding;
 
@@ -46,7 +45,6 @@ namespace Norsavex.Drawing
             this.clip = clip;
         }
 
-        public Graphics Graphics => graphics;
         public Rectangle Rect => rect;
         public Rectangle Clip => clip;
         public Rectangle Intersected => Rectangle.Intersect(rect, clip);
@@ -237,7 +235,7 @@ namespace Norsavex.Drawing
         #endregion
 
         #region Text
-        public Size MeasureText(string text, Font font, bool? useGdiPlus = null, TextFormatFlags flags = DefaultTextFlags,
+        public Size MeasureText(string text, Font font, bool? useGdiPlus = null, TextFormatFlags flags = GraphicsExtensions.DefaultFlags,
             StringFormat stringFormat = null, Size? proposedSize = null)
         {
             return graphics.MeasureText(text, font, useGdiPlus, flags, stringFormat, proposedSize);
@@ -247,7 +245,7 @@ namespace Norsavex.Drawing
         /// Draws into rect (Rect when null); useGdiPlus selects GDI+ text instead of GDI.
         /// </summary>
         public void RenderText(string text, Font font, System.Drawing.ContentAlignment alignment, Color color, Color? backColor = null,
-            Rectangle? rect = null, bool? useGdiPlus = null, TextFormatFlags formatFlags = DefaultTextFlags, StringFormat stringFormat = null)
+            Rectangle? rect = null, bool? useGdiPlus = null, TextFormatFlags formatFlags = GraphicsExtensions.DefaultFlags, StringFormat stringFormat = null)
         {
             if (string.IsNullOrEmpty(text)) {
                 return;

@@ -10,7 +10,7 @@ namespace Norsavex.Windows.Forms
     /// </summary>
     public static class GraphicsExtensions
     {
-        private const TextFormatFlags DefaultFlags = TextFormatFlags.SingleLine | TextFormatFlags.TextBoxControl | TextFormatFlags.NoPadding;
+        internal const TextFormatFlags DefaultFlags = TextFormatFlags.SingleLine | TextFormatFlags.TextBoxControl | TextFormatFlags.NoPadding;
 
         public static Size MeasureText(this Graphics graphics, string text, Font font, bool? useGdiPlus = null, TextFormatFlags flags = DefaultFlags,
             StringFormat stringFormat = null, Size? proposedSize = null)

@@ -57,10 +57,5 @@ namespace Norsavex.Windows.Forms
         {
             return new LabelState(left.value | right.value);
         }
-
-        public static LabelState operator ^(LabelState left, LabelState right)
-        {
-            return new LabelState(left.value ^ right.value);
-        }
     }
 }

@@ -4257,7 +4257,7 @@ namespace Norsavex.Windows.Forms
 
             protected override void DestroyHandle()
             {
-                autoscroller.Detach();
+                autoscroller?.Detach();
                 scrollView.Detach();
                 base.DestroyHandle();
             }

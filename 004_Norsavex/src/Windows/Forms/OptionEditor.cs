@@ -29,6 +29,10 @@ namespace Norsavex.Windows.Forms
             // children to it.
             this.itemGroup = new Stack(this, LayoutSizeStrategy.Star, StackOrientation.Vertical, Padding);
             this.Dock = DockStyle.Fill;
+            // The layout's bindings, commands and resources find this editor through its services.
+            AddService(this, typeof(IBindingContextProvider));
+            AddService(this, typeof(IResourceProvider));
+            AddService(this, typeof(ICommandControllerManager));
             // This runs last so the group and the command manager are ready, and it runs before
             // any derived constructor body.
             InitializeLayout(layoutDataProvider);

@@ -32,6 +32,10 @@ namespace Norsavex.Windows.Forms
 			var editingControl = DataGridView.EditingControl as IDataGridViewEditingControl;
 			if (editingControl != null)
 			{
+				// Mono hands the grid to the editor only after this call; the editor needs it
+				// when its text changes.
+				if (editingControl.EditingControlDataGridView == null)
+					editingControl.EditingControlDataGridView = DataGridView;
 				editingControl.EditingControlFormattedValue = initialFormattedValue;
 				AttachEditingControl(editingControl, initialFormattedValue, dataGridViewCellStyle);
 			}

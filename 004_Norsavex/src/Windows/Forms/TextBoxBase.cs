@@ -226,6 +226,8 @@ namespace Norsavex.Windows.Forms
             get
             {
                 CreateParams cp = base.CreateParams;
+                // Subclasses may hide the text (PasswordBox gives null); the window gets the real one.
+                cp.Caption = base.Text ?? string.Empty;
                 if (!UseNativeEdit)
                     return cp;
 

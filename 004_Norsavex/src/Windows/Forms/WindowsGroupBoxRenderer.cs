@@ -27,7 +27,7 @@ namespace Norsavex.Windows.Forms {
          Font font = box.Font;
          Size textSize = drawingContext.MeasureText(text, font, null, TextFormatFlags.SingleLine | TextFormatFlags.TextBoxControl | TextFormatFlags.NoPadding);
          // The caption is indented by the same half header height from the left.
-         Rectangle textRect = new Rectangle(new Point(hh, rect.Y), textSize);
+         Rectangle textRect = new Rectangle(new Point(rect.X + hh, rect.Y), textSize);
          Rectangle textSelectRect = textRect;
          // Widened by 2 pixels each side so the frame line stops just short of the text.
          textSelectRect.Inflate(2, 0);

@@ -1,0 +1,134 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using Norsavex.ComponentModel;
+using Norsavex.Windows.Forms;
+using Xunit;
+using NButton = Norsavex.Windows.Forms.Button;
+using NCheckBox = Norsavex.Windows.Forms.CheckBox;
+using NComboBox = Norsavex.Windows.Forms.ComboBox;
+using NTabControl = Norsavex.Windows.Forms.TabControl;
+using NTextBox = Norsavex.Windows.Forms.TextBox;
+
+namespace Norsavex.Tests
+{
+    // Built from InputTestForm.xml: one of each input control, bound to an InputContext.
+    public sealed class InputTestForm : FormBase
+    {
+        public static CommandKey Go { get; } = new CommandKey("Go");
+        public InputTestForm() : base(new LayoutDataProvider(typeof(InputTestForm))) { }
+        public ICommandController Command(CommandKey key) => GetCommandController(key);
+        public T Find<T>(string name) where T : class => (T)FindChild(name);
+    }
+
+    public sealed class InputContext : NotifyPropertyChangedImpl
+    {
+        private string name;
+        public string Name { get => name; set { name = value; OnPropertyChanged(new PropertyChangedEventArgs("Name")); } }
+        public string Password { get; set; }
+        public bool Remember { get; set; }
+        public object Item { get; set; } = "beta";
+        public DateTime? Date { get; set; }
+        public string[] Items => new[] { "alpha", "beta", "gamma" };
+    }
+
+    public class InputControlTests
+    {
+        [Fact]
+        public void LayoutControlsEditTheirBoundValues()
+        {
+            using (var form = new InputTestForm())
+            {
+                var ctx = new InputContext();
+                form.AssignContext(ctx);
+                var command = form.Command(InputTestForm.Go);
+                string ran = null;
+                command.SetHandler(p => ran = "ran");
+                command.IsReady = true;
+                command.IsReady = false;
+                form.Show();
+                Application.DoEvents();
+
+                var name = form.Find<NTextBox>("name");
+                name.Text = "abc";
+                Assert.Equal("abc", ctx.Name);
+                ctx.Name = "xyz";
+                Assert.Equal("xyz", name.Text);
+                name.SelectAll();
+                Assert.Equal(new TextRange(0, 3).Length, name.Selection.Length);
+
+                form.Find<PasswordBox>("password").Value = "secret";
+                Assert.Null(form.Find<PasswordBox>("password").Text);
+
+                var check = form.Find<NCheckBox>("check");
+                check.PerformClickForTest();
+                Assert.True(ctx.Remember);
+
+                Assert.Equal("beta", form.Find<NComboBox>("combo").SelectedItem);
+                form.Find<NComboBox>("combo").SelectedItem = "gamma";
+                Assert.Equal("gamma", ctx.Item);
+
+                form.Find<DateBox>("date").Text = new DateTime(2024, 3, 15).ToShortDateString();
+                Assert.Equal(new DateTime(2024, 3, 15), ctx.Date);
+
+                var go = form.Find<NButton>("go");
+                Assert.False(go.Enabled);
+                command.IsReady = true;
+                Assert.True(go.Enabled);
+                go.PerformClick();
+                Assert.Equal("ran", ran);
+
+                var tabs = form.Find<NTabControl>("tabs");
+                Assert.Equal(0, tabs.SelectedIndex);
+                tabs.SelectedIndex = 1;
+                Assert.Equal("Two", tabs.SelectedTabPage.Text);
+
+                var split = form.Find<SplitPanel>("split");
+                Assert.Equal(100, split.RealDistance);
+                split.Collapsed = SplitPanelContent.Content1;
+                Application.DoEvents();
+                Assert.Equal(0, split.RealDistance);
+            }
+        }
+
+        [Fact]
+        public void NumberBoxParsesItsTypeAndRejectsOtherText()
+        {
+            Assert.Equal(12.5m, NumberBox.Parse(" 12.5 ", typeof(decimal)));
+            Assert.Equal(-3, NumberBox.Parse("-3", typeof(int)));
+            Assert.Null(NumberBox.Parse("12.5", typeof(int)));
+            Assert.Null(NumberBox.Parse("abc", typeof(decimal)));
+            Assert.Null(NumberBox.Parse("", typeof(decimal)));
+            Assert.Null(NumberBox.Parse("99999999999", typeof(int)));
+
+            using (var box = new NumberBox { ValueType = typeof(int) })
+            {
+                box.Text = "42";
+                Assert.Equal(42, box.Value);
+                box.Text = "4x";
+                Assert.Null(box.Value);
+                box.Value = 7L;
+                Assert.Equal("7", box.Text);
+            }
+        }
+
+        [Fact]
+        public void DateBoxKeepsUnreadableTextWithoutValue()
+        {
+            using (var box = new DateBox())
+            {
+                box.Text = "not a date";
+                Assert.Null(box.Value);
+                box.Value = new DateTime(2020, 1, 2);
+                Assert.Equal(new DateTime(2020, 1, 2).ToShortDateString(), box.Text);
+            }
+        }
+    }
+
+    internal static class CheckBoxTestExtensions
+    {
+        // A click as the mouse or Space gives it.
+        public static void PerformClickForTest(this NCheckBox box) =>
+            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
+    }
+}
