@@ -16,7 +16,7 @@ namespace Norsavex.RCI
 	/// keeps the tray icon that brings the hidden connection window back. Create it on the UI
 	/// thread.
 	/// </summary>
-	internal sealed class App : IDisposable
+	internal sealed partial class App : IDisposable
 	{
 		/// <summary>
 		/// The per-user data folder (address book, window state); created on first use.
@@ -132,6 +132,8 @@ namespace Norsavex.RCI
 		{
 			connection?.Dispose();
 			connection = null;
+			CloseView();
+			CloseFileTransfer();
 			Manager.Hide();
 			Manager.Reconnect(ConnectAsync);
 		}
@@ -144,6 +146,16 @@ namespace Norsavex.RCI
 				{
 					case ConnectionInfo info:
 						Manager.SetConnectionInfo(info);
+						// Each new connection asks again for the presence of every contact.
+						WatchContacts(AddressBook.GetContacts(), true);
+						break;
+					case ContactPresence presence:
+						var contact = AddressBook.Instance.Find(presence.Id);
+						if (contact != null)
+							contact.Online = presence.Online;
+						break;
+					case ResponsePaymentUrl payment:
+						PaymentManager.Open(payment.Url);
 						break;
 					case PasswordChanged password:
 						Manager.SetPassword(password);
@@ -153,6 +165,17 @@ namespace Norsavex.RCI
 						break;
 					case RemoteConnectResult result:
 						Manager.SetStatus(GetStatusText(result.Status));
+						OpenView(result);
+						OpenFileTransfer(result);
+						break;
+					case FileSystemMessage files:
+						ProcessFiles(files);
+						break;
+					case ScreenFrame frame:
+						view?.SetImage(frame.ToImage());
+						break;
+					case EndStream _:
+						CloseView();
 						break;
 					case ResponseLicenseInfo license:
 						Manager.ShowLicenseInfo(license);
@@ -197,6 +220,8 @@ namespace Norsavex.RCI
 		/// </summary>
 		private void WatchContacts(int[] ids, bool added)
 		{
+			if (ids.Length > 0)
+				Send(new WatchContacts(ids, added));
 		}
 
 		private void Post(Action action)
@@ -214,6 +239,7 @@ namespace Norsavex.RCI
 		public void Dispose()
 		{
 			cancel.Cancel();
+			CloseFileTransfer();
 			connection?.Dispose();
 			notifyIcon.Visible = false;
 			notifyIcon.Dispose();

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Net.NetworkInformation;
 using System.Threading;
+using System.Runtime.InteropServices;
+using Norsavex.RCI.Runtime.InteropServices;
 
 class IdentificatorDataFactory
 {
@@ -43,8 +45,27 @@ class IdentificatorDataFactory
             {
                 while (!Init())
                 {
-                    // Retries every 30 seconds, and there is no limit on the number of attempts.
-                    Thread.Sleep(30000);
+                    // Retries every 30 seconds, or as soon as the system reports a network, and
+                    // there is no limit on the number of attempts.
+                    for (int i = 0; i < 30; i++)
+                    {
+                        Thread.Sleep(1000);
+                        if (IsConnected())
+                            break;
+                    }
+                }
+            }
+
+            static bool IsConnected()
+            {
+                try
+                {
+                    return new INetworkListManager().IsConnected;
+                }
+                catch (Exception e) when (e is DllNotFoundException || e is COMException || e is NotSupportedException || e is TypeLoadException)
+                {
+                    // No COM here (Mono on Linux): the adapters are asked directly.
+                    return NetworkInterface.GetIsNetworkAvailable();
                 }
             }
 

@@ -266,17 +266,59 @@ namespace Norsavex.RCI
          base.OnHandleCreated(e);
          // A low-level keyboard hook is used, so system keys such as Alt+Tab reach this code
          // before Windows acts on them.
-         nextHook = NativeMethods.SetWindowsHookEx(
-            NativeMethods.WH_KEYBOARD_LL,
-            hookProc,
-            Process.GetCurrentProcess().MainModule.BaseAddress,
-            0);
+         try
+         {
+            nextHook = NativeMethods.SetWindowsHookEx(
+               NativeMethods.WH_KEYBOARD_LL,
+               hookProc,
+               Process.GetCurrentProcess().MainModule.BaseAddress,
+               0);
+         }
+         catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+         {
+            // No user32 (Mono on Linux): without a hook the keys come from this form's own key
+            // events (OnKeyDown/OnKeyUp).
+         }
       }
 
       protected override void OnHandleDestroyed(EventArgs e)
       {
-         NativeMethods.UnhookWindowsHookEx(nextHook);
+         if (nextHook != IntPtr.Zero)
+         {
+            NativeMethods.UnhookWindowsHookEx(nextHook);
+            nextHook = IntPtr.Zero;
+         }
+
          base.OnHandleDestroyed(e);
+      }
+
+      protected override bool IsInputKey(Keys keyData)
+      {
+         // Without the hook every key, Tab, the arrows and Alt combinations included, goes to
+         // OnKeyDown instead of dialog processing.
+         return nextHook == IntPtr.Zero || base.IsInputKey(keyData);
+      }
+
+      protected override void OnKeyDown(KeyEventArgs e)
+      {
+         base.OnKeyDown(e);
+
+         if (nextHook == IntPtr.Zero)
+         {
+            ProcessKey(e.KeyCode, true, e.Modifiers, Keyboard.GetKeyboardState(e.Modifiers));
+            e.Handled = true;
+         }
+      }
+
+      protected override void OnKeyUp(KeyEventArgs e)
+      {
+         base.OnKeyUp(e);
+
+         if (nextHook == IntPtr.Zero)
+         {
+            ProcessKey(e.KeyCode, false, e.Modifiers, Keyboard.GetKeyboardState(e.Modifiers));
+            e.Handled = true;
+         }
       }
 
       protected override void OnActivated(EventArgs e)
@@ -308,6 +350,24 @@ namespace Norsavex.RCI
             var ptr = (NativeMethods.KBDLLHOOKSTRUCT*)lParam;
             var kk = (Keys)(int)ptr->vkCode;
             bool isDown = wpar == NativeMethods.WM_SYSKEYDOWN || wpar == NativeMethods.WM_KEYDOWN;
+
+            // The release of Ctrl+F12 and the keys listed as input keys stop here.
+            if (ProcessKey(kk, isDown, ModifierKeys, Keyboard.GetKeyboardState()))
+            {
+               return NativeMethods.True;
+            }
+         }
+
+         return NativeMethods.CallNextHookEx(nextHook, nCode, wParam, lParam);
+      }
+
+      /// <summary>
+      /// Sends one key press or release to the remote side; km are the modifiers held and
+      /// keyboardState the keys down at that moment. True if the key must not be processed
+      /// locally as well.
+      /// </summary>
+      private bool ProcessKey(Keys kk, bool isDown, Keys km, byte[] keyboardState)
+      {
             bool hotkeyHandled = false;
 
             if (!isDown)
@@ -316,13 +376,11 @@ namespace Norsavex.RCI
 
                // A release that completes the local layout-switch shortcut is sent as a layout
                // change instead of a plain key-up.
-               if (ldl.ShouldSwitchInputLanguage(kk, Keyboard.GetKeyboardState()))
+               if (ldl.ShouldSwitchInputLanguage(kk, keyboardState))
                {
                   send(new KeyboardEvent(kk, (ChangeLayoutHotKey)ldl.HotKey));
                   hotkeyHandled = true;
                }
-
-               var km = ModifierKeys;
 
                // Ctrl+F12, without Shift or Alt, toggles full screen on release and is swallowed;
                // the matching press is also marked handled so the remote side never sees either
@@ -333,13 +391,11 @@ namespace Norsavex.RCI
                    && (km & Keys.Alt) != Keys.Alt)
                {
                   ToggleViewMode();
-                  return NativeMethods.True;
+                  return true;
                }
             }
             else
             {
-               var km = ModifierKeys;
-
                if (kk == Keys.F12
                    && (km & Keys.Control) == Keys.Control
                    && (km & Keys.Shift) != Keys.Shift
@@ -356,13 +412,7 @@ namespace Norsavex.RCI
 
             // Keys listed as input keys are kept from local processing once sent; others continue
             // down the hook chain as well.
-            if (Keyboard.IsInputKeys(kk))
-            {
-               return NativeMethods.True;
-            }
-         }
-
-         return NativeMethods.CallNextHookEx(nextHook, nCode, wParam, lParam);
+            return Keyboard.IsInputKeys(kk);
       }
 
       Rectangle IHeaderOwner.ClientRectangle

@@ -437,13 +437,40 @@ namespace Norsavex.RCI
       {
          if (!Pinned)
          {
-            NativeMethods.PostMessage(window, ToggleMessage);
+            Post(ToggleMessage);
          }
       }
 
       private void ShowToolTipCallback(object state)
       {
-         NativeMethods.PostMessage(window, ShowToolTipMessage);
+         Post(ShowToolTipMessage);
+      }
+
+      /// <summary>
+      /// Posts msg to this window from a timer thread. Without user32 (Mono on Linux) WndProc gets
+      /// it on the UI thread through BeginInvoke instead.
+      /// </summary>
+      private void Post(int msg)
+      {
+         try
+         {
+            NativeMethods.PostMessage(window, msg);
+         }
+         catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException)
+         {
+            try
+            {
+               BeginInvoke((Action)(() =>
+               {
+                  var m = Message.Create(Handle, msg, IntPtr.Zero, IntPtr.Zero);
+                  WndProc(ref m);
+               }));
+            }
+            catch (InvalidOperationException)
+            {
+               // The window is gone, so there is nothing left to expand or collapse.
+            }
+         }
       }
 
       private bool GetExpandedCore()

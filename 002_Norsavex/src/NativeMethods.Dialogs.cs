@@ -1,4 +1,6 @@
+using System;
 using System.Drawing.Printing;
+using System.Runtime.InteropServices;
 
 namespace Norsavex
 {
@@ -11,5 +13,8 @@ namespace Norsavex
         {
             get { return new PrinterSettings().PrinterName; }
         }
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        internal static extern IntPtr LoadIcon(IntPtr hInstance, IntPtr lpIconName);
     }
 }

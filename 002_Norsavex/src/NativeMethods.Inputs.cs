@@ -91,7 +91,7 @@ namespace Norsavex
 
         /// <summary>
         /// Sends the message to the window procedure. Without Win32 the control's window target gets
-        /// it directly (WM_SETFOCUS focuses the control).
+        /// it directly (WM_SETFOCUS focuses the control, whose pop-up window is then active).
         /// </summary>
         public static IntPtr SendMessage(IWin32Window window, int msg, IntPtr wParam, IntPtr lParam)
         {
@@ -99,7 +99,7 @@ namespace Norsavex
                 return SendMessageCore(window.Handle, msg, wParam, lParam);
 
             var control = FromWindow(window);
-            if (control == null)
+            if (control == null || control.IsDisposed)
                 return IntPtr.Zero;
             if (msg == WM_SETFOCUS)
             {

@@ -35,7 +35,7 @@ namespace Norsavex
         /// </summary>
         internal static readonly bool HasWin32Api = Environment.OSVersion.Platform == PlatformID.Win32NT;
 
-        private static readonly Dictionary<IntPtr, ManagedScrollBars> ManagedScrolls = new Dictionary<IntPtr, ManagedScrollBars>();
+        private static readonly Dictionary<Control, ManagedScrollBars> ManagedScrolls = new Dictionary<Control, ManagedScrollBars>();
         private static Control managedCapture;
 
         public static class Messages
@@ -303,7 +303,7 @@ namespace Norsavex
                 var r = control.ClientRectangle;
                 ManagedScrollBars bars;
                 lock (ManagedScrolls)
-                    ManagedScrolls.TryGetValue(control.Handle, out bars);
+                    ManagedScrolls.TryGetValue(control, out bars);
                 if (bars != null)
                 {
                     if (bars.Vertical.Visible)
@@ -596,10 +596,10 @@ namespace Norsavex
                 control.Controls.Add(Horizontal);
                 control.Controls.Add(Vertical);
                 control.Resize += (s, e) => Arrange();
-                control.HandleDestroyed += (s, e) =>
+                control.Disposed += (s, e) =>
                 {
                     lock (ManagedScrolls)
-                        ManagedScrolls.Remove(((Control)s).Handle);
+                        ManagedScrolls.Remove((Control)s);
                 };
             }
 
@@ -631,8 +631,8 @@ namespace Norsavex
                 ManagedScrollBars bars;
                 lock (ManagedScrolls)
                 {
-                    if (!ManagedScrolls.TryGetValue(window.Handle, out bars) && create)
-                        ManagedScrolls[window.Handle] = bars = new ManagedScrollBars(window, control);
+                    if (!ManagedScrolls.TryGetValue(control, out bars) && create)
+                        ManagedScrolls[control] = bars = new ManagedScrollBars(window, control);
                 }
                 return bars;
             }

@@ -484,6 +484,13 @@ namespace Norsavex
         public static int HiWord(this int n) { return n >> 16; }
         #endregion
 
+        #region LimitTo
+        /// <summary>
+        /// The value clamped to min..max, e.g. 70000.LimitTo(0, 65535) gives 65535.
+        /// </summary>
+        public static int LimitTo(this int value, int min, int max) { return Math.Max(min, Math.Min(max, value)); }
+        #endregion
+
         #region TextBox
         /// <summary>
         /// Height of a text box showing lineCount lines: 13 px lines with a border give 20 for one

@@ -21,7 +21,7 @@ namespace Norsavex.RCI.Stubs
     /// none), answers payment requests without an address unless PaymentUrl is set, and plays
     /// one remote machine whose ID and password are fixed at start.
     /// </summary>
-    public sealed class RciServer : IDisposable
+    public sealed partial class RciServer : IDisposable
     {
         private const string PasswordChars = "abcdefghijkmnpqrstuvwxyz23456789";
 
@@ -120,6 +120,7 @@ namespace Norsavex.RCI.Stubs
                             log.WriteLine("-> " + reply);
                             connection.SendAsync(reply, cancel.Token).Wait();
                         }
+                        AnswerScreen(connection, message);
                     }
                 }, cancel.Token).ConfigureAwait(false);
             }
@@ -132,6 +133,7 @@ namespace Norsavex.RCI.Stubs
             {
                 lock (sync)
                     connections.Remove(connection);
+                StopScreen(connection);
                 connection.Dispose();
                 log.WriteLine("client " + session.Id + " left");
             }
@@ -174,6 +176,18 @@ namespace Norsavex.RCI.Stubs
                     break;
                 case RequestPaymentUrl _:
                     yield return new ResponsePaymentUrl(PaymentUrl);
+                    break;
+                case FileSystemMessage files when session.Id != 0:
+                    var answer = AnswerFiles(files);
+                    if (answer != null)
+                        yield return answer;
+                    break;
+                case WatchContacts watch:
+                    foreach (var reply in Watch(watch))
+                        yield return reply;
+                    break;
+                case OrderLicense order:
+                    Order(session.Id, order);
                     break;
             }
         }

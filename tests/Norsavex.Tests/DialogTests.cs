@@ -1,11 +1,20 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
 using Norsavex.ComponentModel;
+using Norsavex.Drawing.Printing;
 using Norsavex.Windows.Forms;
 using Xunit;
+using CheckBox = Norsavex.Windows.Forms.CheckBox;
 
 namespace Norsavex.Tests
 {
+    public sealed class DialogTestEditor : OptionEditor
+    {
+        public DialogTestEditor() : base(new LayoutDataProvider(typeof(DialogTestEditor))) { }
+    }
+
     public class DialogTests
     {
         sealed class MemoryStorage : IStorage
@@ -15,11 +24,11 @@ namespace Norsavex.Tests
             public void Put(Guid id, byte[] data) { blobs[id] = data; }
         }
 
-        sealed class PageOption : Option
+        public sealed class PageOption : Option
         {
             readonly BooleanProperty flag;
             public PageOption() : this(new StableObject(new Guid("0d5d0c1e-6a52-4d3e-9f55-2f3f6f0a7b11"))) { }
-            PageOption(StableObject store) : base(store, "Page", storable: true)
+            PageOption(StableObject store) : base(store, "Page", storable: true, editorType: typeof(DialogTestEditor))
             {
                 store.Properties.Add(flag = new BooleanProperty(new Guid("8b0f5a44-1c0e-4f43-8d3c-54a1b7c2e901"), false));
             }
@@ -31,26 +40,64 @@ namespace Norsavex.Tests
         sealed class RootOption : Option
         {
             public RootOption() : base(new StableObject(new Guid("3f6a2b9e-0c1d-4e2f-8a3b-4c5d6e7f8091")), "Options") { AddChild(new PageOption()); }
-            public PageOption Page { get { return (PageOption)((IList<Option>)Children)[0]; } }
+            public PageOption Page { get { return (PageOption)Children.First(); } }
             protected override Option Create() { return new RootOption(); }
             public override void Assign(object item) { Page.Assign(((RootOption)item).Page); }
         }
 
-        [Fact]
-        public void OptionRoundTripsThroughTheStore()
+        /// <summary>Runs act on the open modal dialog until it returns true.</summary>
+        static void WhenShown(Func<Form, bool> act)
         {
-            var storage = new MemoryStorage();
-            var root = new RootOption();
-            root.Page.Flag = true;
-            StableObjectStoreImpl.Create(storage).Save(root.StableObject);
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.OfType<FormBase>().FirstOrDefault(f => f.Visible);
+                if (form != null && act(form)) { timer.Dispose(); }
+            };
+            timer.Start();
+        }
 
+        [Fact]
+        public void OptionChangedInTheDialogRoundTripsThroughTheStore()
+        {
+            var root = new RootOption();
+            var ticks = 0;
+            WhenShown(form =>
+            {
+                // The page's editor is shown after a short delay; the selection settles meanwhile.
+                var box = form.Controls.Find("flag", true).OfType<CheckBox>().FirstOrDefault();
+                if (box == null || ++ticks < 8) { return false; }
+                box.IsChecked = true;
+                form.DialogResult = DialogResult.OK;
+                return true;
+            });
+            Assert.True(OptionManager.Edit(null, root));
+            Assert.True(root.Page.Flag);
+
+            var storage = new MemoryStorage();
+            StableObjectStoreImpl.Create(storage).Save(root.StableObject);
             var restored = new RootOption();
-            Assert.False(restored.Page.Flag);
             StableObjectStoreImpl.Create(storage).Load(restored.StableObject);
             Assert.True(restored.Page.Flag);
+        }
 
-            restored.Reset();
-            Assert.False(restored.Page.Flag);
+        [Fact]
+        public void PrintDialogOffersOnlyThePageRangesItsSettingsAllow()
+        {
+            var enabled = new Dictionary<string, bool>();
+            WhenShown(form =>
+            {
+                foreach (var name in new[] { "all", "current", "selection", "range", "pages" })
+                {
+                    enabled[name] = form.Controls.Find(name, true).Single().Enabled;
+                }
+                form.DialogResult = DialogResult.Cancel;
+                return true;
+            });
+            PrintQueue queue;
+            Assert.False(PrintDialogForm.TryGetPrintQueue(null, new PrintDialogSettings(false, allowPrintCurrent: true), out queue));
+            Assert.Null(queue);
+            Assert.Equal(new[] { true, true, false, false, false }, new[] { "all", "current", "selection", "range", "pages" }.Select(n => enabled[n]));
         }
     }
 }

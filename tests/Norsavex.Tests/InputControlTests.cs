@@ -55,7 +55,7 @@ namespace Norsavex.Tests
                 ctx.Name = "xyz";
                 Assert.Equal("xyz", name.Text);
                 name.SelectAll();
-                Assert.Equal(new TextRange(0, 3).Length, name.Selection.Length);
+                Assert.Equal(3, name.Selection.Length);
 
                 form.Find<PasswordBox>("password").Value = "secret";
                 Assert.Null(form.Find<PasswordBox>("password").Text);
@@ -109,6 +109,26 @@ namespace Norsavex.Tests
                 Assert.Null(box.Value);
                 box.Value = 7L;
                 Assert.Equal("7", box.Text);
+            }
+        }
+
+        [Fact]
+        public void MaskedTextBoxFillsItsPatternAndRejectsOtherValues()
+        {
+            using (var form = new Form())
+            {
+                var box = new Norsavex.Windows.Forms.MaskedTextBox { Pattern = "00/00" };
+                form.Controls.Add(box);
+                form.Show();
+                Application.DoEvents();
+                box.Value = "1234";
+                Assert.Equal("12/34", box.Text);
+                Assert.Equal("1234", box.Value);
+                box.Value = "12a4";
+                Assert.Equal("1234", box.Value);
+                box.Value = "56";
+                Assert.Equal("56/__", box.Text);
+                Assert.True(string.IsNullOrEmpty(box.Value));
             }
         }
 

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Norsavex.Collections.Generic;
 using Norsavex.Windows.Forms;
 using Xunit;
+using ContextMenu = Norsavex.Windows.Forms.ContextMenu;
 using Menu = Norsavex.Windows.Forms.Menu;
 using MenuItem = Norsavex.Windows.Forms.MenuItem;
 using StatusBar = Norsavex.Windows.Forms.StatusBar;
@@ -12,6 +13,7 @@ using ToolBar = Norsavex.Windows.Forms.ToolBar;
 
 namespace Norsavex.Tests
 {
+	[Collection("WinForms")]
 	public class StripTests
 	{
 		public static CommandKey Open { get; } = new CommandKey("Open", Keys.Control | Keys.O);
@@ -122,6 +124,10 @@ namespace Norsavex.Tests
 				var list = new ObservableList<ItemSource> { source, new SeparatorItemSource(), new MenuItemSource("not on a tool bar", s => true) };
 				bar.ItemsSource = list;
 				Assert.Equal(2, bar.Items.Count);
+				using (var menu = new ContextMenu { ItemsSource = list })
+				{
+					Assert.Equal(new[] { typeof(SeparatorItem), typeof(MenuItem) }, menu.Items.Cast<object>().Select(i => i.GetType()));
+				}
 				var button = (ButtonItem)bar.Items[0];
 				Assert.Equal("Go", button.Text);
 				Assert.True(bar.ProcessShortcut(Keys.F5));

@@ -15,6 +15,7 @@ using TreeView = Norsavex.Windows.Forms.TreeView;
 
 namespace Norsavex.Tests
 {
+	[Collection("WinForms")]
 	public class TreeViewTests
 	{
 		public sealed class Item

@@ -31,6 +31,19 @@ namespace Norsavex.RCI.Protocol
             [MessageType.EndStream] = () => new EndStream(),
             [MessageType.MouseEvent] = () => new MouseEvent(),
             [MessageType.KeyboardEvent] = () => new KeyboardEvent(),
+            [MessageType.WatchContacts] = () => new WatchContacts(),
+            [MessageType.ContactPresence] = () => new ContactPresence(),
+            [MessageType.OrderLicense] = () => new OrderLicense(),
+            [MessageType.ScreenFrame] = () => new ScreenFrame(),
+            [MessageType.RequestDirectory] = () => new RequestDirectory(),
+            [MessageType.ResponseDirectory] = () => new ResponseDirectory(),
+            [MessageType.CreateFolder] = () => new CreateFolder(),
+            [MessageType.RenameItem] = () => new RenameItem(),
+            [MessageType.DeleteItem] = () => new DeleteItem(),
+            [MessageType.RequestFileData] = () => new RequestFileData(),
+            [MessageType.FileData] = () => new FileData(),
+            [MessageType.WriteFileData] = () => new WriteFileData(),
+            [MessageType.FileOperationResult] = () => new FileOperationResult(),
         };
 
         public abstract MessageType Type { get; }

@@ -22,5 +22,18 @@ namespace Norsavex.RCI.Protocol
         EndStream = 14,
         MouseEvent = 15,
         KeyboardEvent = 16,
+        WatchContacts = 30,
+        ContactPresence = 31,
+        OrderLicense = 32,
+        ScreenFrame = 40,
+        RequestDirectory = 50,
+        ResponseDirectory = 51,
+        CreateFolder = 52,
+        RenameItem = 53,
+        DeleteItem = 54,
+        RequestFileData = 55,
+        FileData = 56,
+        WriteFileData = 57,
+        FileOperationResult = 58,
     }
 }

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 
-using Norsavex.Diagnostics;
 using Norsavex.Windows.Forms;
 
 namespace Norsavex.RCI.UI

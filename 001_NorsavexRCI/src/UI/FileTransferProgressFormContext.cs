@@ -6,7 +6,6 @@ using System.Windows.Forms;
 namespace Norsavex.RCI.UI
 {
     using Norsavex.ComponentModel;
-    using Norsavex.RCI.UI.Expressions;
     using Norsavex.Windows.Forms;
 
     /// <summary>

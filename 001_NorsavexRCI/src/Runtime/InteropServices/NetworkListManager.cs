@@ -342,4 +342,13 @@ namespace Norsavex.RCI.Runtime.InteropServices
         [DispId(9)]
         void ClearSimulatedProfileInfo();
     }
+
+    /// <summary>
+    /// The Windows Network List Manager object (CLSID_NetworkListManager); create it as
+    /// new INetworkListManager(). COM only: elsewhere creating it throws.
+    /// </summary>
+    [ComImport, Guid("DCB00C01-570F-4A9B-8D69-199FDBA5723B"), ClassInterface(ClassInterfaceType.None), CLSCompliant(false)]
+    public class NetworkListManager
+    {
+    }
 }

@@ -52,10 +52,13 @@ namespace Norsavex.Drawing.Printing
         /// </summary>
         public IEnumerable<Range> PrintPages { get; set; }
 
+        /// <summary>
+        /// At least one copy; PrinterSettings rejects fewer.
+        /// </summary>
         public int CopyCount
         {
             get { return settings.Copies; }
-            set { settings.Copies = (short)value; }
+            set { settings.Copies = (short)Math.Max(1, Math.Min(value, short.MaxValue)); }
         }
 
         public bool Collate

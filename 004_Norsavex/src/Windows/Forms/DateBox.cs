@@ -190,8 +190,16 @@ namespace Norsavex.Windows.Forms
         protected override void OnLostFocus(EventArgs e)
         {
             // Losing focus closes the calendar without a selection, which restores the saved
-            // value.
-            this.CloseDropDown();
+            // value. Without Win32 the calendar's pop-up window takes the focus itself, so the
+            // calendar closes only when the focus went elsewhere.
+            if (NativeMethods.HasWin32Api)
+                this.CloseDropDown();
+            else
+                this.BeginInvoke(new Action(() =>
+                {
+                    if (this.ctrl != null && !this.ctrl.ContainsFocus && !this.ContainsFocus)
+                        this.CloseDropDown();
+                }));
             this.ChangeState(DateBoxState.Focused, false);
             base.OnLostFocus(e);
         }

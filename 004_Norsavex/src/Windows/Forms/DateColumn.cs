@@ -110,7 +110,8 @@ namespace Norsavex.Windows.Forms
             public object EditingControlFormattedValue
             {
                 get => GetEditingControlFormattedValue(DataGridViewDataErrorContexts.Formatting);
-                set => Value = (DateTime?)value;
+                // Mono passes the formatted text here rather than the value.
+                set => Value = value is string text ? (DateTime.TryParse(text, out var date) ? date : (DateTime?)null) : (DateTime?)value;
             }
 
             public int EditingControlRowIndex

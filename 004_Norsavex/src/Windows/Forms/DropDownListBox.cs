@@ -26,6 +26,16 @@ namespace Norsavex.Windows.Forms
             Active = true;
         }
 
+        /// <summary>
+        /// As wide as offered (the owner's width) and as high as its rows.
+        /// </summary>
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            Size size = CalculateLayoutSize();
+            int width = proposedSize.Width > 0 && proposedSize.Width < int.MaxValue ? proposedSize.Width : size.Width;
+            return new Size(width, size.Height);
+        }
+
         protected override void OnMouseDownCore(MouseEventArgs e)
         {
             base.OnMouseDownCore(e);

@@ -33,6 +33,7 @@ namespace Norsavex.Windows.Forms
             private const Int32 WH_MOUSE = 7;
 
             private const Int32 WS_CHILD = 0x40000000;
+            private const Int32 WS_POPUP = unchecked((Int32)0x80000000);
             private const Int32 WS_CLIPSIBLINGS = 0x04000000;
             private const Int32 WS_CLIPCHILDREN = 0x02000000;
             private const Int32 WS_EX_CONTROLPARENT = 0x00010000;
@@ -65,6 +66,16 @@ namespace Norsavex.Windows.Forms
             /// then.
             /// </summary>
             protected override CreateParams CreateParams { get { return createParams ?? base.CreateParams; } }
+
+            /// <summary>
+            /// Without the Win32 mouse hook, a click outside (which activates another window)
+            /// closes the pop-up.
+            /// </summary>
+            protected override void OnDeactivate(EventArgs e)
+            {
+                base.OnDeactivate(e);
+                if (!NativeMethods.HasWin32Api && !IsDisposed) { BeginInvoke(new Action(Close)); }
+            }
 
             /// <summary>
             /// Service Close, outside click and loss of activation all reach the consumer through
@@ -161,7 +172,9 @@ namespace Norsavex.Windows.Forms
                     Y = rectangle.Y,
                     Width = rectangle.Width, 
                     Height = rectangle.Height,
-                    Style = WS_CHILD | WS_CLIPSIBLINGS | WS_CLIPCHILDREN,
+                    // Without Win32 a parentless child window is never shown, so the pop-up is a
+                    // top-level popup window there.
+                    Style = (NativeMethods.HasWin32Api ? WS_CHILD : WS_POPUP) | WS_CLIPSIBLINGS | WS_CLIPCHILDREN,
                     ExStyle = WS_EX_CONTROLPARENT | WS_EX_TOOLWINDOW,
                     ClassStyle = CS_DROPSHADOW,
                     Caption = "DropDownService.Form"

@@ -463,7 +463,38 @@ namespace Norsavex.Windows.Forms
 				return false;
 			}
 
-			return base.BeginEdit(selectAll);
+			var began = base.BeginEdit(selectAll);
+
+			// Mono's grid shows the editor without giving it the focus, so typing would miss it.
+			if (began && !NativeMethods.HasWin32Api && EditingControl != null && !EditingControl.ContainsFocus)
+			{
+				EditingControl.Focus();
+			}
+
+			return began;
+		}
+
+		/// <summary>
+		/// Under Mono the character of the key that opens an editor reaches the grid after the
+		/// editor has opened; the grid would hand it to the editor's outer window, which drops it,
+		/// so it is typed into the editor's text box here.
+		/// </summary>
+		protected override bool ProcessKeyEventArgs(ref Message m)
+		{
+			if (!NativeMethods.HasWin32Api && m.Msg == 0x0102 && IsCurrentCellInEditMode && EditingControl != null)
+			{
+				foreach (Control child in EditingControl.Controls)
+				{
+					var box = child as System.Windows.Forms.TextBoxBase;
+					if (box != null && !Char.IsControl((Char)(Int32)m.WParam))
+					{
+						box.SelectedText = ((Char)(Int32)m.WParam).ToString();
+						return true;
+					}
+				}
+			}
+
+			return base.ProcessKeyEventArgs(ref m);
 		}
 
 		/// <summary>

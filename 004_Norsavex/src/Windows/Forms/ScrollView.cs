@@ -539,7 +539,7 @@ namespace Norsavex.Windows.Forms
                     break;
 
                 case Win32.ScrollBarCommand.Bottom:
-                    position = scrollInfo.Max - scrollInfo.Page;
+                    position = scrollInfo.Max - scrollInfo.Page + 1;
                     break;
 
                 case Win32.ScrollBarCommand.EndScroll:

@@ -16,12 +16,23 @@ namespace Norsavex.Windows.Forms
 	{
 		public sealed override void PositionEditingControl(Boolean setLocation, Boolean setSize, Rectangle cellBounds, Rectangle cellClip, DataGridViewCellStyle cellStyle, Boolean singleVerticalBorderAdded, Boolean singleHorizontalBorderAdded, Boolean isFirstDisplayedColumn, Boolean isFirstDisplayedRow)
 		{
-			Rectangle rect = PositionEditingPanel(cellBounds, cellClip, cellStyle, singleVerticalBorderAdded, singleHorizontalBorderAdded, isFirstDisplayedColumn, isFirstDisplayedRow);
+			Rectangle rect;
+			Point origin = Point.Empty;
+			try
+			{
+				rect = PositionEditingPanel(cellBounds, cellClip, cellStyle, singleVerticalBorderAdded, singleHorizontalBorderAdded, isFirstDisplayedColumn, isFirstDisplayedRow);
+			}
+			catch (NotImplementedException)
+			{
+				// Mono has no editing panel: the editor sits on the grid itself, over the cell.
+				rect = cellBounds;
+				origin = cellBounds.Location;
+			}
 			Control editControl = DataGridView.EditingControl;
 			Size size = editControl.GetPreferredSize(rect.Size);
 			// The editor keeps the panel's full width and its own preferred height, centred
 			// vertically. For example, panel height 22 and preferred height 15 give y = 3.
-			editControl.SetBounds((rect.Width - size.Width) >> 1, (rect.Height - size.Height) >> 1, rect.Width, size.Height);
+			editControl.SetBounds(origin.X + ((rect.Width - size.Width) >> 1), origin.Y + ((rect.Height - size.Height) >> 1), rect.Width, size.Height);
 		}
 
 		public sealed override void InitializeEditingControl(Int32 rowIndex, Object initialFormattedValue, DataGridViewCellStyle dataGridViewCellStyle)

@@ -44,6 +44,11 @@ namespace Norsavex.Windows.Forms
 		private static readonly ConditionalWeakTable<ToolStrip, ToolStripButton> Grips = new ConditionalWeakTable<ToolStrip, ToolStripButton>();
 
 		/// <summary>
+		/// The bounds last given to each item by a strip's layout, where Mono needs them again.
+		/// </summary>
+		private static readonly ConditionalWeakTable<ToolStripItem, StrongBox<Rectangle>> LaidOutBounds = new ConditionalWeakTable<ToolStripItem, StrongBox<Rectangle>>();
+
+		/// <summary>
 		/// The item type made for each built-in source type, with the function that makes it.
 		/// </summary>
 		private static readonly Dictionary<Type, KeyValuePair<Type, Func<ItemSource, ToolStripItem>>> Creators = new Dictionary<Type, KeyValuePair<Type, Func<ItemSource, ToolStripItem>>>
@@ -152,7 +157,11 @@ namespace Norsavex.Windows.Forms
 		public static void SetBounds(ToolStripItem item, int x, int y, int width, int height)
 		{
 			SetBoundsMethod.Invoke(item, new object[] { new Rectangle(x, y, width, height) });
-			PlacementField?.SetValue(item, ToolStripItemPlacement.Main);
+			if (PlacementField != null)
+			{
+				PlacementField.SetValue(item, ToolStripItemPlacement.Main);
+				LaidOutBounds.GetOrCreateValue(item).Value = new Rectangle(x, y, width, height);
+			}
 		}
 
 		public static ToolStripButton GripInternal(ToolStrip strip)
@@ -182,6 +191,13 @@ namespace Norsavex.Windows.Forms
 			if (ParentProperty != null)
 			{
 				ParentProperty.SetValue(item, parent, null);
+				// Mono sizes an item anew when it is added to the displayed items; the bounds the
+				// strip's layout gave it are put back.
+				StrongBox<Rectangle> bounds;
+				if (PlacementField != null && LaidOutBounds.TryGetValue(item, out bounds) && item.Bounds != bounds.Value)
+				{
+					SetBoundsMethod.Invoke(item, new object[] { bounds.Value });
+				}
 			}
 		}
 

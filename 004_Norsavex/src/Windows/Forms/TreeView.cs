@@ -235,7 +235,7 @@ namespace Norsavex.Windows.Forms
 		/// <summary>
 		/// Opens or closes a node and redraws the rows.
 		/// </summary>
-		public void SetExpanded(TreeViewNode node, bool expanded)
+		private void SetExpanded(TreeViewNode node, bool expanded)
 		{
 			node.SetExpanded(expanded);
 			RowsChanged();
