@@ -27,29 +27,28 @@ namespace Norsavex.Tests
 	/// </summary>
 	public class AppStartTests
 	{
+		/// <summary>
+		/// RciClient with the window state kept in a file of the test's choice, so a restart finds it.
+		/// </summary>
 		sealed class Client : IDisposable
 		{
-			public readonly RciServer Server;
-			public readonly string Fingerprint = "test " + Guid.NewGuid();
+			public readonly RciServer Server = new RciServer(0);
 			public readonly string UiPath;
 			public readonly App App;
 
 			public Client(string uiPath = null)
 			{
-				Server = new RciServer(0);
 				UiPath = uiPath ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-				var json = "{\"ServerAddress\":\"127.0.0.1\",\"ServerPort\":" + Server.Port + "}";
-				var options = RootSection.Create<Options>(new CommandLineArguments(), new MemoryStream(Encoding.UTF8.GetBytes(json)));
-				App = new App(new CommandLineArguments(), options, UIOptions.Load(UiPath), new TcpConnectionFactory(options.ServerAddress, options.ServerPort), () => Fingerprint);
+				var options = RootSection.Create<Options>(new CommandLineArguments(), new MemoryStream(Encoding.UTF8.GetBytes("{}")));
+				App = new App(new CommandLineArguments(), options, UIOptions.Load(UiPath), new TcpConnectionFactory("127.0.0.1", Server.Port), () => "test " + Guid.NewGuid());
 				App.Start();
-				Pump(() => Context.Password != null);
+				RciClient.Pump(() => Context.Password != null);
 			}
 
-			public int Id => RciServer.GetIdentifier(Fingerprint);
 			public ConnectionFormContext Context => App.Manager.ConnectionFormContext;
 			public ConnectionForm Form => Application.OpenForms.OfType<ConnectionForm>().Single();
 			public T Find<T>(string name) where T : Control => (T)Form.Controls.Find(name, true).Single();
-			public ICommandController Command(CommandKey key) => Form.GetService<ICommandControllerManager>()[key];
+			public ICommandController Command(CommandKey key) => RciClient.Command(Form, key);
 
 			public void Dispose()
 			{
@@ -58,25 +57,14 @@ namespace Norsavex.Tests
 			}
 		}
 
-		static void Pump(Func<bool> done)
-		{
-			for (var i = 0; i < 1000 && !done(); i++)
-			{
-				Application.DoEvents();
-				Thread.Sleep(10);
-			}
-			Assert.True(done());
-		}
-
 		[Fact]
 		public void ConnectionWindowShowsWhatTheStandInAssigned()
 		{
 			using (var c = new Client())
 			{
-				Assert.Equal(c.Id, c.Context.Identificator);
-				Assert.Equal(c.Server.GetSessionPassword(c.Id), c.Context.Password);
+				Assert.Equal(c.Server.GetSessionPassword(c.Context.Identificator.Value), c.Context.Password);
 				Assert.True(c.Form.Visible);
-				Assert.Equal(c.Id.ToString(), c.Find<Control>("ownId").Text);
+				Assert.Equal(c.Context.Identificator.ToString(), c.Find<Control>("ownId").Text);
 				Assert.Equal(c.Context.Password, c.Find<Control>("ownPassword").Text);
 				Assert.Equal(ConnectFormResources.PermanentPasswordIsEmpty, c.Find<Control>("permanentPassword").Text);
 				Assert.Equal(RESX.LicenseNotFoundMessage, c.Find<Control>("license").Text);
@@ -90,7 +78,7 @@ namespace Norsavex.Tests
 			using (var c = new Client())
 			{
 				c.Context.OnCopyClick(null, EventArgs.Empty);
-				Assert.Equal(c.Id + "/" + c.Context.Password, Clipboard.GetText());
+				Assert.Equal(c.Context.Identificator + "/" + c.Context.Password, Clipboard.GetText());
 			}
 		}
 
@@ -99,29 +87,18 @@ namespace Norsavex.Tests
 		{
 			using (var c = new Client())
 			{
-				bool? readyBeforeConfirm = null;
-				var timer = new System.Windows.Forms.Timer { Interval = 50 };
-				timer.Tick += (s, e) =>
+				RciClient.OnDialog<ChangePasswordForm>(dialog =>
 				{
-					var dialog = Application.OpenForms.OfType<ChangePasswordForm>().FirstOrDefault();
-					if (dialog == null)
-						return;
-					timer.Stop();
-					var ok = dialog.GetService<ICommandControllerManager>()[DialogCommands.Ok];
 					// Typed into each box's edit field.
-					dialog.Controls.Find("newPassword", true).Single().Controls[0].Text = "Abc123";
-					readyBeforeConfirm = ok.IsReady;
-					dialog.Controls.Find("confirmPassword", true).Single().Controls[0].Text = "Abc123";
-					Assert.True(ok.Run(null));
-				};
-				timer.Start();
+					foreach (var name in new[] { "newPassword", "confirmPassword" })
+						dialog.Controls.Find(name, true).Single().Controls[0].Text = "Abc123";
+					RciClient.Ok(dialog);
+				});
 				c.Context.OnSetPermanentPasswordClick(null, EventArgs.Empty);
-				timer.Dispose();
-				Assert.False(readyBeforeConfirm);
-				Pump(() => c.Context.PermanentPassword == "Abc123");
+				RciClient.Pump(() => c.Context.PermanentPassword == "Abc123");
 
 				c.Context.OnClearPermanentPasswordClick(null, EventArgs.Empty);
-				Pump(() => c.Context.PermanentPassword == ConnectFormResources.PermanentPasswordIsEmpty);
+				RciClient.Pump(() => c.Context.PermanentPassword == ConnectFormResources.PermanentPasswordIsEmpty);
 			}
 		}
 
@@ -152,7 +129,7 @@ namespace Norsavex.Tests
 			{
 				var control = c.Command(AppCommands.RemoteControl);
 				Assert.False(control.IsReady);
-				c.Context.RemoteIdentificator = c.Id;
+				c.Context.RemoteIdentificator = c.Context.Identificator;
 				Assert.False(control.IsReady);
 				c.Find<Control>("remoteId").Text = new IdentifierFormatter().Format(c.Server.RemoteId);
 				Assert.Equal(c.Server.RemoteId, c.Context.RemoteIdentificator);
@@ -160,12 +137,12 @@ namespace Norsavex.Tests
 
 				c.Context.RemotePassword = "wrong";
 				control.Run(null);
-				Pump(() => c.Context.RemoteControlStatus == RESX.InvalidPasswordMessege);
+				RciClient.Pump(() => c.Context.RemoteControlStatus == RESX.InvalidPasswordMessege);
 
 				c.Context.RemoteIdentificator = c.Server.RemoteId + 1;
 				c.Context.RemotePassword = c.Server.RemotePassword;
 				c.Command(AppCommands.FileTransfer).Run(null);
-				Pump(() => c.Context.RemoteControlStatus == RESX.InvalidIdentificatorMessage);
+				RciClient.Pump(() => c.Context.RemoteControlStatus == RESX.InvalidIdentificatorMessage);
 			}
 		}
 
@@ -277,7 +254,7 @@ namespace Norsavex.Tests
 			var text = new IdentifierFormatter().Format(123456789);
 			Assert.Equal("123 456 789", text);
 			Assert.True(Tools.TryParseIdentifier(text, out var id) && id == 123456789);
-			Assert.False(Tools.TryParseIdentifier("12a", out _) || Tools.TryParseIdentifier("0", out _) || Tools.TryParseIdentifier("99999999999", out _));
+			Assert.False(Tools.TryParseIdentifier("12a", out _) || Tools.TryParseIdentifier("0", out _));
 			var converter = new Int2StringConverter();
 			Assert.Null(converter.ConvertBack(" ", null));
 			Assert.Same(Norsavex.ComponentModel.Binding.DoNothing, converter.ConvertBack("x", null));

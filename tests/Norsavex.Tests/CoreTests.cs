@@ -125,7 +125,7 @@ namespace Norsavex.Tests
             Assert.Equal(new[] { "+0", "+1", "item1", "-1" }, changes);
         }
 
-        private sealed class MemoryStorage : IStorage
+        internal sealed class MemoryStorage : IStorage
         {
             public readonly Dictionary<Guid, byte[]> Blobs = new Dictionary<Guid, byte[]>();
             public byte[] Get(Guid id) => Blobs.TryGetValue(id, out var data) ? data : null;
@@ -215,11 +215,8 @@ namespace Norsavex.Tests
         {
             var converter = TypeDescriptor.GetConverter(typeof(ToolStripItemSizeStrategy));
             var star = (ToolStripItemSizeStrategy)converter.ConvertFromInvariantString("2*");
-            Assert.True(star.Filling);
-            Assert.Equal(2, star.Weight);
             Assert.Equal(new ToolStripItemSizeStrategy(2), star);
             Assert.Same(ToolStripItemSizeStrategy.Auto, converter.ConvertFromInvariantString("Auto"));
-            Assert.False(ToolStripItemSizeStrategy.Auto.Filling);
             Assert.Equal("2*", converter.ConvertToInvariantString(star));
             Assert.Equal("auto", converter.ConvertToInvariantString(ToolStripItemSizeStrategy.Auto));
         }

@@ -17,13 +17,6 @@ namespace Norsavex.Tests
 
     public class DialogTests
     {
-        sealed class MemoryStorage : IStorage
-        {
-            readonly Dictionary<Guid, byte[]> blobs = new Dictionary<Guid, byte[]>();
-            public byte[] Get(Guid id) { byte[] data; return blobs.TryGetValue(id, out data) ? data : null; }
-            public void Put(Guid id, byte[] data) { blobs[id] = data; }
-        }
-
         public sealed class PageOption : Option
         {
             readonly BooleanProperty flag;
@@ -45,36 +38,23 @@ namespace Norsavex.Tests
             public override void Assign(object item) { Page.Assign(((RootOption)item).Page); }
         }
 
-        /// <summary>Runs act on the open modal dialog until it returns true.</summary>
-        static void WhenShown(Func<Form, bool> act)
-        {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                var form = Application.OpenForms.OfType<FormBase>().FirstOrDefault(f => f.Visible);
-                if (form != null && act(form)) { timer.Dispose(); }
-            };
-            timer.Start();
-        }
-
         [Fact]
         public void OptionChangedInTheDialogRoundTripsThroughTheStore()
         {
             var root = new RootOption();
-            var ticks = 0;
-            WhenShown(form =>
+            RciClient.OnDialog<FormBase>(form =>
             {
                 // The page's editor is shown after a short delay; the selection settles meanwhile.
-                var box = form.Controls.Find("flag", true).OfType<CheckBox>().FirstOrDefault();
-                if (box == null || ++ticks < 8) { return false; }
+                CheckBox box = null;
+                var ticks = 0;
+                RciClient.Pump(() => (box = form.Controls.Find("flag", true).OfType<CheckBox>().FirstOrDefault()) != null && ++ticks > 40);
                 box.IsChecked = true;
                 form.DialogResult = DialogResult.OK;
-                return true;
             });
             Assert.True(OptionManager.Edit(null, root));
             Assert.True(root.Page.Flag);
 
-            var storage = new MemoryStorage();
+            var storage = new CoreTests.MemoryStorage();
             StableObjectStoreImpl.Create(storage).Save(root.StableObject);
             var restored = new RootOption();
             StableObjectStoreImpl.Create(storage).Load(restored.StableObject);
@@ -85,14 +65,13 @@ namespace Norsavex.Tests
         public void PrintDialogOffersOnlyThePageRangesItsSettingsAllow()
         {
             var enabled = new Dictionary<string, bool>();
-            WhenShown(form =>
+            RciClient.OnDialog<PrintDialogForm>(form =>
             {
                 foreach (var name in new[] { "all", "current", "selection", "range", "pages" })
                 {
                     enabled[name] = form.Controls.Find(name, true).Single().Enabled;
                 }
                 form.DialogResult = DialogResult.Cancel;
-                return true;
             });
             PrintQueue queue;
             Assert.False(PrintDialogForm.TryGetPrintQueue(null, new PrintDialogSettings(false, allowPrintCurrent: true), out queue));

@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using Norsavex.RCI;
-using Norsavex.RCI.Configuration;
 using Norsavex.RCI.FileTransfer;
-using Norsavex.RCI.Protocol;
 using Norsavex.RCI.Stubs;
 using Norsavex.RCI.UI;
 using Norsavex.Windows.Forms;
@@ -27,29 +23,22 @@ namespace Norsavex.Tests
 		sealed class Session : IDisposable
 		{
 			public readonly string LocalDir = NewDir(), RemoteDir = NewDir();
-			public readonly RciServer Server = new RciServer(0);
-			public readonly App App;
+			public readonly RciClient Client;
 			public readonly List<string> Asked = new List<string>();
 			public readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
 			public string Name;
 
 			public Session()
 			{
-				Server.RemoteFolder = RemoteDir;
 				File.WriteAllText(Path.Combine(RemoteDir, "a.txt"), "remote a");
 				Directory.CreateDirectory(Path.Combine(RemoteDir, "sub"));
 				File.WriteAllText(Path.Combine(RemoteDir, "sub", "b.txt"), "remote b");
 				File.WriteAllBytes(Path.Combine(LocalDir, "up.bin"), Enumerable.Range(0, 300000).Select(i => (byte)(i * 7)).ToArray());
-				var json = "{\"ServerAddress\":\"127.0.0.1\",\"ServerPort\":" + Server.Port + "}";
-				var options = RootSection.Create<Options>(new CommandLineArguments(), new MemoryStream(Encoding.UTF8.GetBytes(json)));
-				App = new App(new CommandLineArguments(), options, UIOptions.Load(Path.Combine(LocalDir, "ui.json")), new TcpConnectionFactory("127.0.0.1", Server.Port), () => "file test " + Guid.NewGuid());
-				App.Start();
-				var connection = App.Manager.ConnectionFormContext;
-				Pump(() => connection.Password != null);
-				connection.RemoteIdentificator = Server.RemoteId;
-				connection.RemotePassword = Server.RemotePassword;
-				Application.OpenForms.OfType<ConnectionForm>().Single().GetService<ICommandControllerManager>()[AppCommands.FileTransfer].Run(null);
-				Pump(() => Context != null && Context.Remote.Items.Count == 2);
+				Client = new RciClient(new RciServer(0) { RemoteFolder = RemoteDir });
+				Client.Context.RemoteIdentificator = Client.Server.RemoteId;
+				Client.Context.RemotePassword = Client.Server.RemotePassword;
+				RciClient.Command(Application.OpenForms.OfType<ConnectionForm>().Single(), AppCommands.FileTransfer).Run(null);
+				RciClient.Pump(() => Context != null && Context.Remote.Items.Count == 2);
 				Context.Ask = (owner, text, buttons) =>
 				{
 					Asked.Add(text);
@@ -57,10 +46,10 @@ namespace Norsavex.Tests
 				};
 				Context.AskName = (caption, name) => Name;
 				Context.Local.Load(LocalDir);
-				Pump(() => Context.Local.Path == LocalDir);
+				RciClient.Pump(() => Context.Local.Path == LocalDir);
 			}
 
-			public FileTransferFormContext Context => App.FileTransfer;
+			public FileTransferFormContext Context => Client.App.FileTransfer;
 			public FileTransferForm Form => Application.OpenForms.OfType<FileTransferForm>().Single();
 
 			/// <summary>
@@ -78,30 +67,19 @@ namespace Norsavex.Tests
 
 			public void Run(CommandKey key)
 			{
-				Form.GetService<ICommandControllerManager>()[key].Run(null);
-				Pump(() => !Context.Local.IsLoading && !Context.Remote.IsLoading);
+				RciClient.Command(Form, key).Run(null);
+				RciClient.Pump(() => !Context.Local.IsLoading && !Context.Remote.IsLoading);
 			}
 
 			public void Dispose()
 			{
-				App.Dispose();
-				Server.Dispose();
+				Client.Dispose();
 				Directory.Delete(LocalDir, true);
 				Directory.Delete(RemoteDir, true);
 			}
 		}
 
 		static string NewDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ft " + Guid.NewGuid())).FullName;
-
-		static void Pump(Func<bool> done)
-		{
-			for (var i = 0; i < 1000 && !done(); i++)
-			{
-				Application.DoEvents();
-				Thread.Sleep(10);
-			}
-			Assert.True(done());
-		}
 
 		static string[] Names(FileTransferPanel panel) => panel.Items.Select(e => e.Name + e.Description).ToArray();
 
@@ -114,13 +92,13 @@ namespace Norsavex.Tests
 				Assert.Equal(new[] { "..", "up.bin" }, Names(s.Context.Local));
 				Assert.Equal(2, ((ListView)s.Form.Controls.Find("remote", true).Single()).ItemsCount);
 				s.Context.Remote.Open(s.Context.Remote.Items[1]);
-				Pump(() => s.Context.Remote.Path == "/sub");
+				RciClient.Pump(() => s.Context.Remote.Path == "/sub");
 				Assert.Equal(new[] { "..", "b.txt" }, Names(s.Context.Remote));
 				Assert.Equal("8 B", s.Context.Remote.Items[1].StringSize);
 				s.Context.Remote.Open(DirectoryEntry.Parent);
-				Pump(() => s.Context.Remote.Path == "/");
+				RciClient.Pump(() => s.Context.Remote.Path == "/");
 				s.Context.Remote.Load("/../..");
-				Pump(() => s.Asked.Count == 1);
+				RciClient.Pump(() => s.Asked.Count == 1);
 				Assert.Equal("/", s.Context.Remote.Path);
 			}
 		}
@@ -150,7 +128,7 @@ namespace Norsavex.Tests
 			{
 				File.WriteAllText(Path.Combine(s.LocalDir, "a.txt"), "local a");
 				s.Context.OnRefresh(null, EventArgs.Empty);
-				Pump(() => Names(s.Context.Local).Contains("a.txt"));
+				RciClient.Pump(() => Names(s.Context.Local).Contains("a.txt"));
 				s.Select(s.Context.Remote, "a.txt");
 				s.Answers.Enqueue(DialogResult.No);
 				s.Run(AppCommands.Copy);
@@ -171,7 +149,7 @@ namespace Norsavex.Tests
 			{
 				File.WriteAllBytes(Path.Combine(s.LocalDir, "big.bin"), new byte[48 << 20]);
 				s.Context.Local.Refresh();
-				Pump(() => Names(s.Context.Local).Contains("big.bin"));
+				RciClient.Pump(() => Names(s.Context.Local).Contains("big.bin"));
 				s.Select(s.Context.Local, "big.bin");
 				var seen = 0;
 				var timer = new System.Windows.Forms.Timer { Interval = 10 };
@@ -190,7 +168,7 @@ namespace Norsavex.Tests
 				s.Run(AppCommands.Copy);
 				timer.Dispose();
 				Assert.InRange(seen, 1, 89);
-				Pump(() => !File.Exists(Path.Combine(s.RemoteDir, "big.bin")));
+				RciClient.Pump(() => !File.Exists(Path.Combine(s.RemoteDir, "big.bin")));
 			}
 		}
 
@@ -202,7 +180,7 @@ namespace Norsavex.Tests
 				s.Context.Activate(s.Context.Remote);
 				s.Name = "made";
 				s.Run(AppCommands.Create);
-				Pump(() => Names(s.Context.Remote).Contains("made" + RESX.FolderType));
+				RciClient.Pump(() => Names(s.Context.Remote).Contains("made" + RESX.FolderType));
 				Assert.True(Directory.Exists(Path.Combine(s.RemoteDir, "made")));
 
 				s.Run(AppCommands.Create);
@@ -211,12 +189,12 @@ namespace Norsavex.Tests
 				s.Select(s.Context.Remote, "made");
 				s.Name = "renamed";
 				s.Run(AppCommands.Rename);
-				Pump(() => Names(s.Context.Remote).Contains("renamed" + RESX.FolderType));
+				RciClient.Pump(() => Names(s.Context.Remote).Contains("renamed" + RESX.FolderType));
 				Assert.False(Directory.Exists(Path.Combine(s.RemoteDir, "made")));
 
 				s.Select(s.Context.Remote, "renamed");
 				s.Run(AppCommands.Delete);
-				Pump(() => !Names(s.Context.Remote).Contains("renamed" + RESX.FolderType));
+				RciClient.Pump(() => !Names(s.Context.Remote).Contains("renamed" + RESX.FolderType));
 				Assert.False(Directory.Exists(Path.Combine(s.RemoteDir, "renamed")));
 				Assert.Single(s.Asked);
 			}
@@ -245,7 +223,7 @@ namespace Norsavex.Tests
 				s.Context.OnDisconnect(null, EventArgs.Empty);
 				Application.DoEvents();
 				Assert.True(form.IsDisposed);
-				Assert.Null(s.App.FileTransfer);
+				Assert.Null(s.Client.App.FileTransfer);
 			}
 		}
 	}

@@ -122,15 +122,16 @@ namespace Norsavex.Tests
             Pump(provider, 1);
             Assert.Equal("Row 14", ((Item)frames.Get(0).Obj).Name);
 
-            var cancelled = new Frames(new CancellingProvider());
+            var cancelling = new CancellingProvider();
+            var cancelled = new Frames(cancelling);
             cancelled.Get(5);
             cancelled.Get(5);                           // the cancelled frame is loaded again
-            Assert.Equal(2, CancellingProvider.Calls);
+            Assert.Equal(2, cancelling.Calls);
         }
 
         private sealed class CancellingProvider : IItemsDataProvider
         {
-            public static int Calls;
+            public int Calls;
             public bool LockScroll => false;
             public void GetItemsAsync(int index, int count, OperationCompletedHandler<GetItemsResult> completed, object userData)
             {

@@ -25,9 +25,12 @@ namespace Norsavex.Tests
 			return (T)Message.FromArray(data, 0, data.Length);
 		}
 
-		static void Raise(ViewForm view, string method, EventArgs e)
+		/// <summary>
+		/// Calls a control's protected On&lt;Event&gt; method, as the window's own message would.
+		/// </summary>
+		internal static void Raise(Control control, string method, EventArgs e)
 		{
-			typeof(ViewForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, new object[] { e });
+			typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
 		}
 
 		static ViewForm Open(List<Message> sent, Size frame)

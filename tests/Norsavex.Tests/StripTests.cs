@@ -105,14 +105,10 @@ namespace Norsavex.Tests
 				bar.PerformLayout();
 				var combo = bar.Items[4];
 				Assert.True(combo.Width > combo.GetPreferredSize(Size.Empty).Width);
-				Assert.Equal(bar.Width - bar.Padding.Horizontal - ToolBarOverflowReserve(bar), combo.Bounds.Right + combo.Margin.Right);
+				// The bar keeps room for its overflow button only while something overflows.
+				Assert.Equal(bar.Width - bar.Padding.Horizontal - (bar.OverflowButton.Visible ? 16 : 0), combo.Bounds.Right + combo.Margin.Right);
 			}
 		}
-
-		/// <summary>
-		/// The bar keeps room for its overflow button only while something overflows.
-		/// </summary>
-		private static int ToolBarOverflowReserve(ToolBar bar) => bar.OverflowButton.Visible ? 16 : 0;
 
 		[Fact]
 		public void ItemsSourceMakesItemsAndFollowsTheList()

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Norsavex.Collections.Generic;
@@ -119,17 +118,9 @@ namespace Norsavex.Tests
 			return form;
 		}
 
-		private static void Click(Control control, Point point)
-		{
-			typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0) });
-		}
+		private static void Click(Control control, Point point) => RemoteViewTests.Raise(control, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
 
-		private static void Key(Control control, Keys key)
-		{
-			typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(control, new object[] { new KeyEventArgs(key) });
-		}
+		private static void Key(Control control, Keys key) => RemoteViewTests.Raise(control, "OnKeyDown", new KeyEventArgs(key));
 
 		/// <summary>
 		/// The point in the middle of a row's button column or at the start of its text.

@@ -1,4 +1,4 @@
-// Namespace for design-time helpers; files import it, and it holds no types yet.
+// Namespace for design-time helpers; files import it, and it holds no types.
 namespace Norsavex.Windows.Forms.Design
 {
 }

@@ -29,10 +29,6 @@ namespace Norsavex.Xaml.Extensions
 
         #region Methods
 
-        public ResourceExtension()
-        {
-        }
-
         private ResourceExtension(string value) : base(value)
         {
         }

@@ -8,11 +8,6 @@ namespace Norsavex.Windows.Forms
         public static readonly object True = true;
         public static readonly object False = false;
 
-        public static object Box(bool value)
-        {
-            return value ? True : False;
-        }
-
         /// <summary>
         /// Only a boxed true gives true; null and any other value give false.
         /// </summary>

@@ -25,7 +25,6 @@ namespace Norsavex.Windows.Forms
         private ICommandController command;
         private object bindCookie;
         private Image image;
-        private IButtonRenderer renderer;
 
         [DefaultValue(null)]
         public ICommandController Command
@@ -66,20 +65,9 @@ namespace Norsavex.Windows.Forms
             }
         }
 
-        [DefaultValue(null)]
-        public IButtonRenderer Renderer
-        {
-            get { return renderer; }
-            set
-            {
-                renderer = value;
-                Invalidate();
-            }
-        }
-
         private IButtonRenderer CurrentRenderer
         {
-            get { return renderer ?? WindowsButtonRenderer.Current; }
+            get { return WindowsButtonRenderer.Current; }
         }
 
         public void NotifyDefault(bool value)

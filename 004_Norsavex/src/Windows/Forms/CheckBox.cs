@@ -20,7 +20,6 @@ namespace Norsavex.Windows.Forms
 
         private ThreeState checkState;
         private int? spacing;
-        private ICheckBoxRenderer renderer;
 
         public CheckBox()
         {
@@ -73,21 +72,9 @@ namespace Norsavex.Windows.Forms
             }
         }
 
-        [DefaultValue(null)]
-        public ICheckBoxRenderer Renderer
-        {
-            get { return renderer; }
-            set
-            {
-                renderer = value;
-                UpdateLayoutSize();
-                Invalidate();
-            }
-        }
-
         private ICheckBoxRenderer CurrentRenderer
         {
-            get { return renderer ?? WindowsCheckBoxRenderer.Current; }
+            get { return WindowsCheckBoxRenderer.Current; }
         }
 
         public event EventHandler CheckStateChanged

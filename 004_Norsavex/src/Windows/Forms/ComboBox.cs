@@ -136,11 +136,6 @@ namespace Norsavex.Windows.Forms
             get { return state; }
         }
 
-        public bool IsDroppedDown
-        {
-            get { return dropDown != null; }
-        }
-
         protected override LayoutItemType LayoutItemType
         {
             get { return LayoutItemType.Field; }

@@ -3,7 +3,7 @@ using System;
 namespace Norsavex.Windows.Forms
 {
     /// <summary>
-    /// Combinable label state flags; default(LabelState) equals Normal.
+    /// Label state flags; default(LabelState) equals Normal.
     /// </summary>
     public struct LabelState : IEquatable<LabelState>
     {
@@ -41,21 +41,6 @@ namespace Norsavex.Windows.Forms
         public override int GetHashCode()
         {
             return value.GetHashCode();
-        }
-
-        public static bool operator ==(LabelState left, LabelState right)
-        {
-            return left.Equals(right);
-        }
-
-        public static bool operator !=(LabelState left, LabelState right)
-        {
-            return !left.Equals(right);
-        }
-
-        public static LabelState operator |(LabelState left, LabelState right)
-        {
-            return new LabelState(left.value | right.value);
         }
     }
 }

@@ -40,7 +40,6 @@ namespace Norsavex.Windows.Forms
         public bool IsSelected          => (value & States.Selected) != 0;
         public bool IsHot               => (value & States.Hot) != 0;
         public bool IsHotCheck          => (value & States.HotCheck) != 0;
-        public bool IsMousePressed      => (value & States.MousePressed) != 0;
         public bool IsMouseCheckPressed => (value & States.MouseCheckPressed) != 0;
 
         public bool Equals(ListViewItemState other) => value == other.value;

@@ -23,7 +23,6 @@ namespace Norsavex.Windows.Forms
         private static readonly EventKey SelectedTabPageChangedKey = new EventKey("SelectedTabPageChanged");
 
         private readonly List<TabPage> pages = new List<TabPage>();
-        private ITabControlRenderer renderer;
         private TabPage selected;
         private TabPage hotted;
         private IItem parent;
@@ -39,17 +38,6 @@ namespace Norsavex.Windows.Forms
         public IList<TabPage> TabPages
         {
             get { return pages.AsReadOnly(); }
-        }
-
-        [DefaultValue(null)]
-        public ITabControlRenderer Renderer
-        {
-            get { return renderer; }
-            set
-            {
-                renderer = value;
-                ArrangeHeaders(true);
-            }
         }
 
         [Browsable(false)]
@@ -86,7 +74,7 @@ namespace Norsavex.Windows.Forms
 
         internal ITabControlRenderer RendererImpl
         {
-            get { return renderer ?? WindowsTabControlRenderer.Current; }
+            get { return WindowsTabControlRenderer.Current; }
         }
 
         protected override LayoutItemType LayoutItemType
@@ -123,17 +111,6 @@ namespace Norsavex.Windows.Forms
             Controls.Add(page);
             page.UpdateDesiredHeaderWidth(false);
             CoerceSelected(page);
-            ArrangeHeaders(true);
-            UpdateLayoutSize();
-        }
-
-        public void RemoveTabPage(TabPage page)
-        {
-            if (!pages.Remove(page))
-                return;
-            CoerceHottedAndSelected(page, false);
-            page.TabControl = null;
-            Controls.Remove(page);
             ArrangeHeaders(true);
             UpdateLayoutSize();
         }

@@ -44,10 +44,6 @@ namespace Norsavex.Windows.Forms
         public override int GetHashCode() => (int)value;
         public override string ToString() => value.ToString();
 
-        public static bool operator ==(TreeViewNodeState left, TreeViewNodeState right) => left.Equals(right);
-        public static bool operator !=(TreeViewNodeState left, TreeViewNodeState right) => !left.Equals(right);
         public static TreeViewNodeState operator |(TreeViewNodeState left, TreeViewNodeState right) => new TreeViewNodeState(left.value | right.value);
-        public static TreeViewNodeState operator &(TreeViewNodeState left, TreeViewNodeState right) => new TreeViewNodeState(left.value & right.value);
-        public static TreeViewNodeState operator ~(TreeViewNodeState state) => new TreeViewNodeState(~state.value);
     }
 }

@@ -49,7 +49,16 @@ public sealed class WindowsCheckBoxRenderer : ICheckBoxRenderer
         RenderGlyphImpl(drawingContext, box);
 
         // Uses the static GlyphSize, which follows Current, not the glyph size of this instance.
-        Rectangle textBounds = CalculateTextBounds(drawingContext.Rect.Exclude(box.Padding), box.TextSize, GlyphSize, box.Spacing);
+        RenderText(drawingContext, box, GlyphSize, box.Spacing);
+    }
+
+    /// <summary>
+    /// Draws the text of a box whose glyph of the given size sits at its left edge, and the focus
+    /// rectangle around that text.
+    /// </summary>
+    internal static void RenderText(DrawingContext drawingContext, IButton box, Size glyph, int spacing)
+    {
+        Rectangle textBounds = CalculateTextBounds(drawingContext.Rect.Exclude(box.Padding), box.TextSize, glyph, spacing);
         string text = box.Text;
         bool hasText = !string.IsNullOrEmpty(text);
         ButtonState state = box.State;
@@ -129,7 +138,7 @@ public sealed class WindowsCheckBoxRenderer : ICheckBoxRenderer
         Current.RenderGlyph(drawingContext, box);
     }
 
-    private static Rectangle CalculateGlyphBounds(Rectangle bounds, Size glyph)
+    internal static Rectangle CalculateGlyphBounds(Rectangle bounds, Size glyph)
     {
         // Glyph sits at the left edge, centred vertically; for example, a height of 20 and a 13
         // pixel glyph give a top offset of 3.

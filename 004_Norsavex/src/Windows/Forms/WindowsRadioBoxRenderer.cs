@@ -11,8 +11,8 @@ using WinFormsButtonState = System.Windows.Forms.ButtonState;
 using WinFormsRadioButtonRenderer = System.Windows.Forms.RadioButtonRenderer;
 
 /// <summary>
-/// Draws a radio button glyph followed by its text, in classic or themed style, laid out as the
-/// check box renderer does.
+/// Draws a radio button glyph followed by its text, in classic or themed style; the text is laid
+/// out and drawn by the check box renderer.
 /// </summary>
 public sealed class WindowsRadioBoxRenderer : IRadioBoxRenderer
 {
@@ -40,25 +40,7 @@ public sealed class WindowsRadioBoxRenderer : IRadioBoxRenderer
     void IRadioBoxRenderer.Render(DrawingContext drawingContext, IRadioBox box)
     {
         RenderGlyphImpl(drawingContext, box);
-
-        Rectangle bounds = drawingContext.Rect.Exclude(box.Padding);
-        Size glyph = ((IRadioBoxRenderer) this).GlyphSize;
-        Size textSize = box.TextSize;
-        // Text starts after the glyph plus spacing and is centred vertically.
-        var textBounds = new Rectangle(new Point(bounds.X + glyph.Width + box.Spacing, bounds.Y + ((bounds.Height - textSize.Height) >> 1)), textSize);
-        string text = box.Text;
-        bool hasText = !string.IsNullOrEmpty(text);
-        ButtonState state = box.State;
-
-        if (hasText && drawingContext.IsIntersectWithClip(textBounds)) {
-            Color foreColor = state.IsDisabled ? SystemColors.GrayText : box.ForeColor;
-            drawingContext.RenderText(text, box.Font ?? SystemFonts.MessageBoxFont, System.Drawing.ContentAlignment.MiddleCenter, foreColor, null, textBounds, null,
-                TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine | TextFormatFlags.TextBoxControl | TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.PreserveGraphicsTranslateTransform | TextFormatFlags.NoPadding);
-        }
-
-        if (hasText && state.IsFocused) {
-            drawingContext.RenderFocusRect(textBounds, 1, 1);
-        }
+        WindowsCheckBoxRenderer.RenderText(drawingContext, box, ((IRadioBoxRenderer) this).GlyphSize, box.Spacing);
     }
 
     void IRadioBoxRenderer.RenderGlyph(DrawingContext drawingContext, IRadioBox box)
@@ -68,10 +50,8 @@ public sealed class WindowsRadioBoxRenderer : IRadioBoxRenderer
 
     private void RenderGlyphImpl(DrawingContext drawingContext, IRadioBox box)
     {
-        Rectangle bounds = drawingContext.Rect.Exclude(box.Padding);
-        Size glyph = ((IRadioBoxRenderer) this).GlyphSize;
-        // The glyph sits at the left edge, centred vertically.
-        DrawingContext glyphContext = drawingContext.Create(new Rectangle(new Point(bounds.X, bounds.Y + ((bounds.Height - glyph.Height) >> 1)), glyph));
+        Rectangle bounds = WindowsCheckBoxRenderer.CalculateGlyphBounds(drawingContext.Rect.Exclude(box.Padding), ((IRadioBoxRenderer) this).GlyphSize);
+        DrawingContext glyphContext = drawingContext.Create(bounds);
         if (glyphContext.CanDraw) {
             partRenderer.RenderGlyph(glyphContext, box);
         }
