@@ -45,8 +45,8 @@ class IdentificatorDataFactory
             {
                 while (!Init())
                 {
-                    // Retries every 30 seconds, or as soon as the system reports a network, and
-                    // there is no limit on the number of attempts.
+                    // Retries every 30 seconds, or every second while the system reports a
+                    // network, and there is no limit on the number of attempts.
                     for (int i = 0; i < 30; i++)
                     {
                         Thread.Sleep(1000);

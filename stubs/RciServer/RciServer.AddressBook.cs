@@ -1,3 +1,5 @@
+// RciServer: the ID server's presence answers for the client's address book (which watched
+// IDs are online).
 using System.Collections.Generic;
 using Norsavex.RCI.Protocol;
 

@@ -3,6 +3,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using Norsavex.RCI.FileTransfer;
 using Norsavex.RCI.Protocol;
 using Message = Norsavex.RCI.Protocol.Message;
 
@@ -11,6 +13,11 @@ namespace Norsavex.RCI.Stubs
     public sealed partial class RciServer
     {
         private const int MaxFileData = 4 << 20;
+
+        /// <summary>
+        /// The remote machine's file work is the client's own work on local files.
+        /// </summary>
+        private readonly LocalFileSystem files = new LocalFileSystem();
 
         /// <summary>
         /// The real folder served as the remote machine's files; null shares none.
@@ -44,37 +51,19 @@ namespace Norsavex.RCI.Stubs
                         var to = GetLocalPath(rename.NewPath);
                         if (Directory.Exists(to) || File.Exists(to))
                             throw new IOException("A file or folder with this name already exists.");
-                        if (Directory.Exists(from))
-                            Directory.Move(from, to);
-                        else
-                            File.Move(from, to);
+                        Wait(files.RenameAsync(from, to));
                         break;
                     case DeleteItem delete:
                         var path = GetLocalPath(delete.Path);
-                        if (Directory.Exists(path))
-                            Directory.Delete(path, true);
-                        else if (File.Exists(path))
-                            File.Delete(path);
-                        else
+                        if (!Directory.Exists(path) && !File.Exists(path))
                             throw new FileNotFoundException("The file or folder does not exist.");
+                        Wait(files.DeleteAsync(path));
                         break;
                     case RequestFileData read:
-                        using (var stream = new FileStream(GetLocalPath(read.Path), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-                        {
-                            stream.Position = read.Offset;
-                            var buffer = new byte[Math.Max(0, Math.Min(Math.Min(read.Count, MaxFileData), stream.Length - read.Offset))];
-                            var done = 0;
-                            int n;
-                            while (done < buffer.Length && (n = stream.Read(buffer, done, buffer.Length - done)) > 0)
-                                done += n;
-                            return new FileData(request.RequestId, done == buffer.Length ? buffer : buffer.Take(done).ToArray());
-                        }
+                        var data = files.ReadAsync(GetLocalPath(read.Path), read.Offset, Math.Min(read.Count, MaxFileData));
+                        return new FileData(request.RequestId, Wait(data));
                     case WriteFileData write:
-                        using (var stream = new FileStream(GetLocalPath(write.Path), write.Offset == 0 ? FileMode.Create : FileMode.Open, FileAccess.Write))
-                        {
-                            stream.Position = write.Offset;
-                            stream.Write(write.Data, 0, write.Data.Length);
-                        }
+                        Wait(files.WriteAsync(GetLocalPath(write.Path), write.Offset, write.Data));
                         break;
                     default:
                         return null;
@@ -86,6 +75,13 @@ namespace Norsavex.RCI.Stubs
                 return new FileOperationResult(request.RequestId, e.Message);
             }
         }
+
+        /// <summary>
+        /// LocalFileSystem's tasks come back completed; a failed one throws its own exception.
+        /// </summary>
+        private static void Wait(Task task) => task.GetAwaiter().GetResult();
+
+        private static T Wait<T>(Task<T> task) => task.GetAwaiter().GetResult();
 
         /// <summary>
         /// '/' and '\' both part names; ".." and "." are refused, so nothing outside the folder

@@ -1,3 +1,5 @@
+// RciServer: the licence server's order desk. Licence orders are only recorded; the stand-in
+// never issues a licence.
 using System.Collections.Generic;
 using Norsavex.RCI.Protocol;
 

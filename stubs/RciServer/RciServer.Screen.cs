@@ -8,7 +8,10 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using Norsavex.RCI.Protocol;
+using Message = Norsavex.RCI.Protocol.Message;
+using Timer = System.Threading.Timer;
 
 namespace Norsavex.RCI.Stubs
 {
@@ -92,7 +95,7 @@ namespace Norsavex.RCI.Stubs
             private readonly List<string> keysDown = new List<string>();
             private readonly Queue<string> lastKeys = new Queue<string>();
             private Point position = new Point(-1, -1);
-            private Enum buttons;
+            private MouseButtons buttons;
             private int wheel;
             private string typed = string.Empty;
             private int layoutChanges;
@@ -135,10 +138,8 @@ namespace Norsavex.RCI.Stubs
                     if (!e.Button.IsEmpty)
                     {
                         // MouseButtons are flags; one event may carry more than one button.
-                        var button = Read(e.Button, "Button");
-                        var down = buttons == null ? 0 : Convert.ToInt32(buttons);
-                        down = e.Button.IsDown ? down | Convert.ToInt32(button) : down & ~Convert.ToInt32(button);
-                        buttons = (Enum)Enum.ToObject(button.GetType(), down);
+                        var button = e.Button.Button;
+                        buttons = e.Button.IsDown ? buttons | button : buttons & ~button;
                         text += ", " + button + (e.Button.IsDown ? " down" : " up");
                     }
                     if (e.WheelDelta != 0)
@@ -153,7 +154,7 @@ namespace Norsavex.RCI.Stubs
                 lock (this)
                 {
                     string text;
-                    var key = Read(e, "Key");
+                    var key = e.Key;
                     if (e.EventType == KeyboardEventType.ChangeLayout)
                     {
                         layoutChanges++;
@@ -165,7 +166,7 @@ namespace Norsavex.RCI.Stubs
                         keysDown.Remove(key.ToString());
                         if (e.IsDown)
                         {
-                            Type(Convert.ToInt32(key));
+                            Type((int)key);
                             keysDown.Add(key.ToString());
                         }
                         text = "key " + key + (e.IsDown ? " down" : " up");
@@ -178,16 +179,7 @@ namespace Norsavex.RCI.Stubs
                 }
             }
 
-            private bool ButtonsDown => buttons != null && Convert.ToInt32(buttons) != 0;
-
-            /// <summary>
-            /// The stand-in is built without System.Windows.Forms, so the Keys and MouseButtons
-            /// values of the messages are read by name, as enums.
-            /// </summary>
-            private static Enum Read(object owner, string property)
-            {
-                return (Enum)owner.GetType().GetProperty(property).GetValue(owner);
-            }
+            private bool ButtonsDown => buttons != MouseButtons.None;
 
             /// <summary>
             /// Letters, digits and the space bar (virtual-key codes) add to the typed text;

@@ -23,17 +23,20 @@ namespace Norsavex.Tests
 		public readonly RciServer Server;
 		public readonly App App;
 
-		public RciClient(RciServer server = null, int timeout = 5)
+		/// <param name="uiPath">The window-state file; a restart given the same one finds the state left.</param>
+		public RciClient(RciServer server = null, int timeout = 5, string uiPath = null)
 		{
 			Server = server ?? new RciServer(0);
 			var json = "{\"ServerAddress\":\"127.0.0.1\",\"ServerPort\":" + Server.Port + ",\"Timeouts\":[" + timeout + "]}";
 			var options = RootSection.Create<Options>(new CommandLineArguments(), new MemoryStream(Encoding.UTF8.GetBytes(json)));
-			App = new App(new CommandLineArguments(), options, UIOptions.Load(Guid.NewGuid() + ".json"), new TcpConnectionFactory("127.0.0.1", Server.Port), () => "client " + Guid.NewGuid());
+			App = new App(new CommandLineArguments(), options, UIOptions.Load(uiPath ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json")), new TcpConnectionFactory("127.0.0.1", Server.Port), () => "client " + Guid.NewGuid());
 			App.Start();
 			Pump(() => Context.Password != null);
 		}
 
 		public ConnectionFormContext Context => App.Manager.ConnectionFormContext;
+		public ConnectionForm Form => Application.OpenForms.OfType<ConnectionForm>().Single();
+		public T Find<T>(string name) where T : Control => (T)Form.Controls.Find(name, true).Single();
 
 		public static void Pump(Func<bool> done)
 		{

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Norsavex.ComponentModel;
@@ -27,40 +26,10 @@ namespace Norsavex.Tests
 	/// </summary>
 	public class AppStartTests
 	{
-		/// <summary>
-		/// RciClient with the window state kept in a file of the test's choice, so a restart finds it.
-		/// </summary>
-		sealed class Client : IDisposable
-		{
-			public readonly RciServer Server = new RciServer(0);
-			public readonly string UiPath;
-			public readonly App App;
-
-			public Client(string uiPath = null)
-			{
-				UiPath = uiPath ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-				var options = RootSection.Create<Options>(new CommandLineArguments(), new MemoryStream(Encoding.UTF8.GetBytes("{}")));
-				App = new App(new CommandLineArguments(), options, UIOptions.Load(UiPath), new TcpConnectionFactory("127.0.0.1", Server.Port), () => "test " + Guid.NewGuid());
-				App.Start();
-				RciClient.Pump(() => Context.Password != null);
-			}
-
-			public ConnectionFormContext Context => App.Manager.ConnectionFormContext;
-			public ConnectionForm Form => Application.OpenForms.OfType<ConnectionForm>().Single();
-			public T Find<T>(string name) where T : Control => (T)Form.Controls.Find(name, true).Single();
-			public ICommandController Command(CommandKey key) => RciClient.Command(Form, key);
-
-			public void Dispose()
-			{
-				App.Dispose();
-				Server.Dispose();
-			}
-		}
-
 		[Fact]
 		public void ConnectionWindowShowsWhatTheStandInAssigned()
 		{
-			using (var c = new Client())
+			using (var c = new RciClient())
 			{
 				Assert.Equal(c.Server.GetSessionPassword(c.Context.Identificator.Value), c.Context.Password);
 				Assert.True(c.Form.Visible);
@@ -75,7 +44,7 @@ namespace Norsavex.Tests
 		[Fact]
 		public void CopyPutsIdSlashPasswordOnClipboard()
 		{
-			using (var c = new Client())
+			using (var c = new RciClient())
 			{
 				c.Context.OnCopyClick(null, EventArgs.Empty);
 				Assert.Equal(c.Context.Identificator + "/" + c.Context.Password, Clipboard.GetText());
@@ -85,7 +54,7 @@ namespace Norsavex.Tests
 		[Fact]
 		public void PermanentPasswordIsSetThroughTheDialogAndCleared()
 		{
-			using (var c = new Client())
+			using (var c = new RciClient())
 			{
 				RciClient.OnDialog<ChangePasswordForm>(dialog =>
 				{
@@ -125,15 +94,15 @@ namespace Norsavex.Tests
 		[Fact]
 		public void RemoteIdEnablesConnectAndWrongDataShowStatus()
 		{
-			using (var c = new Client())
+			using (var c = new RciClient())
 			{
-				var control = c.Command(AppCommands.RemoteControl);
+				var control = RciClient.Command(c.Form, AppCommands.RemoteControl);
 				Assert.False(control.IsReady);
 				c.Context.RemoteIdentificator = c.Context.Identificator;
 				Assert.False(control.IsReady);
 				c.Find<Control>("remoteId").Text = new IdentifierFormatter().Format(c.Server.RemoteId);
 				Assert.Equal(c.Server.RemoteId, c.Context.RemoteIdentificator);
-				Assert.True(control.IsReady && c.Command(AppCommands.FileTransfer).IsReady);
+				Assert.True(control.IsReady && RciClient.Command(c.Form, AppCommands.FileTransfer).IsReady);
 
 				c.Context.RemotePassword = "wrong";
 				control.Run(null);
@@ -141,7 +110,7 @@ namespace Norsavex.Tests
 
 				c.Context.RemoteIdentificator = c.Server.RemoteId + 1;
 				c.Context.RemotePassword = c.Server.RemotePassword;
-				c.Command(AppCommands.FileTransfer).Run(null);
+				RciClient.Command(c.Form, AppCommands.FileTransfer).Run(null);
 				RciClient.Pump(() => c.Context.RemoteControlStatus == RESX.InvalidIdentificatorMessage);
 			}
 		}
@@ -149,15 +118,14 @@ namespace Norsavex.Tests
 		[Fact]
 		public void CollapsedPanelStaysCollapsedAfterRestart()
 		{
-			string uiPath;
-			using (var c = new Client())
+			var uiPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+			using (var c = new RciClient(uiPath: uiPath))
 			{
-				uiPath = c.UiPath;
 				c.Find<CollapsePanel>("leftPanel").Collapsed = true;
 				Assert.True(c.Context.LeftCollapsed);
 				Assert.False(c.Find<CollapsePanel>("rightPanel").CollapseVisible);
 			}
-			using (var c = new Client(uiPath: uiPath))
+			using (var c = new RciClient(uiPath: uiPath))
 			{
 				Assert.True(c.Find<CollapsePanel>("leftPanel").Collapsed);
 				Assert.False(c.Find<CollapsePanel>("rightPanel").CollapseVisible);
@@ -168,7 +136,7 @@ namespace Norsavex.Tests
 		[Fact]
 		public void ClosingHidesTheWindowAndTheTrayShowsIt()
 		{
-			using (var c = new Client())
+			using (var c = new RciClient())
 			{
 				var form = c.Form;
 				form.Close();

@@ -24,19 +24,13 @@ namespace Norsavex.RCI.Protocol
         protected override void WriteBody(BinaryWriter writer)
         {
             base.WriteBody(writer);
-            writer.Write(Data.Length);
-            writer.Write(Data);
+            WriteBytes(writer, Data);
         }
 
         protected override void ReadBody(BinaryReader reader)
         {
             base.ReadBody(reader);
-            var length = reader.ReadInt32();
-            if (length < 0 || length > reader.BaseStream.Length)
-                throw new InvalidDataException("Bad data length.");
-            Data = reader.ReadBytes(length);
-            if (Data.Length != length)
-                throw new EndOfStreamException();
+            Data = ReadBytes(reader);
         }
     }
 }

@@ -8,7 +8,8 @@ namespace Norsavex.RCI.Protocol
     /// <summary>
     /// Base of every protocol message. On the wire a message is its MessageType byte followed by
     /// the body its class writes with a little-endian BinaryWriter; enums travel as bytes, strings
-    /// as a presence byte and a length-prefixed UTF-8 text. A new message is a subclass with a
+    /// as a presence byte and a length-prefixed UTF-8 text, byte arrays as a 32-bit length and
+    /// the bytes. A new message is a subclass with a
     /// parameterless constructor, a MessageType value and an entry in Factories.
     /// </summary>
     public abstract class Message
@@ -101,6 +102,23 @@ namespace Norsavex.RCI.Protocol
         internal static string ReadText(BinaryReader reader)
         {
             return reader.ReadBoolean() ? reader.ReadString() : null;
+        }
+
+        internal static void WriteBytes(BinaryWriter writer, byte[] value)
+        {
+            writer.Write(value.Length);
+            writer.Write(value);
+        }
+
+        internal static byte[] ReadBytes(BinaryReader reader)
+        {
+            var length = reader.ReadInt32();
+            if (length < 0 || length > reader.BaseStream.Length)
+                throw new InvalidDataException("Bad data length " + length + ".");
+            var value = reader.ReadBytes(length);
+            if (value.Length != length)
+                throw new EndOfStreamException();
+            return value;
         }
 
         public override string ToString() => Type.ToString();

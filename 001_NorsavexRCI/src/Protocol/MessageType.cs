@@ -1,8 +1,8 @@
 namespace Norsavex.RCI.Protocol
 {
     /// <summary>
-    /// The first byte of every message on the wire. Values are fixed: append new kinds (screen
-    /// frames, file-system requests) at the end with the next free number.
+    /// The first byte of every message on the wire. Values are fixed: a new kind takes the next
+    /// free number.
     /// </summary>
     public enum MessageType : byte
     {

@@ -6,19 +6,16 @@ namespace Norsavex.RCI.Protocol
     /// Renames or moves the remote file or folder Path to NewPath; fails if NewPath exists.
     /// Answered by FileOperationResult.
     /// </summary>
-    public sealed class RenameItem : FileSystemMessage
+    public sealed class RenameItem : FilePathMessage
     {
         internal RenameItem()
         {
         }
 
-        public RenameItem(int requestId, string path, string newPath) : base(requestId)
+        public RenameItem(int requestId, string path, string newPath) : base(requestId, path)
         {
-            Path = path;
             NewPath = newPath;
         }
-
-        public string Path { get; private set; }
 
         public string NewPath { get; private set; }
 
@@ -27,14 +24,12 @@ namespace Norsavex.RCI.Protocol
         protected override void WriteBody(BinaryWriter writer)
         {
             base.WriteBody(writer);
-            WriteText(writer, Path);
             WriteText(writer, NewPath);
         }
 
         protected override void ReadBody(BinaryReader reader)
         {
             base.ReadBody(reader);
-            Path = ReadText(reader);
             NewPath = ReadText(reader);
         }
     }

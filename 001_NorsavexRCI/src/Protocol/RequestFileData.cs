@@ -5,20 +5,17 @@ namespace Norsavex.RCI.Protocol
     /// <summary>
     /// Asks for up to Count bytes of the remote file Path from Offset on; answered by FileData.
     /// </summary>
-    public sealed class RequestFileData : FileSystemMessage
+    public sealed class RequestFileData : FilePathMessage
     {
         internal RequestFileData()
         {
         }
 
-        public RequestFileData(int requestId, string path, long offset, int count) : base(requestId)
+        public RequestFileData(int requestId, string path, long offset, int count) : base(requestId, path)
         {
-            Path = path;
             Offset = offset;
             Count = count;
         }
-
-        public string Path { get; private set; }
 
         public long Offset { get; private set; }
 
@@ -29,7 +26,6 @@ namespace Norsavex.RCI.Protocol
         protected override void WriteBody(BinaryWriter writer)
         {
             base.WriteBody(writer);
-            WriteText(writer, Path);
             writer.Write(Offset);
             writer.Write(Count);
         }
@@ -37,7 +33,6 @@ namespace Norsavex.RCI.Protocol
         protected override void ReadBody(BinaryReader reader)
         {
             base.ReadBody(reader);
-            Path = ReadText(reader);
             Offset = reader.ReadInt64();
             Count = reader.ReadInt32();
         }

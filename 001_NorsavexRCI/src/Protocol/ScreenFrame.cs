@@ -37,18 +37,12 @@ namespace Norsavex.RCI.Protocol
 
         protected override void WriteBody(BinaryWriter writer)
         {
-            writer.Write(Data.Length);
-            writer.Write(Data);
+            WriteBytes(writer, Data);
         }
 
         protected override void ReadBody(BinaryReader reader)
         {
-            var length = reader.ReadInt32();
-            if (length < 0)
-                throw new InvalidDataException("Bad picture length " + length + ".");
-            Data = reader.ReadBytes(length);
-            if (Data.Length != length)
-                throw new EndOfStreamException();
+            Data = ReadBytes(reader);
         }
     }
 }

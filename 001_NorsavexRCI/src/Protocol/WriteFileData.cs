@@ -6,20 +6,17 @@ namespace Norsavex.RCI.Protocol
     /// Writes Data into the remote file Path at Offset; Offset 0 creates the file or empties an
     /// existing one. Answered by FileOperationResult.
     /// </summary>
-    public sealed class WriteFileData : FileSystemMessage
+    public sealed class WriteFileData : FilePathMessage
     {
         internal WriteFileData()
         {
         }
 
-        public WriteFileData(int requestId, string path, long offset, byte[] data) : base(requestId)
+        public WriteFileData(int requestId, string path, long offset, byte[] data) : base(requestId, path)
         {
-            Path = path;
             Offset = offset;
             Data = data;
         }
-
-        public string Path { get; private set; }
 
         public long Offset { get; private set; }
 
@@ -30,23 +27,15 @@ namespace Norsavex.RCI.Protocol
         protected override void WriteBody(BinaryWriter writer)
         {
             base.WriteBody(writer);
-            WriteText(writer, Path);
             writer.Write(Offset);
-            writer.Write(Data.Length);
-            writer.Write(Data);
+            WriteBytes(writer, Data);
         }
 
         protected override void ReadBody(BinaryReader reader)
         {
             base.ReadBody(reader);
-            Path = ReadText(reader);
             Offset = reader.ReadInt64();
-            var length = reader.ReadInt32();
-            if (length < 0 || length > reader.BaseStream.Length)
-                throw new InvalidDataException("Bad data length.");
-            Data = reader.ReadBytes(length);
-            if (Data.Length != length)
-                throw new EndOfStreamException();
+            Data = ReadBytes(reader);
         }
     }
 }

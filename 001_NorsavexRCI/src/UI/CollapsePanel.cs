@@ -16,7 +16,6 @@ namespace Norsavex.RCI.UI
 	public class CollapsePanel : ContentPanel
 	{
 		private static readonly EventKey CollapsedChangedEventKey = new EventKey("CollapsedChanged");
-		private static readonly EventKey CollapseVisibleChangedEventKey = new EventKey("CollapseVisibleChanged");
 
 		private bool collapsed;
 		private bool collapseVisible = true;
@@ -94,14 +93,7 @@ namespace Norsavex.RCI.UI
 					return;
 				collapseVisible = value;
 				Invalidate();
-				RaiseEvent(CollapseVisibleChangedEventKey, EventArgs.Empty);
 			}
-		}
-
-		public event EventHandler CollapseVisibleChanged
-		{
-			add => AddEventHandler(CollapseVisibleChangedEventKey, value);
-			remove => RemoveEventHandler(CollapseVisibleChangedEventKey, value);
 		}
 
 		public override string Text

@@ -7,7 +7,7 @@ using Norsavex.Windows.Forms;
 namespace Norsavex.RCI.UI
 {
 	/// <summary>
-	/// The licence kind (basic unless preview is chosen), the name the licence is for and a
+	/// The licence kind (permanent unless temporary is chosen), the name the licence is for and a
 	/// comment. OK is ready once a name is entered.
 	/// </summary>
 	internal sealed class OrderFormContext : NotifyPropertyChangedImpl
