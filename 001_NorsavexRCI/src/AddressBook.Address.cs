@@ -79,6 +79,11 @@ namespace Norsavex.RCI
 
         public Contact Find(int id)
         {
+            return FindImpl(Items, id).FirstOrDefault();
+        }
+
+        public IEnumerable<Contact> FindAll(int id)
+        {
             return FindImpl(Items, id);
         }
 

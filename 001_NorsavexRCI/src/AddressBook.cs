@@ -29,20 +29,18 @@ namespace Norsavex.RCI
             return result.ToArray();
         }
 
-        private static Contact FindImpl(IEnumerable<Node> nodes, int id)
+        private static IEnumerable<Contact> FindImpl(IEnumerable<Node> nodes, int id)
         {
             foreach (var node in nodes)
             {
                 if (node is Contact contact && contact.Id == id)
-                    return contact;
+                    yield return contact;
                 if (node is Folder folder)
                 {
-                    contact = FindImpl(folder.Items, id);
-                    if (contact is not null)
-                        return contact;
+                    foreach (var inner in FindImpl(folder.Items, id))
+                        yield return inner;
                 }
             }
-            return null;
         }
 
         public static AddressBook Instance

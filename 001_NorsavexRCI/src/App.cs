@@ -150,8 +150,7 @@ namespace Norsavex.RCI
 						WatchContacts(AddressBook.GetContacts(), true);
 						break;
 					case ContactPresence presence:
-						var contact = AddressBook.Instance.Find(presence.Id);
-						if (contact != null)
+						foreach (var contact in AddressBook.Instance.FindAll(presence.Id))
 							contact.Online = presence.Online;
 						break;
 					case ResponsePaymentUrl payment:

@@ -234,6 +234,46 @@ namespace Norsavex.Tests
 		}
 
 		[Fact]
+		public void TheRemoteIdIsAddedBesideAnEditedContactAndEveryCopyGoesOnline()
+		{
+			using (var c = new RciClient())
+			{
+				var x = c.Context;
+				var id = c.Server.RemoteId;
+				x.SelectedNode = null;
+				Folder("Copies");
+				x.OnAddFolder(null, EventArgs.Empty);
+				var folder = (Folder)x.SelectedNode;
+				Contact(id.ToString(), "First");
+				x.OnAddContact(null, EventArgs.Empty);
+				Assert.False(x.CanAddContactEx);
+
+				// Once the selected contact's ID is edited, the remote ID it left is offered again,
+				// and added beside it.
+				RciClient.OnDialog<AddressContactForm>(f =>
+				{
+					RciClient.Type(f, "id", "9");
+					RciClient.Ok(f);
+				});
+				x.OnNodeEdit(null, EventArgs.Empty);
+				Assert.True(x.CanAddContactEx);
+				Contact(null, "Second");
+				x.GetType().GetMethod("OnAddContactEx", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(x, new object[] { null, EventArgs.Empty });
+				Assert.Equal($"Copies[First=9/,Second={id}/]", Describe(folder));
+
+				// The same ID once more: the later copy gets the presence too.
+				x.SelectedNode = folder;
+				Contact(id.ToString(), "Third");
+				x.OnAddContact(null, EventArgs.Empty);
+				var third = (Contact)x.SelectedNode;
+				RciClient.Pump(() => third.Online);
+
+				x.SelectedNode = folder;
+				x.OnNodeDelete(null, EventArgs.Empty);
+			}
+		}
+
+		[Fact]
 		public void WatchedIdsCrossTheWireAndBadCountsAreRejected()
 		{
 			var data = new WatchContacts(new[] { 5, 6 }, true).ToArray();

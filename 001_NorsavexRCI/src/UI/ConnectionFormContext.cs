@@ -375,7 +375,7 @@ namespace Norsavex.RCI.UI
 		{
 			var parent = this.SelectedNode;
 			if (parent is Folder ||
-				parent is null)
+				parent is null || ex)
 			{
 				var site = ServiceProvider.GetService<IWindowSite>(serviceProvider);
 				// The ex variant pre-fills the form with the current remote id and password; the
@@ -384,6 +384,8 @@ namespace Norsavex.RCI.UI
 				{
 					if (parent is Folder)
 						((Folder)parent).Items.Add(contact);
+					else if (parent is Contact)
+						parent.Owner.Items.AddAfter(contact, parent);
 					else
 						this.AddressBook.Items.Add(contact);
 					this.SelectedNode = contact;
@@ -415,6 +417,7 @@ namespace Norsavex.RCI.UI
 						this.addressBookChanged(new[] { c.Id }, true);
 					}
 					AddressBook.Save();
+					this.UpdateNodeCommandsStates();
 				}
 			}
 		}
