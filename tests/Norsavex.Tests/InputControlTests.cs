@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Reflection;
 using System.Windows.Forms;
 using Norsavex.ComponentModel;
 using Norsavex.Windows.Forms;
@@ -89,6 +90,31 @@ namespace Norsavex.Tests
                 split.Collapsed = SplitPanelContent.Content1;
                 Application.DoEvents();
                 Assert.Equal(0, split.RealDistance);
+            }
+        }
+
+        [Fact]
+        public void PasswordBoxShowsOnlyStarsAndAnEmptyValueClearsThem()
+        {
+            using (var form = new InputTestForm())
+            {
+                var ctx = new InputContext();
+                form.AssignContext(ctx);
+                form.Show();
+                Application.DoEvents();
+                var box = form.Find<PasswordBox>("password");
+                // Typed into the edit field, then one letter typed over (same length).
+                box.Controls[0].Text = "secret";
+                box.Controls[0].Text = "secreT";
+                Assert.Equal("secreT", ctx.Password);
+                // The native window's text, which any X client can read.
+                var args = new object[] { box.Handle, null };
+                typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("GetText", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args);
+                Assert.Equal("******", args[1]);
+
+                box.Value = "other";
+                box.Value = null;
+                Assert.Equal("", box.Controls[0].Text);
             }
         }
 

@@ -142,15 +142,18 @@ namespace Norsavex.Windows.Forms {
         #endregion
 
         private void UpdateTextString() {
-            // Nothing to mask, or the text already holds real user input that must not be
-            // overwritten.
-            if(String.IsNullOrEmpty(this.value) || valueChanged) {
+            // The text already holds real user input that must not be overwritten.
+            if(valueChanged) {
                 return;
             }
 
             this.lockChanged = true;
             try {
-                if(HidePasswordLenght) {
+                if(String.IsNullOrEmpty(this.value)) {
+                    // Nothing to mask: an empty value set in code clears the shown text.
+                    base.Text = String.Empty;
+                }
+                else if(HidePasswordLenght) {
                     // A fixed ten-star placeholder so the password length cannot be seen.
                     base.Text = FocusWithIn ? String.Empty : PasswordBox.HasValueString;
                 }

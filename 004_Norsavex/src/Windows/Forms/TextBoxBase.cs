@@ -162,7 +162,7 @@ namespace Norsavex.Windows.Forms
 
         public override string Text
         {
-            get { return base.Text; }
+            get { return inner != null && inner.PasswordChar != '\0' ? inner.Text : base.Text; }
             set
             {
                 settingText = true;
@@ -226,7 +226,8 @@ namespace Norsavex.Windows.Forms
             get
             {
                 CreateParams cp = base.CreateParams;
-                // Subclasses may hide the text (PasswordBox gives null); the window gets the real one.
+                // Subclasses may hide the text (PasswordBox gives null); the window gets the one kept
+                // here (without the native edit, a masked box keeps only its mask characters).
                 cp.Caption = base.Text ?? string.Empty;
                 if (!UseNativeEdit)
                     return cp;
@@ -460,7 +461,13 @@ namespace Norsavex.Windows.Forms
             settingText = true;
             try
             {
-                base.Text = inner.Text;
+                // The window text of a masked box shows only its mask characters, as on screen; an
+                // edit that keeps the length leaves them as they are but still changes the text.
+                string shown = inner.PasswordChar == '\0' ? inner.Text : new string(inner.PasswordChar, inner.TextLength);
+                if (base.Text != shown || inner.PasswordChar == '\0')
+                    base.Text = shown;
+                else
+                    OnTextChanged(EventArgs.Empty);
             }
             finally
             {
