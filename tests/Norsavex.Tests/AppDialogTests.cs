@@ -161,6 +161,23 @@ namespace Norsavex.Tests
 		}
 
 		[Fact]
+		public void FocusOnPreviewLicenceDoesNotOrderIt()
+		{
+			using (var c = new RciClient())
+			{
+				RciClient.OnDialog<OrderForm>(f =>
+				{
+					f.Controls.Find("temporary", true).Single().Focus();
+					RciClient.Type(f, "name", "ACME");
+					RciClient.Ok(f);
+				});
+				c.Context.ExecOrder(null, EventArgs.Empty);
+				RciClient.Pump(() => c.Server.Orders.Length == 1);
+				Assert.Equal(LicenseKind.Permanent, c.Server.Orders[0].Value.Kind);
+			}
+		}
+
+		[Fact]
 		public void PurchaseOpensTheAddressOnlyWhenTheServerGivesOne()
 		{
 			using (var c = new RciClient())

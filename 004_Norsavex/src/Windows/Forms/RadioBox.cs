@@ -121,9 +121,9 @@ namespace Norsavex.Windows.Forms
         {
             base.OnGotFocus(e);
 
-            // The press check on Tab is inverted, so a focus change caused by Tab, or by anything
-            // other than a held Tab, checks the button.
-            bool tab = NativeMethods.GetKeyState((int)Keys.Tab) >= 0;
+            // Focus that comes with a held Tab leaves the button as it is; any other focus change
+            // checks it. Without Win32 the Tab state can't be read, so focus alone never checks it.
+            bool tab = NativeMethods.HasWin32Api && NativeMethods.GetKeyState((int)Keys.Tab) >= 0;
             if(tab && CheckOnFocus)
             {
                 OnClick(EventArgs.Empty);
