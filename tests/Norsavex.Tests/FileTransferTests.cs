@@ -127,6 +127,7 @@ namespace Norsavex.Tests
 			using (var s = new Session())
 			{
 				File.WriteAllText(Path.Combine(s.LocalDir, "a.txt"), "local a");
+				File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(s.LocalDir, "sub")).FullName, "b.txt"), "local b");
 				s.Context.OnRefresh(null, EventArgs.Empty);
 				RciClient.Pump(() => Names(s.Context.Local).Contains("a.txt"));
 				s.Select(s.Context.Remote, "a.txt");
@@ -139,6 +140,14 @@ namespace Norsavex.Tests
 				s.Run(AppCommands.Copy);
 				Assert.Equal(2, s.Asked.Count);
 				Assert.Equal("remote a", File.ReadAllText(Path.Combine(s.LocalDir, "a.txt")));
+
+				// A folder moved onto one of the same name asks for each file in it.
+				s.Select(s.Context.Remote, "sub");
+				s.Answers.Enqueue(DialogResult.No);
+				s.Run(AppCommands.Move);
+				Assert.StartsWith(RESX.OverWriteQuestion, s.Asked[2]);
+				Assert.Equal("local b", File.ReadAllText(Path.Combine(s.LocalDir, "sub", "b.txt")));
+				Assert.True(File.Exists(Path.Combine(s.RemoteDir, "sub", "b.txt")));
 			}
 		}
 

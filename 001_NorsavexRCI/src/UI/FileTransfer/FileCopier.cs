@@ -107,8 +107,8 @@ namespace Norsavex.RCI.UI.FileTransfer
                 result = Do(() => target.CreateFolderAsync(step.Target), null);
                 if (result == SendResult.Ok)
                     GetTargetNames(folder).Add(name);
+                targetNames[step.Target] = new HashSet<string>();
             }
-            targetNames[step.Target] = new HashSet<string>();
             return result;
         }
 
