@@ -53,11 +53,21 @@ namespace Norsavex.Tests
 			public FileTransferForm Form => Application.OpenForms.OfType<FileTransferForm>().Single();
 
 			/// <summary>
+			/// Gives the pane's list view the focus, as a click would.
+			/// </summary>
+			public ListView Focus(FileTransferPanel panel)
+			{
+				var list = (ListView)Form.Controls.Find(panel == Context.Local ? "local" : "remote", true).Single();
+				list.Focus();
+				return list;
+			}
+
+			/// <summary>
 			/// Selects the rows named in the pane's list view, as a click would.
 			/// </summary>
 			public void Select(FileTransferPanel panel, params string[] names)
 			{
-				var list = (ListView)Form.Controls.Find(panel == Context.Local ? "local" : "remote", true).Single();
+				var list = Focus(panel);
 				// The rows named lie next to each other.
 				var indices = names.Select(n => panel.Items.ToList().FindIndex(e => Path.GetFileName(e.Path) == n)).ToArray();
 				list.SelectItems(new Range(indices.Min(), indices.Max()));
@@ -186,7 +196,9 @@ namespace Norsavex.Tests
 		{
 			using (var s = new Session())
 			{
-				s.Context.Activate(s.Context.Remote);
+				// The commands act on the pane the user is in, not on the one selected last.
+				s.Select(s.Context.Local, "up.bin");
+				s.Focus(s.Context.Remote);
 				s.Name = "made";
 				s.Run(AppCommands.Create);
 				RciClient.Pump(() => Names(s.Context.Remote).Contains("made" + RESX.FolderType));

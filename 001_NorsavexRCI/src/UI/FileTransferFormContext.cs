@@ -15,8 +15,8 @@ namespace Norsavex.RCI.UI
 {
     /// <summary>
     /// The file transfer window: this machine on the left, the remote one on the right. The
-    /// commands act on the rows selected in the pane used last; Copy and Move send them to the
-    /// folder shown in the other pane, with the progress window.
+    /// commands act on the rows selected in the pane whose list has the focus; Copy and Move send
+    /// them to the folder shown in the other pane, with the progress window.
     /// </summary>
     internal sealed class FileTransferFormContext
     {
@@ -93,15 +93,17 @@ namespace Norsavex.RCI.UI
             UpdateCommands();
         }
 
+        void OnLocalEnter(object sender, EventArgs e) => Activate(Local);
+
+        void OnRemoteEnter(object sender, EventArgs e) => Activate(Remote);
+
         void OnLocalSelectionChanged(object sender, EventArgs e)
         {
-            active = Local;
             Local.Select(((ListView)sender).SelectedItems);
         }
 
         void OnRemoteSelectionChanged(object sender, EventArgs e)
         {
-            active = Remote;
             Remote.Select(((ListView)sender).SelectedItems);
         }
 
