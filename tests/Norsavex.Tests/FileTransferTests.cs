@@ -100,9 +100,12 @@ namespace Norsavex.Tests
 			{
 				Assert.Equal(new[] { "a.txt", "sub" + RESX.FolderType }, Names(s.Context.Remote));
 				Assert.Equal(new[] { "..", "up.bin" }, Names(s.Context.Local));
-				Assert.Equal(2, ((ListView)s.Form.Controls.Find("remote", true).Single()).ItemsCount);
+				var list = s.Focus(s.Context.Remote);
+				Assert.Equal(2, list.ItemsCount);
+				Assert.Same(Fomatters.DateTime, list.Columns.ElementAt(3).Formatter);
 				s.Context.Remote.Open(s.Context.Remote.Items[1]);
 				RciClient.Pump(() => s.Context.Remote.Path == "/sub");
+				Assert.Equal("sub", s.Form.Controls.Find("remotePath", true).Single().Text);
 				Assert.Equal(new[] { "..", "b.txt" }, Names(s.Context.Remote));
 				Assert.Equal("8 B", s.Context.Remote.Items[1].StringSize);
 				s.Context.Remote.Open(DirectoryEntry.Parent);
