@@ -264,6 +264,34 @@ namespace Norsavex.Tests
             }
         }
 
+        // Types into the first cell's editor, ends the edit with the key through the grid's own key handling and
+        // gives the item's value once the grid has left edit mode and hidden the editor, taking its focus back.
+        private static string EditCellAndPress(string text, Keys key)
+        {
+            var items = new List<Item> { new Item { Name = "Ann" } };
+            var grid = new GridView { ItemsSource = items };
+            grid.Columns.Add(new StringColumn { DataPropertyName = "Name" });
+            Host(grid, new Size(200, 100));
+            try
+            {
+                grid.CurrentCell = grid.Rows[0].Cells[0];
+                Assert.True(grid.BeginEdit(true));
+                var editor = grid.EditingControl;
+                editor.Text = text;
+                var msg = Message.Create(editor.Handle, 0x100 /* WM_KEYDOWN */, (IntPtr)key, IntPtr.Zero);
+                Assert.True(editor.PreProcessMessage(ref msg));
+                Assert.False(grid.IsCurrentCellInEditMode || editor.Visible || editor.ContainsFocus);
+                return items[0].Name;
+            }
+            finally
+            {
+                grid.FindForm().Dispose();
+            }
+        }
+
+        [Fact]
+        public void GridViewEnterSavesTheEditAndLeavesNoEditor() => Assert.Equal("Anna", EditCellAndPress("Anna", Keys.Return));
+
         [Fact]
         public void ObjectAcessorConvertsAndRefusesWhatItCannotWrite()
         {

@@ -53,6 +53,23 @@ namespace Norsavex.Windows.Forms
 		}
 
 		/// <summary>
+		/// Mono's base cell leaves the editor, focus and all, on the grid when an edit ends, so
+		/// there the editor is hidden and the grid takes the focus back, unless it went on to
+		/// another control (the grid is being left).
+		/// </summary>
+		public override void DetachEditingControl()
+		{
+			base.DetachEditingControl();
+			if (!NativeMethods.HasWin32Api)
+			{
+				Control editor = DataGridView.EditingControl, active = DataGridView.GetContainerControl()?.ActiveControl;
+				if (editor == active || editor.Contains(active))
+					DataGridView.Focus();
+				editor.Visible = false;
+			}
+		}
+
+		/// <summary>
 		/// The formatted value is the value itself, so no parsing or conversion takes place.
 		/// </summary>
 		public override Object ParseFormattedValue(Object formattedValue, DataGridViewCellStyle cellStyle, TypeConverter formattedValueTypeConverter, TypeConverter valueTypeConverter)
@@ -114,7 +131,7 @@ namespace Norsavex.Windows.Forms
 
 			Point cellCurrent = DataGridView.CurrentCellAddress;
 			Boolean hasCurrent = cellCurrent.X == ColumnIndex && cellCurrent.Y == rowIndex;
-			Boolean isCurrentAndEditing = hasCurrent && grid.EditingControl != null;
+			Boolean isCurrentAndEditing = hasCurrent && grid.IsCurrentCellInEditMode;
 
 			Boolean isSelected = (cellState & DataGridViewElementStates.Selected) != 0;
 			SolidBrush backbrush;
