@@ -293,6 +293,9 @@ namespace Norsavex.Tests
         public void GridViewEnterSavesTheEditAndLeavesNoEditor() => Assert.Equal("Anna", EditCellAndPress("Anna", Keys.Return));
 
         [Fact]
+        public void GridViewEscapeGivesTheOldValueBackAndLeavesNoEditor() => Assert.Equal("Ann", EditCellAndPress("Anna", Keys.Escape));
+
+        [Fact]
         public void ObjectAcessorConvertsAndRefusesWhatItCannotWrite()
         {
             var acessor = new ObjectAcessor();

@@ -518,7 +518,8 @@ namespace Norsavex.Windows.Forms
 				case Keys.Escape:
 					if (IsCurrentCellInEditMode)
 					{
-						if (EndEdit(DataGridViewDataErrorContexts.InitialValueRestoration))
+						// Mono's EndEdit ignores the context and saves, so there the edit is cancelled first.
+						if ((NativeMethods.HasWin32Api || CancelEdit()) && EndEdit(DataGridViewDataErrorContexts.InitialValueRestoration))
 						{
 							return true;
 						}
@@ -934,8 +935,8 @@ namespace Norsavex.Windows.Forms
 					else
 					{
 						// An open edit is ended with the original value restored before the
-						// current cell moves to another row.
-						if (IsCurrentCellInEditMode)
+						// current cell moves to another row (under Mono by cancelling it first).
+						if (IsCurrentCellInEditMode && (NativeMethods.HasWin32Api || CancelEdit()))
 						{
 							EndEdit(DataGridViewDataErrorContexts.InitialValueRestoration);
 						}
