@@ -102,7 +102,9 @@ namespace Norsavex.Tests
 				Assert.Equal(new[] { "..", "up.bin" }, Names(s.Context.Local));
 				var list = s.Focus(s.Context.Remote);
 				Assert.Equal(2, list.ItemsCount);
-				Assert.Same(Fomatters.DateTime, list.Columns.ElementAt(3).Formatter);
+				var modified = list.Columns.ElementAt(3);
+				string Modified(DirectoryEntry e) => modified.Format(typeof(DirectoryEntry).GetProperty(modified.Member).GetValue(e));
+				Assert.Equal(new[] { true, false }, s.Context.Local.Items.Select(e => Modified(e) == "").ToArray());
 				s.Context.Remote.Open(s.Context.Remote.Items[1]);
 				RciClient.Pump(() => s.Context.Remote.Path == "/sub");
 				Assert.Equal("sub", s.Form.Controls.Find("remotePath", true).Single().Text);

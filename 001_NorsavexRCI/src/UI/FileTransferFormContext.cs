@@ -68,7 +68,7 @@ namespace Norsavex.RCI.UI
             new ListViewColumnPrototype(nameof(DirectoryEntry.Name), RESX.NameColumnCaption),
             new ListViewColumnPrototype(nameof(DirectoryEntry.StringSize), RESX.SizeColumnCaption),
             new ListViewColumnPrototype(nameof(DirectoryEntry.Description), RESX.TypeColumnCaption),
-            new ListViewColumnPrototype(nameof(DirectoryEntry.LastWriteTime), RESX.LastModifiedColumnCaption, style: new ListViewColumnStyle(formatter: Fomatters.DateTime)),
+            new ListViewColumnPrototype(nameof(DirectoryEntry.StringLastModified), RESX.LastModifiedColumnCaption),
         };
 
         public IImageProvider ImageProvider { get; } = new DirectoryEntryImageProvider();
