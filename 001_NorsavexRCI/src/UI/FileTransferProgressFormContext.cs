@@ -16,6 +16,8 @@ namespace Norsavex.RCI.UI
     {
         static readonly PropertyChangedEventArgs FileProgressChangedEventArgs = new PropertyChangedEventArgs(nameof(FileProgress));
         static readonly PropertyChangedEventArgs CurrentCaptionChangedEventArgs = new PropertyChangedEventArgs(nameof(CurrentCaption));
+        static readonly PropertyChangedEventArgs CurrentChangedEventArgs = new PropertyChangedEventArgs(nameof(Current));
+        static readonly PropertyChangedEventArgs CountChangedEventArgs = new PropertyChangedEventArgs(nameof(Count));
 
         readonly ICommandController cancel;
 
@@ -114,12 +116,17 @@ namespace Norsavex.RCI.UI
 
         /// <summary>
         /// Only ProgressChanged passes true, because only then does FileProgress change;
-        /// Initialized and CurrentChanged refresh the caption alone.
+        /// Initialized and CurrentChanged refresh the caption, Current and Count.
         /// </summary>
         void UpdateCaption(bool changed)
         {
             CurrentCaption = GetCurrentCaptionCore();
             if (changed) OnPropertyChanged(FileProgressChangedEventArgs);
+            else
+            {
+                OnPropertyChanged(CurrentChangedEventArgs);
+                OnPropertyChanged(CountChangedEventArgs);
+            }
         }
 
         void FileProgress_CanAbortChanged(object sender, EventArgs e)
