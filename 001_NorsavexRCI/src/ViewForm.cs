@@ -156,6 +156,7 @@ namespace Norsavex.RCI
          }
 
          this.image = image;
+         remoteBounds = null;
          Invalidate();
       }
 

@@ -37,14 +37,19 @@ namespace Norsavex.Tests
 		{
 			var view = new ViewForm(m => sent.Add(Wire(m))) { RemoteControl = true };
 			view.Show();
+			ShowFrame(view, frame);
+			Application.DoEvents();
+			return view;
+		}
+
+		static void ShowFrame(ViewForm view, Size frame)
+		{
 			using (var bitmap = new Bitmap(frame.Width, frame.Height))
 			using (var stream = new MemoryStream())
 			{
 				bitmap.Save(stream, ImageFormat.Png);
 				view.SetImage(Wire(new ScreenFrame(stream.ToArray())).ToImage());
 			}
-			Application.DoEvents();
-			return view;
 		}
 
 		[Fact]
@@ -64,6 +69,11 @@ namespace Norsavex.Tests
 				Assert.Equal(new[] { new Point(32767, 32767), new Point(0, 0), new Point(65371, 65535), new Point(16383, 16383) }, moves.Skip(moves.Length - 4));
 				var down = sent.OfType<MouseEvent>().Last().Button;
 				Assert.True(down.IsDown && down.Button == MouseButtons.Left);
+				// A frame of another size (the remote resolution changed) is fitted anew: 100x200
+				// shows at 200x400 from x=100.
+				ShowFrame(view, new Size(100, 200));
+				Raise(view, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 100, 200, 0));
+				Assert.Equal(new Point(0, 32767), sent.OfType<MouseEvent>().Last().Position);
 
 				// A user close only asks the remote side to end the session.
 				view.Close();
