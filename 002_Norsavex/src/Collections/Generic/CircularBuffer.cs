@@ -73,7 +73,9 @@ namespace Norsavex.Collections.Generic {
         }
 
         public void CopyTo(Array array, int index) {
-            Array.Copy(this.items, 0, array, index, this.Count);
+            int first = Math.Min(this.Count, this.capacity - Position);
+            Array.Copy(this.items, Position, array, index, first);
+            Array.Copy(this.items, 0, array, index + first, this.Count - first);
         }
 
         public int Count {
