@@ -37,9 +37,9 @@ namespace Norsavex.Collections.Generic
                 this.AcquireReaderLock();
                 try
                 {
-                    // Returns the live value collection, so enumerating it after the lock is
-                    // released is not guarded.
-                    return this.dictionary.Values;
+                    // Returns a copy of the values taken under the lock, so enumerating it after
+                    // the lock is released does not touch the inner dictionary.
+                    return new List<TValue>(this.dictionary.Values);
                 }
                 finally
                 {
@@ -55,9 +55,9 @@ namespace Norsavex.Collections.Generic
                 this.AcquireReaderLock();
                 try
                 {
-                    // Returns the live key collection, so enumerating it after the lock is
-                    // released is not guarded.
-                    return this.dictionary.Keys;
+                    // Returns a copy of the keys taken under the lock, so enumerating it after
+                    // the lock is released does not touch the inner dictionary.
+                    return new List<TKey>(this.dictionary.Keys);
                 }
                 finally
                 {
@@ -291,9 +291,9 @@ namespace Norsavex.Collections.Generic
             this.AcquireReaderLock();
             try
             {
-                // The enumerator is returned after the lock is released, so iterating it while
-                // another thread writes is unguarded.
-                return this.dictionary.GetEnumerator();
+                // The enumerator walks a copy of the entries taken under the lock, so iterating
+                // it while another thread writes does not touch the inner dictionary.
+                return new List<KeyValuePair<TKey, TValue>>(this.dictionary).GetEnumerator();
             }
             finally
             {
