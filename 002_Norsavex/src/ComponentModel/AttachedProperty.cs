@@ -70,7 +70,7 @@ namespace Norsavex.ComponentModel
         internal bool IsAllowedValue(object value)
         {
             if (value == null)
-                return this.PropertyType.IsClass || Nullable.GetUnderlyingType(this.PropertyType) != null;
+                return !this.PropertyType.IsValueType || Nullable.GetUnderlyingType(this.PropertyType) != null;
 
             return this.PropertyType.IsInstanceOfType(value);
         }
