@@ -64,9 +64,9 @@ namespace Norsavex.ComponentModel
 
 		public override bool ShouldSerializeValue(object component)
 		{
-			// Serialization follows IsDefaultValue, which is true when the store holds an explicit
-			// entry for the property.
-			return ToAttachableObject(component).IsDefaultValue(property);
+			// Serialization follows IsDefaultValue: only a value that differs from the default is
+			// persisted.
+			return !ToAttachableObject(component).IsDefaultValue(property);
 		}
 
 		public override void AddValueChanged(object component, EventHandler handler)
