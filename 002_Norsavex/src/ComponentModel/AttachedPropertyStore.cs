@@ -23,7 +23,7 @@ namespace Norsavex.ComponentModel
 		public bool IsDefaultValue(AttachedProperty property)
 		{
 			if (property == null) throw new ArgumentNullException("property");
-			return store.ContainsKey(property);
+			return !store.ContainsKey(property);
 		}
 
 		public object GetValue(AttachedProperty property)
