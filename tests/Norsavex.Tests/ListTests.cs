@@ -203,6 +203,9 @@ namespace Norsavex.Tests
                 box.SelectedItem = "b";
                 Assert.Equal(1, box.SelectedItemIndex);
                 Assert.Equal(box.GetItemBounds(0).Bottom, box.GetItemBounds(1).Top);
+                // A row removed above the selected one leaves the same item selected, one row up.
+                box.Items.Remove("a");
+                Assert.Equal(0, box.SelectedItemIndex);
             }
             finally
             {

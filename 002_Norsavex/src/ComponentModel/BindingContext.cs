@@ -356,7 +356,7 @@ namespace Norsavex.ComponentModel
 
 				// ifDefault: OneWay and TwoWay bindings are skipped when ShouldSerializeValue says
 				// the property holds a value other than its default.
-				if (ifDefault && (mode == BindingMode.OneWay || mode == BindingMode.TwoWay) && !pd.ShouldSerializeValue(this.owner))
+				if (ifDefault && (mode == BindingMode.OneWay || mode == BindingMode.TwoWay) && pd.ShouldSerializeValue(this.owner))
 				{
 					Trace.WriteLine("Can't bind property \"{0}\". It has not default value.".Fmt(prop));
 					return;
@@ -853,12 +853,15 @@ namespace Norsavex.ComponentModel
 							else
 								this.Position--;
 						}
+						else if (e.OldIndex < this.Position)
+							this.Position--;
 						break;
 					case ObservableEnumerableChangedType.MoveItem:
-						if (Equals(this.CurrentCore, e.OldItem))
-							this.Position = e.NewIndex;
+						this.Position = this.IndexOf(this.CurrentCore);
 						break;
 					case ObservableEnumerableChangedType.Reset:
+						this.CurrentCore = NullObject;
+						this.RollbackNew();
 						this.ResetFields();
 						break;
 				}
@@ -1007,6 +1010,7 @@ namespace Norsavex.ComponentModel
 
 			public int Add(object value)
 			{
+				this.RollbackNew();
 				var index = this.Count;
 				this.Insert(index, value);
 				return index;
@@ -1336,11 +1340,10 @@ namespace Norsavex.ComponentModel
 					// nothing here.
 					if (oldIndex >= 0 && oldIndex < this.list.Count)
 					{
-						// Move is done as a swap of the two slots, not a remove and insert, so
-						// only the items at newIndex and index trade places.
-						var temp = this.list[newIndex];
-						this.list[newIndex] = item;
-						this.list[index] = temp;
+						// Move is done as a remove and insert; newIndex is read against the list
+						// after the removal.
+						this.list.RemoveAt(index);
+						this.list.Insert(newIndex, item);
 					}
 				}
 
