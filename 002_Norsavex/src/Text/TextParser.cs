@@ -54,7 +54,7 @@ namespace Norsavex.Text
 				return false;
 			}
 			// Copies from the current position without moving the cursor.
-			if (this.index + count < this.length)
+			if (this.index + count <= this.length)
 			{
 				chars = new char[count];
 				this.value.CopyTo(this.index, chars, 0, count);
