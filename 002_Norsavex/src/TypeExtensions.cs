@@ -226,6 +226,7 @@ namespace Norsavex
             {
                 var format = bitmap.PixelFormat;
                 var result = new Bitmap(bitmap.Width, bitmap.Height, format);
+                if ((format & PixelFormat.Indexed) != 0) { result.Palette = bitmap.Palette; }
 
                 var rect = new Rectangle(Point.Empty, image.Size);
                 var src = bitmap.LockBits(rect, ImageLockMode.ReadOnly, format);
