@@ -19,12 +19,12 @@ namespace Norsavex.Windows.Forms
 		private readonly HierarchicalSourceChangedType type;
 
 		/// <summary>
-		/// At least one of the two nodes must be non-null; the factory methods below are the only
-		/// way to build an instance.
+		/// At least one of the two nodes must be non-null, except for a reset; the factory methods
+		/// below are the only way to build an instance.
 		/// </summary>
 		private HierarchicalSourceChangedEventArgs(object oldNode, object newNode, int? index, HierarchicalSourceChangedType type)
 		{
-			Contract.Requires(oldNode != null || newNode != null);
+			Contract.Requires(oldNode != null || newNode != null || type == HierarchicalSourceChangedType.Reset);
 
 			this.oldNode = oldNode;
 			this.newNode = newNode;
@@ -73,8 +73,7 @@ namespace Norsavex.Windows.Forms
 		} //:HierarchicalSourceChangedEventArgs CreateMove
 
 		/// <summary>
-		/// A reset with no node passes two nulls and so breaks the constructor's requirement that
-		/// one node be non-null.
+		/// A reset with no node passes two nulls and stands for a reset of the whole source.
 		/// </summary>
 		public static HierarchicalSourceChangedEventArgs CreateReset(object node = null)
 		{
