@@ -69,6 +69,7 @@ namespace Norsavex.Tests
             Assert.Equal(new LayoutSizeStrategy(3), converter.ConvertFromInvariantString("3*"));
             Assert.Equal("3*", converter.ConvertToInvariantString(new LayoutSizeStrategy(3)));
             Assert.Throws<FormatException>(() => converter.ConvertFromInvariantString("wide"));
+            Assert.Equal(new Padding(5), new Norsavex.Windows.Forms.PaddingConverter().ConvertFromString("5"));
             Assert.Throws<ArgumentOutOfRangeException>(() => ((IAddChild)new Stack()).AddChild(new System.Windows.Forms.Button()));
         }
     }

@@ -19,6 +19,7 @@ namespace Norsavex.Windows.Forms {
             // Blank text gives null rather than an empty padding.
             if (text.Length == 0) return null;
 
+            if (culture == null) culture = CultureInfo.CurrentCulture;
             // Empty entries are dropped, so "1,,2" counts as two values.
             var items = text.Split (new[] { culture.TextInfo.ListSeparator }, StringSplitOptions.RemoveEmptyEntries);
             var array = new int[items.Length];
