@@ -217,6 +217,8 @@ namespace Norsavex.Tests
             var star = (ToolStripItemSizeStrategy)converter.ConvertFromInvariantString("2*");
             Assert.Equal(new ToolStripItemSizeStrategy(2), star);
             Assert.Same(ToolStripItemSizeStrategy.Auto, converter.ConvertFromInvariantString("Auto"));
+            // The plain string overload passes no culture.
+            Assert.Equal(new ToolStripItemSizeStrategy(3), converter.ConvertFromString("3*"));
             Assert.Equal("2*", converter.ConvertToInvariantString(star));
             Assert.Equal("auto", converter.ConvertToInvariantString(ToolStripItemSizeStrategy.Auto));
         }

@@ -29,7 +29,7 @@ namespace Norsavex.Windows.Forms {
                 var s = (string) value;
                 // "auto" is matched case-insensitively under the given culture before any numeric
                 // parse.
-                if (string.Compare ("auto", s, ignoreCase: true, culture: culture) == 0)
+                if (string.Compare ("auto", s, ignoreCase: true, culture: culture ?? CultureInfo.CurrentCulture) == 0)
                     return ToolStripItemSizeStrategy.Auto;
 
                 var index = s.IndexOf ('*');
