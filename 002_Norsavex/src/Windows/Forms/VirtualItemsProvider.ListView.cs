@@ -211,7 +211,9 @@ namespace Norsavex.Windows.Forms {
                     this.converter = value;
                     // A new converter recomputes pixels from the stored em width; without either
                     // the pixel width stays as it is.
+                    float? em = this.widthInEm;
                     this.WidthInPixel = this.CalculateWidthInPixel();
+                    this.widthInEm = em;
                 }
             }
 
