@@ -93,9 +93,12 @@ namespace Norsavex.Xaml
 
             var key = new CacheKey(type, this.member);
             PropertyInfo info;
-            if (Cache.TryGetValue(key, out info))
+            lock (Cache)
             {
-                return info;
+                if (Cache.TryGetValue(key, out info))
+                {
+                    return info;
+                }
             }
 
             // Only properties declared on the type itself are found, public or not; inherited
@@ -103,7 +106,10 @@ namespace Norsavex.Xaml
             info = type.GetProperty(this.member,
                 BindingFlags.DeclaredOnly | BindingFlags.Static |
                 BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
-            Cache.Add(key, info);
+            lock (Cache)
+            {
+                Cache[key] = info;
+            }
             return info;
         }
 
