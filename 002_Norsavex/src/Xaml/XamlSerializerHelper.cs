@@ -187,13 +187,15 @@ namespace Norsavex.Xaml
 
         private void Initialize()
         {
-            // Only visible properties whose value differs from the default are written, so
+            // Only visible, non-null properties whose value differs from the default are written, so
             // unchanged values are left out of the output.
             foreach (PropertyDescriptor descriptor in TypeDescriptor.GetProperties(this.source))
             {
                 if (descriptor.SerializationVisibility != DesignerSerializationVisibility.Visible)
                     continue;
                 if (!descriptor.ShouldSerializeValue(this.source))
+                    continue;
+                if (descriptor.GetValue(this.source) == null)
                     continue;
 
                 this.Properties.Add(new XamlSerializerHelper(descriptor, this.source, this.DefaultMapping));
