@@ -15,6 +15,7 @@ namespace Norsavex.RCI.Core
 
     private readonly byte[] buffer;
     private readonly bool write;
+    private int remaining;
 
     public DumpStream(string fileName, bool write)
     {
@@ -51,12 +52,12 @@ namespace Norsavex.RCI.Core
     }
 
     /// <summary>
-    /// Each call consumes exactly one record and returns its payload length; it returns 0 once the
-    /// file is exhausted.
+    /// Each call returns the payload of one record, in pieces of at most count bytes when the
+    /// payload is longer; it returns 0 once the file is exhausted.
     /// </summary>
     public override int Read(byte[] buffer, int offset, int count)
     {
-      if (stream.Position < stream.Length)
+      if (remaining == 0 && stream.Position < stream.Length)
       {
         // Reads signature and timestamp together; the timestamp is checked but not returned to the
         // caller.
@@ -65,9 +66,16 @@ namespace Norsavex.RCI.Core
         // The 4-byte length that follows the header, little-endian on usual platforms as
         // BitConverter is.
         stream.Read(this.buffer, 0, 4);
-        var length = BitConverter.ToInt32(this.buffer, 0);
+        remaining = BitConverter.ToInt32(this.buffer, 0);
+      }
+      if (remaining > 0)
+      {
+        var length = Math.Min(count, remaining);
         if (stream.Read(buffer, offset, length) == length)
+        {
+          remaining -= length;
           return length;
+        }
         throw new InvalidOperationException("Bad stream data.");
       }
       return 0;
