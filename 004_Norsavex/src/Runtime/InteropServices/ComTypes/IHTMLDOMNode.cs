@@ -57,7 +57,7 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
 
     [DispId(-2147417059)]
     [return: MarshalAs(UnmanagedType.Interface)]
-    IHTMLDOMNode ReplaceChild([In][MarshalAs(UnmanagedType.VariantBool)] IHTMLDOMNode newChild, [In][MarshalAs(UnmanagedType.VariantBool)] IHTMLDOMNode oldChild);
+    IHTMLDOMNode ReplaceChild([In][MarshalAs(UnmanagedType.Interface)] IHTMLDOMNode newChild, [In][MarshalAs(UnmanagedType.Interface)] IHTMLDOMNode oldChild);
 
     /// <param name="fDeep">（可选的，默认为FALSE）指定是否使用该节点的后代创建副本。真是包含使用该节点的子节点创建节点副本。假，复制节点不包含该节点的子节点。</param>
     [DispId(-2147417051)]
