@@ -234,11 +234,11 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
         [DispId(-2147417030)]
         object BehaviorUrns { [return: MarshalAs(UnmanagedType.IDispatch)] get; }
         /// <summary>
-        /// Declared as string but marshaled as a VARIANT both ways, so the value crosses the
-        /// boundary wrapped in a VARIANT rather than as a plain BSTR.
+        /// Declared as string and marshaled as a BSTR both ways, so the value crosses the
+        /// boundary as a plain BSTR rather than wrapped in a VARIANT.
         /// </summary>
         [DispId(-2147417029)]
-        string TagUrn { [return: MarshalAs(UnmanagedType.Struct)] get; [param: MarshalAs(UnmanagedType.Struct)] set; }
+        string TagUrn { [return: MarshalAs(UnmanagedType.BStr)] get; [param: MarshalAs(UnmanagedType.BStr)] set; }
         [DispId(-2147412043)]
         object OnBeforeEditFocus { [TypeLibFunc(TypeLibFuncFlags.FBindable | TypeLibFuncFlags.FDisplayBind)] [return: MarshalAs(UnmanagedType.Struct)] get; [TypeLibFunc(TypeLibFuncFlags.FBindable | TypeLibFuncFlags.FDisplayBind)] [param: MarshalAs(UnmanagedType.Struct)] set; }
         /// <summary>
