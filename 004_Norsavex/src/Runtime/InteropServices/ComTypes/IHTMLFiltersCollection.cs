@@ -28,7 +28,7 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
         /// library.
         /// </summary>
         [DispId(-4)]
-        [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "")]
+        [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
         [TypeLibFunc(TypeLibFuncFlags.FRestricted | TypeLibFuncFlags.FHidden)]
         IEnumerator GetEnumerator();
 
