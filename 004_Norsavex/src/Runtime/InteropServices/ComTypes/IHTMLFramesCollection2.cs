@@ -20,7 +20,7 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
         /// </summary>
         [DispId(0)]
         [return: MarshalAs(UnmanagedType.Struct)]
-        object GetItem([In][MarshalAs(UnmanagedType.Struct)] object pvarIndex);
+        object GetItem([In][MarshalAs(UnmanagedType.Struct)] ref object pvarIndex);
 
         int Length { [DispId(1001)] get; }
     }
