@@ -19,7 +19,7 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
         /// </summary>
         [DispId(0)]
         [return: MarshalAs(UnmanagedType.Struct)]
-        object GetItem([MarshalAs(UnmanagedType.Struct), In] object pvarIndex);
+        object GetItem([MarshalAs(UnmanagedType.Struct), In] ref object pvarIndex);
 
         int Length { [DispId(1001)] get; }
 
@@ -156,7 +156,7 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
         void Blur();
 
         [DispId(1160)]
-        void Scroll([In] long x, [In] long y);
+        void Scroll([In] int x, [In] int y);
 
         IOmNavigator ClientInformation { [DispId(1161)] [return: MarshalAs(UnmanagedType.Interface)] get; }
 
