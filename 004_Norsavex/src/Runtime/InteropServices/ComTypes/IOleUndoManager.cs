@@ -15,10 +15,9 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
 	public interface IOleUndoManager
 	{
 		/// <summary>
-		/// Marshaled as an interface pointer in both directions, so the callee may replace the
-		/// caller's reference.
+		/// Marshaled as an interface pointer passed in to the callee.
 		/// </summary>
-		void Open ([In, MarshalAs(UnmanagedType.Interface)] ref IOleParentUndoUnit parentUndo);
+		void Open ([In, MarshalAs(UnmanagedType.Interface)] IOleParentUndoUnit parentUndo);
 
 		void Close ([In, MarshalAs(UnmanagedType.Interface)] IOleParentUndoUnit parentUndo, [In, MarshalAs(UnmanagedType.Bool)] bool commit);
 
