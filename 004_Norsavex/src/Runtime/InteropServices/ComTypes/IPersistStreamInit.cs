@@ -32,7 +32,7 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
 		/// </summary>
 		void Save ([In, MarshalAs(UnmanagedType.Interface)] System.Runtime.InteropServices.ComTypes.IStream pstm, [In, MarshalAs(UnmanagedType.I4)] int fClearDirty);
 
-		void GetSizeMax ([Out, MarshalAs(UnmanagedType.LPArray)] long pcbSize);
+		void GetSizeMax (out long pcbSize);
 
 		void InitNew();
 	}
