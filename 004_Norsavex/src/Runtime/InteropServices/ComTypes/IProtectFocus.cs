@@ -15,6 +15,7 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
 	{
 		bool AllowFocusChange
 		{
+			[return: MarshalAs(UnmanagedType.Bool)]
 			get;
 		}
 	}
