@@ -48,12 +48,18 @@ namespace Norsavex.Windows.Forms {
             throw new ArgumentNullException(nameof(listener));
          }
          // A listener is stored at most once; adding it twice still gives a single Changed call.
-         if (!listeners.Contains(listener)) {
-            listeners.Add(listener);
+         lock (listeners) {
+            if (!listeners.Contains(listener)) {
+               listeners.Add(listener);
+            }
          }
       }
 
-      private void RemoveChangeListenerImpl(IAppearanceChangeListener listener) => listeners.Remove(listener);
+      private void RemoveChangeListenerImpl(IAppearanceChangeListener listener) {
+         lock (listeners) {
+            listeners.Remove(listener);
+         }
+      }
 
       private void WireEvents(bool wire) {
          if (wire) {
@@ -74,7 +80,11 @@ namespace Norsavex.Windows.Forms {
       }
 
       private void OnImplChanged() {
-         foreach (IAppearanceChangeListener listener in listeners) {
+         List<IAppearanceChangeListener> snapshot;
+         lock (listeners) {
+            snapshot = new List<IAppearanceChangeListener>(listeners);
+         }
+         foreach (IAppearanceChangeListener listener in snapshot) {
             listener.Changed();
          }
       }
