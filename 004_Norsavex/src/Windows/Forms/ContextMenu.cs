@@ -107,7 +107,7 @@ namespace Norsavex.Windows.Forms
 
                     try
                     {
-                        Items.Insert(index, ctl);
+                        Items.Insert(Math.Min(index, Items.Count), ctl);
                     }
                     finally
                     {
