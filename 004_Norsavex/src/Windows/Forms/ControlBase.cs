@@ -730,7 +730,7 @@ namespace Norsavex.Windows.Forms
 				if (rectangle.Contains(e.Location))
 					OnMouseMoveImpl(e);
 				else
-					OnMouseLeaveImpl(e);
+					OnMouseLeave(e);
 			}
 			else
 				OnMouseMoveImpl(e);
