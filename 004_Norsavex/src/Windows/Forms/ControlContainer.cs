@@ -153,9 +153,11 @@ public class ControlContainer : ControlBase, IItem, ILayoutOwner, IAddChild<Item
     {
         base.OnPaddingChanged(e);
 
-        // This requires the item group to exist, so padding must not change before Initialize has
-        // run.
-        itemGroup.Padding = Padding;
+        // Before Initialize has run there is no item group; it takes the current padding when
+        // created.
+        if (itemGroup != null) {
+            itemGroup.Padding = Padding;
+        }
     }
 
     protected override void BeginInitCore()
