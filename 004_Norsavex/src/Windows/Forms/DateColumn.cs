@@ -38,10 +38,22 @@ namespace Norsavex.Windows.Forms
             public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, TypeConverter formattedValueTypeConverter, TypeConverter valueTypeConverter)
             {
                 DateTime date;
+                // Empty text clears the cell when its property takes null, and otherwise keeps the
+                // stored value like unparseable text.
+                if (string.IsNullOrWhiteSpace(formattedValue?.ToString()))
+                    return AcceptsNull() ? null : GetValue(RowIndex);
                 // Unparseable text keeps the stored value instead of raising a data error.
                 if (!DateTime.TryParse(formattedValue.ToString(), out date))
                     return GetValue(RowIndex);
                 return date;
+            }
+
+            private bool AcceptsNull()
+            {
+                var conn = (DataGridView as GridView)?.Connection;
+                var item = conn != null && RowIndex >= 0 && RowIndex < conn.Count ? conn[RowIndex] : null;
+                var property = item == null ? null : TypeDescriptor.GetProperties(item).Find(OwningColumn.DataPropertyName, false);
+                return property != null && (!property.PropertyType.IsValueType || Nullable.GetUnderlyingType(property.PropertyType) != null);
             }
 
             public override void DetachEditingControl()
