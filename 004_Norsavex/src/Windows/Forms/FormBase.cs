@@ -91,11 +91,12 @@ namespace Norsavex.Windows.Forms
 			
 			/// <summary>
 			/// The call begun by BeginInvoke is uncounted before waiting for its result. If a close
-			/// was requested meanwhile, the form is closed after the result is taken.
+			/// was requested meanwhile and no counted call remains, the form is closed after the
+			/// result is taken.
 			/// </summary>
 			public object EndInvoke(IAsyncResult result)
 			{
-				if (closeRequest == 0)
+				if (result != null)
 				{
 					Interlocked.Decrement(ref invokeCount);
 					try
@@ -105,7 +106,7 @@ namespace Norsavex.Windows.Forms
 					}
 					finally
 					{
-						if (closeRequest != 0)
+						if (invokeCount == 0 && closeRequest != 0)
 							this.form.Invoke(new Action(this.form.Close));
 					}
 			}
@@ -149,8 +150,8 @@ namespace Norsavex.Windows.Forms
 
 			/// <summary>
 			/// Raises the close flag before reading the count, and returns true only when no
-			/// counted call is in flight. From then on, BeginInvoke, Invoke and EndInvoke run
-			/// nothing and return null.
+			/// counted call is in flight. From then on, BeginInvoke and Invoke run nothing and
+			/// return null.
 			/// </summary>
 			public bool RequestClose()
 			{
