@@ -705,6 +705,11 @@ namespace Norsavex.Windows.Forms
 					fakeColumn.Dispose();
 					fakeColumn = null;
 				}
+
+				if (disposing)
+				{
+					WireConnectionEvents(false);
+				}
 			}
 			finally
 			{
@@ -1020,11 +1025,11 @@ namespace Norsavex.Windows.Forms
 			// value set explicitly.
 			base.AllowUserToAddRows = allowUserToAddRows != false && !conn.IsReadOnly && conn.SupportNew && conn.SupportInsert;
 			base.AllowUserToDeleteRows = allowUserToDeleteRows != false && conn.SupportRemove;
-			// Unlike the two lines above, this goes through the ReadOnly property. When the value
-			// differs, the computed result is stored in readOnly as if it had been set explicitly.
-			ReadOnly = readOnly == true || conn.IsReadOnly;
+			// Like the two lines above, the base setter is written directly, so readOnly keeps
+			// only the value set explicitly.
+			base.ReadOnly = readOnly == true || conn.IsReadOnly;
 			// Read-only grids select whole rows, and editable grids select single cells.
-			SelectionMode = ReadOnly ? SelectionMode.FullRowSelect : SelectionMode.CellSelect;
+			SelectionMode = base.ReadOnly ? SelectionMode.FullRowSelect : SelectionMode.CellSelect;
 		}
 
 		private IEnumerablePropertyConnection GetConectionFromBindings()
