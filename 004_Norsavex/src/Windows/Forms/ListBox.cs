@@ -588,10 +588,13 @@ namespace Norsavex.Windows.Forms
 			var itemTop = index * itemHeight - ScrollView.GetPositionY(scrollView, true);
 			var clientBounds = ClientRectangle;
 
-			// This early return also skips base.InsertListItem for rows inserted below the visible
-			// area.
+			// Rows inserted below the visible area skip invalidation but still reach
+			// base.InsertListItem.
 			if (itemTop > clientBounds.Height)
+			{
+				base.InsertListItem(index, item);
 				return;
+			}
 
 			if (itemTop > 0)
 				clientBounds.Y = itemTop;
@@ -631,10 +634,13 @@ namespace Norsavex.Windows.Forms
 			{
 				var itemTop = index * itemHeight - offsetY;
 
-				// This early return also skips base.RemoveListItem for rows removed below the
-				// visible area.
+				// Rows removed below the visible area skip invalidation but still reach
+				// base.RemoveListItem.
 				if (itemTop > clientBounds.Height)
+				{
+					base.RemoveListItem(index, item);
 					return;
+				}
 
 				if (itemTop > 0)
 					clientBounds.Y = itemTop;
