@@ -189,6 +189,22 @@ namespace Norsavex.Tests
             {
                 view.FindForm().Dispose();
             }
+
+            // Deselecting a row leaves the rows below it selected as they were.
+            var items = provider.Items.Take(10).ToList();
+            var plain = new ListView { ColumnsSource = view.ColumnsSource, ItemsSource = items };
+            Host(plain, new Size(300, 200));
+            try
+            {
+                plain.SelectItems(new Range(2));
+                plain.SelectedItems.Add(items[5]);
+                plain.SelectedItems.Remove(items[2]);
+                Assert.Equal(new[] { 5 }, plain.SelectionIndices);
+            }
+            finally
+            {
+                plain.FindForm().Dispose();
+            }
         }
 
         [Fact]

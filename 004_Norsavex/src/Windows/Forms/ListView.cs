@@ -1505,7 +1505,7 @@ namespace Norsavex.Windows.Forms
 
             public bool RemoveFromSelection(int index)
             {
-                return RemoveFromSelection(new Range(index));
+                return selected.RemoveAndCoerce(new Range(index));
             }
 
             public bool RemoveFromSelection(Range range)
@@ -1687,7 +1687,11 @@ namespace Norsavex.Windows.Forms
                             Checked.Clear();
                             foreach (var item in checkStateProvider)
                             {
-                                AddToChecked(provider.IndexOf(item));
+                                var index = provider.IndexOf(item);
+                                if (0 <= index && index < provider.Count)
+                                {
+                                    AddToChecked(index);
+                                }
                             }
                         }
                     }
@@ -1833,12 +1837,25 @@ namespace Norsavex.Windows.Forms
 
                 public bool Remove(Range range)
                 {
+                    return RemoveCore(range, false);
+                }
+
+                public bool RemoveAndCoerce(Range range)
+                {
+                    return RemoveCore(range, true);
+                }
+
+                private bool RemoveCore(Range range, bool coerce)
+                {
                     if (Node.IntersectsWith(node, range))
                     {
                         node = Node.Remove(node, range);
-                        // Indices after the removed span are shifted down, so removing a row also
-                        // renumbers the items below it.
-                        node = Node.CoerceIndices(node, range.From, range.To - range.From + 1);
+                        // When rows are removed, indices after the removed span are shifted down,
+                        // so the items below keep their state.
+                        if (coerce)
+                        {
+                            node = Node.CoerceIndices(node, range.From, range.To - range.From + 1);
+                        }
                         store.InvalidateItems(Range.Intersect(range, store.ViewRange));
                         RaiseChangedEvent();
                         return true;
