@@ -57,8 +57,8 @@ namespace Norsavex.Windows.Forms {
         /// </summary>
         public MaskedTextBox() {
             pattern = PatternDefault;
-            // Builds the initial mask from the empty pattern; with no handle yet SyncText does
-            // nothing, so the text is pushed later from OnHandleCreated.
+            // Builds the initial mask from the empty pattern; with no handle yet SyncText only
+            // updates Value, so the text is pushed later from OnHandleCreated.
             OnPatternChanged();
         }
 
@@ -118,7 +118,14 @@ namespace Norsavex.Windows.Forms {
                     if(IsFullMatch(value)) {
                         // Replaces the whole mask range: all inputs are cleared first, then the
                         // characters are placed from position 0.
-                        this.InsertText(value, new TextRange(0, this.mask.Length));
+                        var range = new TextRange(0, this.mask.Length);
+                        if(this.IsReadOnly) {
+                            if(this.ClearImpl(range) | this.Insert(0, value, out _)) {
+                                SyncText();
+                            }
+                        } else {
+                            this.InsertText(value, range);
+                        }
                     } else {
                         // A non-matching value does not change the displayed text or Value; it is
                         // only kept for a later Pattern change.
@@ -255,20 +262,20 @@ namespace Norsavex.Windows.Forms {
                 this.allowSetText = true;
                 try {
                     base.Text = this.mask.ToString(Prompt);
-                    // Value is null until every required input is filled. With IsValueFormatted
-                    // off only input characters are kept, and unfilled optional inputs become
-                    // spaces. Example: pattern "00-00" filled with 1,2,3,4 gives "1234", or
-                    // "12-34" with the flag on.
-                    SyncValue(
-                        this.mask.IsFullFill
-                        ? this.mask.ToString(' ', withLiteral: this.IsValueFormatted)
-                        : null
-                    );
                 }
                 finally {
                     this.allowSetText = false;
                 }
             }
+            // Value is null until every required input is filled. With IsValueFormatted
+            // off only input characters are kept, and unfilled optional inputs become
+            // spaces. Example: pattern "00-00" filled with 1,2,3,4 gives "1234", or
+            // "12-34" with the flag on.
+            SyncValue(
+                this.mask.IsFullFill
+                ? this.mask.ToString(' ', withLiteral: this.IsValueFormatted)
+                : null
+            );
         }
 
         private void SyncValue(string text) {
@@ -651,7 +658,7 @@ namespace Norsavex.Windows.Forms {
                     return null;
                 }
 
-                var textRange = range ?? new TextRange(0, this.placements.Length);
+                var textRange = range.HasValue ? ToPlacementRange(range.Value, prompt) : new TextRange(0, this.placements.Length);
 
                 var builder = new StringBuilder();
 
@@ -664,6 +671,28 @@ namespace Norsavex.Windows.Forms {
                     }
                 }
                 return builder.ToString();
+            }
+
+            /// <summary>
+            /// Maps a range of displayed text positions to placement indexes; a literal may be
+            /// shown as several characters.
+            /// </summary>
+            private TextRange ToPlacementRange(TextRange range, Char prompt) {
+                var strPrompt = new String(prompt, 1);
+                var start = this.placements.Length;
+                var end = this.placements.Length;
+                var offset = 0;
+                for(int i = 0; i < this.placements.Length; i++) {
+                    offset += this.placements[i].ToString(strPrompt).Length;
+                    if(start > i && range.Start < offset) {
+                        start = i;
+                    }
+                    if(range.End <= offset) {
+                        end = i + 1;
+                        break;
+                    }
+                }
+                return new TextRange(start, Math.Max(start, end));
             }
 
             public static Mask Parse(string pattern) {
