@@ -27,6 +27,7 @@ namespace Norsavex.Windows.Forms
 
 		private readonly Timer timer;
 		private readonly EditorCache editorCache;
+		private volatile bool disposed;
 
 		public OptionFormContext(string caption, Icon icon, Option root, IServiceProvider serviceProvider)
 		{
@@ -114,6 +115,7 @@ namespace Norsavex.Windows.Forms
 
 		private void ChangedEditor()
 		{
+			if (this.disposed) { return; }
 			var option = this.current as Option;
 			if (option == null)
 			{
@@ -127,6 +129,7 @@ namespace Norsavex.Windows.Forms
 
 		private void Callback(Object state)
 		{
+			if (this.disposed) { return; }
 			var context = ServiceProvider.GetService<ISynchronizeInvoke>(this.serviceProvider);
 			if (context.InvokeRequired)
 			{
@@ -144,6 +147,7 @@ namespace Norsavex.Windows.Forms
 			// objects.
 			if (!disposing)
 				return;
+			this.disposed = true;
 			this.timer.Dispose();
 			this.editorCache.Dispose();
 		}
