@@ -107,6 +107,12 @@ namespace Norsavex.Tests
 				Assert.True(combo.Width > combo.GetPreferredSize(Size.Empty).Width);
 				// The bar keeps room for its overflow button only while something overflows.
 				Assert.Equal(bar.Width - bar.Padding.Horizontal - (bar.OverflowButton.Visible ? 16 : 0), combo.Bounds.Right + combo.Margin.Right);
+				// An item's margins come on top of its width.
+				var open = bar.Items[0];
+				open.Margin = new Padding(3, 1, 3, 2);
+				bar.PerformLayout();
+				Assert.Equal(open.GetPreferredSize(Size.Empty).Width, open.Width);
+				Assert.Equal(bar.Width - bar.Padding.Horizontal - (bar.OverflowButton.Visible ? 16 : 0), combo.Bounds.Right + combo.Margin.Right);
 			}
 		}
 

@@ -708,7 +708,7 @@ namespace Norsavex.Windows.Forms {
                 ToolStripItemCollection items = owner.Items;
                 bool hasOverflow = false;
                 foreach (ToolStripItem item in items) {
-                    Size itemPreferredSize = item.GetPreferredSize(Size.Empty);
+                    Size itemPreferredSize = item.GetPreferredSize(Size.Empty) + item.Margin.Size;
                     ToolStripItemSizeStrategy itemLayoutStrategy = (item as IToolStripItem)?.SizeStrategy;
                     itemLayoutStrategy = itemLayoutStrategy ?? ToolStripItemSizeStrategy.Auto;
                     if (item.Overflow != ToolStripItemOverflow.Always) {
