@@ -140,9 +140,9 @@ namespace Norsavex.Windows.Forms
             {
                 get
                 {
-                    // An indeterminate box is drawn as a pressed button by adding both pressed
+                    // A checked or indeterminate box is drawn as a pressed button by adding both pressed
                     // flags to its real state.
-                    if (box.CheckState == ThreeState.Indeterminate)
+                    if (box.CheckState == ThreeState.First || box.CheckState == ThreeState.Indeterminate)
                     {
                         // Visualize using MousePressed and KeyPressed states, which look like a pressed in (right) state.
                         return box.State | ButtonState.KeyPressed | ButtonState.MousePressed;
