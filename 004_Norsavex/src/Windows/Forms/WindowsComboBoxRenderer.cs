@@ -386,9 +386,9 @@ namespace Norsavex.Windows.Forms {
 
         private class ClassicPartRenderer : IPartRenderer {
             bool IPartRenderer.ShouldInvalidate(ComboBoxState changed, ComboBoxStyle style) {
-                // Hover never changes the classic look, so only press, open and focus changes
-                // repaint.
-                return changed.IsPressed || changed.IsOpened || changed.IsFocused;
+                // Hover never changes the classic look, so only press, open, focus and disabled
+                // changes repaint.
+                return changed.IsPressed || changed.IsOpened || changed.IsFocused || changed.IsDisabled;
             }
 
             void IPartRenderer.RenderBackground(DrawingContext drawingContext, IComboBox comboBox) {
