@@ -94,7 +94,7 @@ namespace Norsavex.Windows.Forms
             {
                 // A change only in the filter button's hot state does not repaint, since the
                 // classic button looks the same there.
-                return !changed.IsFilterHot;
+                return changed != ListViewHeaderState.FilterHot;
             }
 
             /// <summary>
