@@ -91,7 +91,7 @@ namespace Norsavex.Windows.Forms
             bool IListViewPartRenderer.ShouldHeaderInvalidate(ListViewHeaderState changed)
             {
                 // A change only in the filter button's hot state does not repaint.
-                return !changed.IsFilterHot;
+                return changed != ListViewHeaderState.FilterHot;
             }
 
             /// <summary>
