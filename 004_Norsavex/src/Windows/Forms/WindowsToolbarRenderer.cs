@@ -71,11 +71,11 @@ namespace Norsavex.Windows.Forms
                 {
                     if (state.IsHot || state.IsMousePressed)
                     {
-                        // Hot draws a raised border (light top-left, dark bottom-right); pressed
-                        // without hover swaps the pens to look sunken. When both are set, hot wins
-                        // and the border is raised.
-                        Pen topLeftPen = state.IsHot ? SystemPens.ButtonHighlight : SystemPens.ButtonShadow;
-                        Pen bottomRightPen = state.IsHot ? SystemPens.ButtonShadow : SystemPens.ButtonHighlight;
+                        // Hot draws a raised border (light top-left, dark bottom-right), as does
+                        // pressed without hover; pressed while hot swaps the pens to look sunken,
+                        // matching the styled renderer.
+                        Pen topLeftPen = state.IsMousePressed && state.IsHot ? SystemPens.ButtonShadow : SystemPens.ButtonHighlight;
+                        Pen bottomRightPen = state.IsMousePressed && state.IsHot ? SystemPens.ButtonHighlight : SystemPens.ButtonShadow;
 
                         Rectangle rect = drawingContext.Rect;
 
