@@ -41,7 +41,7 @@ namespace Norsavex.Runtime.InteropServices.ComTypes {
         /// </summary>
         [DispId(0)]
         [return: MarshalAs(UnmanagedType.Struct)]
-        object Item([In][MarshalAs(UnmanagedType.Struct)] object pvarIndex);
+        object Item([In][MarshalAs(UnmanagedType.Struct)] ref object pvarIndex);
     }
 
     [ComImport]
