@@ -45,11 +45,11 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
 		string Id { [return: MarshalAs(UnmanagedType.BStr)] get; }
 
 		/// <summary>
-		/// The index is declared as a C# long, which is 64-bit, while AddRule and RemoveImport take
-		/// int; a default of -1 asks the browser to append at the end.
+		/// The index is an int, like AddRule's and RemoveImport's; a default of -1 asks the browser
+		/// to append at the end.
 		/// </summary>
 		[DispId(1009)]
-		int AddImport([In][MarshalAs(UnmanagedType.BStr)] string bstrUrl, [In] long lIndex = -1L);
+		int AddImport([In][MarshalAs(UnmanagedType.BStr)] string bstrUrl, [In] int lIndex = -1);
 
 		/// <summary>
 		/// Returns the index the rule landed at; -1 appends after the last rule.
