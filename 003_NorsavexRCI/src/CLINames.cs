@@ -2,6 +2,8 @@ namespace Norsavex.RCI
 {
   /// <summary>
   /// Command-line switch names shared between the service and application modes.
+  /// Each value must match the text parsed from the arguments, so renaming one breaks existing
+  /// launch commands.
   /// </summary>
   static class CLINames
   {
