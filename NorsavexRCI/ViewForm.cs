@@ -15,7 +15,7 @@ namespace Norsavex.RCI
       private Rectangle? remoteBounds;
       private readonly Action<Message> send;
       private bool isFullScreen;
-      private RestorInfo restore;
+      private RestoreInfo restore;
       private IntPtr nextHook;
       private NativeMethods.HookProc hookProc;
       private bool active;
@@ -168,7 +168,7 @@ namespace Norsavex.RCI
          {
             // For a maximized window RestoreBounds is saved, because Bounds would be the maximized
             // size and restoring it would not bring back the normal size.
-            restore = new RestorInfo
+            restore = new RestoreInfo
                       {
                          WindowState = WindowState,
                          Bounds =
@@ -192,7 +192,7 @@ namespace Norsavex.RCI
          }
       }
 
-      private class RestorInfo
+      private class RestoreInfo
       {
          public FormWindowState WindowState { get; set; }
 

@@ -53,7 +53,7 @@ namespace Norsavex.Example
         public void OnAfterLabelEditing(object sender, AfterLabelEditingEventArgs e)
         {
             if (e.Context == EndLabelEditContext.Commit && e.Item != null)
-                ((ListView)sender).Acessor.Set(e.Item, e.Member, e.Text);
+                ((ListView)sender).Accessor.Set(e.Item, e.Member, e.Text);
         }
     }
 

@@ -315,18 +315,18 @@ namespace Norsavex.Tests
         public void GridViewEscapeGivesTheOldValueBackAndLeavesNoEditor() => Assert.Equal("Ann", EditCellAndPress("Anna", Keys.Escape));
 
         [Fact]
-        public void ObjectAcessorConvertsAndRefusesWhatItCannotWrite()
+        public void ObjectAccessorConvertsAndRefusesWhatItCannotWrite()
         {
-            var acessor = new ObjectAcessor();
+            var accessor = new ObjectAccessor();
             var item = new Item();
-            acessor.Set(item, "Age", "41");
-            Assert.Equal(41, acessor.Get(item, "Age"));
-            Assert.Same(item, acessor.Get(item, null));
-            Assert.True(acessor.IsReadOnly(item, "Fixed"));
-            Assert.True(acessor.IsReadOnly(item, "Missing"));
-            Assert.False(acessor.IsReadOnly(item, "Name"));
-            Assert.Throws<InvalidOperationException>(() => acessor.Set(item, "Fixed", "y"));
-            Assert.Throws<ArgumentException>(() => acessor.Get(item, "Missing"));
+            accessor.Set(item, "Age", "41");
+            Assert.Equal(41, accessor.Get(item, "Age"));
+            Assert.Same(item, accessor.Get(item, null));
+            Assert.True(accessor.IsReadOnly(item, "Fixed"));
+            Assert.True(accessor.IsReadOnly(item, "Missing"));
+            Assert.False(accessor.IsReadOnly(item, "Name"));
+            Assert.Throws<InvalidOperationException>(() => accessor.Set(item, "Fixed", "y"));
+            Assert.Throws<ArgumentException>(() => accessor.Get(item, "Missing"));
         }
     }
 }

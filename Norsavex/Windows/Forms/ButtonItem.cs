@@ -10,7 +10,7 @@ using Norsavex.Drawing;
 namespace Norsavex.Windows.Forms
 {
     [ToolStripItemDesignerAvailability(ToolStripItemDesignerAvailability.ToolStrip)]
-    public sealed class ButtonItem : ToolStripButton, IRendereableItem, IItemSourceConsumer, IToolStripItem
+    public sealed class ButtonItem : ToolStripButton, IRenderableItem, IItemSourceConsumer, IToolStripItem
     {
         private const ToolStripItemDisplayStyle DisplayStyleDefault = ToolStripItemDisplayStyle.Image;
 
@@ -583,9 +583,9 @@ namespace Norsavex.Windows.Forms
 
         #endregion
 
-        #region IRendereableItem Members
+        #region IRenderableItem Members
 
-        IButtonItemRenderer IRendereableItem.Renderer
+        IButtonItemRenderer IRenderableItem.Renderer
         {
             get { return CustomRenderer; }
         }

@@ -16,7 +16,7 @@ namespace Norsavex.Windows.Forms
 /// and the observable list in ItemsSource. Layout-affecting changes are reported to the host.
 /// </summary>
 [ToolStripItemDesignerAvailability(ToolStripItemDesignerAvailability.ToolStrip)]
-public sealed class DropButtonItem : ToolStripDropDownButton, IRendereableItem, IItemSourceConsumer, IToolStripItem, IAddChild<ToolStripMenuItem>, IAddChild, IAddChild<ToolStripSeparator>
+public sealed class DropButtonItem : ToolStripDropDownButton, IRenderableItem, IItemSourceConsumer, IToolStripItem, IAddChild<ToolStripMenuItem>, IAddChild, IAddChild<ToolStripSeparator>
 {
 private const ToolStripItemDisplayStyle DisplayStyleDefault = ToolStripItemDisplayStyle.Image;
 private DropButtonItemSource source;
@@ -420,9 +420,9 @@ return Enabled && StripHelper.ProcessShortcut(DropDownItems, keyData);
 
 #endregion
 
-#region IRendereableItem Members
+#region IRenderableItem Members
 
-IButtonItemRenderer IRendereableItem.Renderer
+IButtonItemRenderer IRenderableItem.Renderer
 {
 get { return CustomRenderer; }
 }

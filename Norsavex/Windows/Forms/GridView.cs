@@ -61,7 +61,7 @@ namespace Norsavex.Windows.Forms
 		private readonly IBindingCollection bindings = new BindingCollection();
 		private readonly ObservableList<object> items;
 		private readonly IEnumerablePropertyConnection defaultConnection;
-		private readonly ObjectAcessor objectAcessor = new ObjectAcessor();
+		private readonly ObjectAccessor objectAccessor = new ObjectAccessor();
 
 		private Hashtable brushes = new Hashtable(10);
 		private object itemsSource;
@@ -614,7 +614,7 @@ namespace Norsavex.Windows.Forms
 			if (item != null)
 			{
 				var column = Columns[e.ColumnIndex];
-				e.Cancel = objectAcessor.IsReadOnly(item, column.DataPropertyName);
+				e.Cancel = objectAccessor.IsReadOnly(item, column.DataPropertyName);
 			}
 		}
 
@@ -811,7 +811,7 @@ namespace Norsavex.Windows.Forms
 			if (item != null)
 			{
 				var column = Columns[e.ColumnIndex];
-				e.Value = objectAcessor.Get(item, column.DataPropertyName);
+				e.Value = objectAccessor.Get(item, column.DataPropertyName);
 			}
 			else
 			{
@@ -831,7 +831,7 @@ namespace Norsavex.Windows.Forms
 			if (item != null)
 			{
 				var column = Columns[e.ColumnIndex];
-				objectAcessor.Set(item, column.DataPropertyName, e.Value);
+				objectAccessor.Set(item, column.DataPropertyName, e.Value);
 			}
 		}
 

@@ -327,14 +327,14 @@ namespace Norsavex.Windows.Forms
         }
 
         /// <summary>
-        /// Gets the acessor.
+        /// Gets the accessor.
         /// </summary>
-        /// <value>The acessor.</value>
-        public ObjectAcessor Acessor
+        /// <value>The accessor.</value>
+        public ObjectAccessor Accessor
         {
             get
             {
-                return store.Acessor;
+                return store.Accessor;
             }
         }
 
@@ -1260,7 +1260,7 @@ namespace Norsavex.Windows.Forms
             public ItemsStore(ListView owner)
             {
                 this.owner = owner;
-                acessor = new ObjectAcessor();
+                accessor = new ObjectAccessor();
                 selected = new ItemCollection(this, NotifySelectionChanged, SelectedToken);
                 @checked = new ItemCollection(this, NotifyCheckedChanged, CheckedToken);
                 defaultProvider = new ItemsProvider(owner.ListItems);
@@ -1271,14 +1271,14 @@ namespace Norsavex.Windows.Forms
             #region Public Properties
 
             /// <summary>
-            /// Gets the acessor.
+            /// Gets the accessor.
             /// </summary>
-            /// <value>The acessor.</value>
-            public ObjectAcessor Acessor
+            /// <value>The accessor.</value>
+            public ObjectAccessor Accessor
             {
                 get
                 {
-                    return acessor;
+                    return accessor;
                 }
             }
 
@@ -1453,7 +1453,7 @@ namespace Norsavex.Windows.Forms
 
             public ListViewItem CreateListViewItem(object item)
             {
-                return new ListViewItem(item, acessor, owner);
+                return new ListViewItem(item, accessor, owner);
             }
 
             public ListViewItemState GetItemState(int index)
@@ -3051,7 +3051,7 @@ namespace Norsavex.Windows.Forms
                         private readonly EnumeratorBuilder owner;
                         private readonly object token;
                         private readonly Action<Node, IEnumerable<object>> completed;
-                        private readonly RequestItemsProvider acessor;
+                        private readonly RequestItemsProvider accessor;
                         private readonly Node indices;
                         private readonly object[] data;
                         private bool aborted;
@@ -3063,7 +3063,7 @@ namespace Norsavex.Windows.Forms
                         {
                             this.owner = owner;
                             this.token = token;
-                            acessor = new RequestItemsProvider(provider, DoLoadData);
+                            accessor = new RequestItemsProvider(provider, DoLoadData);
                             // There is one slot per selected index, so the array length equals
                             // Node.Count. For [2..4] -> [7..7], that is 4.
                             data = new object[Node.Count(indices)];
@@ -3098,7 +3098,7 @@ namespace Norsavex.Windows.Forms
                                 while (rangeIndex <= to && fsync && !aborted)
                                 {
                                     object val;
-                                    if (acessor.TryGetItem(rangeIndex, out val))
+                                    if (accessor.TryGetItem(rangeIndex, out val))
                                     {
                                         data[dataIndex++] = val;
                                         rangeIndex++;
@@ -3111,7 +3111,7 @@ namespace Norsavex.Windows.Forms
 
                                 if (aborted)
                                 {
-                                    acessor.Cleanup();
+                                    accessor.Cleanup();
                                     return;
                                 }
                                 else if (fsync)
@@ -3136,7 +3136,7 @@ namespace Norsavex.Windows.Forms
                                 owner.BuildCompleted(token);
                                 completed(indices, new EnumerableImpl(data));
                             }
-                            acessor.Cleanup();
+                            accessor.Cleanup();
                         }
 
                         #region RequestItemsProvider
@@ -3306,7 +3306,7 @@ namespace Norsavex.Windows.Forms
             #region Fields
 
             private readonly ListView owner;
-            private readonly ObjectAcessor acessor;
+            private readonly ObjectAccessor accessor;
             private readonly ItemCollection selected;
             private readonly ItemCollection @checked;
             private readonly IItemsProvider defaultProvider;
@@ -7033,17 +7033,17 @@ namespace Norsavex.Windows.Forms
             #region Constants and Fields
 
             private ListViewItemState state;
-            private readonly ObjectAcessor acessor;
+            private readonly ObjectAccessor accessor;
             private readonly ListView owner;
 
             #endregion Constants and Fields
 
             #region Constructors and Destructors
 
-            public ListViewItem(object obj, ObjectAcessor acessor, ListView owner)
+            public ListViewItem(object obj, ObjectAccessor accessor, ListView owner)
                 : base(obj)
             {
-                this.acessor = acessor ?? throw new ArgumentNullException("acessor");
+                this.accessor = accessor ?? throw new ArgumentNullException("accessor");
                 state = ListViewItemState.Normal;
                 this.owner = owner;
                 CheckState = ThreeState.No;
@@ -7127,7 +7127,7 @@ namespace Norsavex.Windows.Forms
             {
                 var obj = Obj;
                 // Rows with no object show null values instead of failing.
-                return obj == null ? null : acessor.Get(obj, column.Member);
+                return obj == null ? null : accessor.Get(obj, column.Member);
             }
 
             public ICheckBox ToCheckBox()

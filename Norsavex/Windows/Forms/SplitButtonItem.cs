@@ -14,7 +14,7 @@ namespace Norsavex.Windows.Forms {
     /// Command and Source each refuse to be set while the other is non-null.
     /// </summary>
     [ToolStripItemDesignerAvailability(ToolStripItemDesignerAvailability.ToolStrip)]
-    public sealed class SplitButtonItem : WF.ToolStripSplitButton, IRendereableItem, IItemSourceConsumer, IToolStripItem, Norsavex.Xaml.IAddChild<ToolStripMenuItem>, Norsavex.Xaml.IAddChild, Norsavex.Xaml.IAddChild<ToolStripSeparator> {
+    public sealed class SplitButtonItem : WF.ToolStripSplitButton, IRenderableItem, IItemSourceConsumer, IToolStripItem, Norsavex.Xaml.IAddChild<ToolStripMenuItem>, Norsavex.Xaml.IAddChild, Norsavex.Xaml.IAddChild<ToolStripSeparator> {
         private const Keys ShortcutKeysDefault = Keys.None;
         private const ToolStripItemDisplayStyle DisplayStyleDefault = ToolStripItemDisplayStyle.Image;
         /// <summary>
@@ -458,11 +458,11 @@ namespace Norsavex.Windows.Forms {
             }
         }
 
-        #region IRendereableItem
+        #region IRenderableItem
 
-        IButtonItemRenderer IRendereableItem.Renderer { get { return CustomRenderer; } }
+        IButtonItemRenderer IRenderableItem.Renderer { get { return CustomRenderer; } }
 
-        #endregion //IRendereableItem
+        #endregion //IRenderableItem
 
         #region IItemSourceConsumer
 

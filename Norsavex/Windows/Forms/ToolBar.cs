@@ -809,9 +809,9 @@ namespace Norsavex.Windows.Forms {
             }
 
             protected override void OnRenderItemImage(ToolStripItemImageRenderEventArgs e) {
-                IRendereableItem rendereable = e.Item as IRendereableItem;
-                if (rendereable != null) {
-                    RenderButtonItem(e, e.Item, rendereable);
+                IRenderableItem renderableItem = e.Item as IRenderableItem;
+                if (renderableItem != null) {
+                    RenderButtonItem(e, e.Item, renderableItem);
                 } else {
                     base.OnRenderItemImage(e);
                 }
@@ -852,7 +852,7 @@ namespace Norsavex.Windows.Forms {
 
             #region Private Methods
 
-            private void RenderButtonItem(ToolStripItemImageRenderEventArgs e, ToolStripItem item, IRendereableItem rendereable) {
+            private void RenderButtonItem(ToolStripItemImageRenderEventArgs e, ToolStripItem item, IRenderableItem renderableItem) {
                 Rectangle imageRectangle = e.ImageRectangle;
                 Size glyphSize = GetButtonItemGlyphSize(e);
                 Rectangle contentRectangle = item.ContentRectangle;
@@ -886,7 +886,7 @@ namespace Norsavex.Windows.Forms {
                 }                            
                 ToolStripItemImageRenderEventArgs imageRenderEventArgs
                     = new ToolStripItemImageRenderEventArgs(e.Graphics, item, e.Image, itemImageRectangle);
-                (rendereable.Renderer ?? this).RenderItemImage(imageRenderEventArgs);
+                (renderableItem.Renderer ?? this).RenderItemImage(imageRenderEventArgs);
             }
 
             void IButtonItemRenderer.RenderItemImage(ToolStripItemImageRenderEventArgs e) {

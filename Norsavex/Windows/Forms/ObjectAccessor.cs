@@ -8,7 +8,7 @@ namespace Norsavex.Windows.Forms
 	/// Reads, writes and tells the read-only state of an object's member by name, through the
 	/// object's property descriptors. An empty member names the object itself.
 	/// </summary>
-	public sealed class ObjectAcessor
+	public sealed class ObjectAccessor
 	{
 		private readonly Dictionary<Type, PropertyDescriptorCollection> cache =
 			new Dictionary<Type, PropertyDescriptorCollection>();

@@ -3,7 +3,7 @@ namespace Norsavex.RCI.UI
     using System;
     using Norsavex.ComponentModel;
 
-    public static class Fomatters
+    public static class Formatters
     {
         class DateTimeFormatter : IFormatter
         {

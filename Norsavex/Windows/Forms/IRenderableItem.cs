@@ -3,7 +3,7 @@ namespace Norsavex.Windows.Forms
     /// <summary>
     /// An item drawn by its own renderer.
     /// </summary>
-    public interface IRendereableItem
+    public interface IRenderableItem
     {
         IButtonItemRenderer Renderer { get; }
     }
