@@ -28,7 +28,7 @@ namespace Norsavex
         /// <summary>
         /// The desktop: a null handle, whose coordinates are screen coordinates.
         /// </summary>
-        public static readonly IWin32Window ScreeWindow = new Win32WindowImpl(IntPtr.Zero);
+        public static readonly IWin32Window ScreenWindow = new Win32WindowImpl(IntPtr.Zero);
 
         /// <summary>
         /// True where the Win32 API is at hand; false under Mono on Linux and macOS.

@@ -12,21 +12,21 @@ namespace Norsavex
         /// </summary>
         public static readonly Version Win8Version = new Version(6, 3);
 
-        public static bool IsWin8OrLater { get { return VersionIsGreateOrEquals(Win8Version); } }
-        public static bool IsWin7OrLater { get { return VersionIsGreateOrEquals(Win7Version); } }
-        public static bool IsVistaOrLater { get { return VersionIsGreateOrEquals(VistaVersion); } }
+        public static bool IsWin8OrLater { get { return VersionIsGreaterOrEqual(Win8Version); } }
+        public static bool IsWin7OrLater { get { return VersionIsGreaterOrEqual(Win7Version); } }
+        public static bool IsVistaOrLater { get { return VersionIsGreaterOrEqual(VistaVersion); } }
         public static bool IsWinXp { get { return CompareByMajorMinor(XpVersion); } }
 
         /// <summary>
         /// Compares the full version including build and revision, so a build or revision above the
         /// given one still counts as greater.
         /// </summary>
-        public static bool VersionIsGreateOrEquals(Version version)
+        public static bool VersionIsGreaterOrEqual(Version version)
         {
             return Environment.OSVersion.Version.CompareTo(version) >= 0;
         }
 
-        public static bool VersionIsGreate(Version version)
+        public static bool VersionIsGreater(Version version)
         {
             return Environment.OSVersion.Version.CompareTo(version) > 0;
         }

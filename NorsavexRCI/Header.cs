@@ -57,7 +57,7 @@ namespace Norsavex.RCI
          this.owner = owner;
          // Both timers are created stopped and only armed as one-shot timers through Change, so
          // each trigger restarts the delay instead of queuing repeated ticks.
-         timer = new Timer(ThimerCallback, null, Timeout.Infinite, Timeout.Infinite);
+         timer = new Timer(OnTimer, null, Timeout.Infinite, Timeout.Infinite);
          toolTip = new Timer(ShowToolTipCallback, null, Timeout.Infinite, Timeout.Infinite);
          // The expanded height and the button size both come from the font, so a 9 pt font giving
          // Font.Height 15 expands the bar to 30 px with 15 px icons.
@@ -433,7 +433,7 @@ namespace Norsavex.RCI
          Tools.UpdateControlBounds(this, bounds);
       }
 
-      private void ThimerCallback(object state)
+      private void OnTimer(object state)
       {
          if (!Pinned)
          {

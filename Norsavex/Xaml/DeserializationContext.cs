@@ -173,7 +173,7 @@ namespace Norsavex.Xaml
                 pd.SetValue(obj, key);
             }
 
-            instanceCache.AddInstannce(key, obj);
+            instanceCache.AddInstance(key, obj);
         }
 
         internal bool TryGetObject(string key, out object obj)

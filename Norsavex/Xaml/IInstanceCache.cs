@@ -5,7 +5,7 @@ namespace Norsavex.Xaml
     /// </summary>
     public interface IInstanceCache
     {
-        void AddInstannce(string key, object instance);
+        void AddInstance(string key, object instance);
         bool TryGetInstance(string key, out object instance);
     }
 }

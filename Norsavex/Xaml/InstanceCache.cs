@@ -15,7 +15,7 @@ namespace Norsavex.Xaml
             this.cache = new Dictionary<string, object>(System.StringComparer.InvariantCultureIgnoreCase);
         }
 
-        public void AddInstannce(string key, object instance)
+        public void AddInstance(string key, object instance)
         {
             cache[key] = instance;
         }

@@ -8,7 +8,7 @@ namespace Norsavex.RCI.AppInWinlogon
     sealed class InputDesktopInvoker : IDisposable
     {
         private ManualResetEvent stop;
-        private ManualResetEvent hasMehtod;
+        private ManualResetEvent hasMethod;
         private ManualResetEvent exit;
 
         private readonly Queue<Action> methods;
@@ -23,7 +23,7 @@ namespace Norsavex.RCI.AppInWinlogon
         {
             // Starts signalled, so a worker stops at once if none has been started through Start.
             this.stop = new ManualResetEvent(true);
-            this.hasMehtod = new ManualResetEvent(false);
+            this.hasMethod = new ManualResetEvent(false);
             this.exit = new ManualResetEvent(false);
             this.methods = new Queue<Action>();
             // Kept in a field so the delegate given to the native hook is not garbage collected
@@ -47,7 +47,7 @@ namespace Norsavex.RCI.AppInWinlogon
                 this.methods.Enqueue(method);
             }
 
-            this.hasMehtod.Set();
+            this.hasMethod.Set();
         }
         /// <summary>
         /// Throws if a worker is already running. A new worker attaches itself to the current input
@@ -105,9 +105,9 @@ namespace Norsavex.RCI.AppInWinlogon
                     this.stop = null;
                 }
 
-                using (this.hasMehtod)
+                using (this.hasMethod)
                 {
-                    this.hasMehtod = null;
+                    this.hasMethod = null;
                 }
             }
         }
@@ -121,7 +121,7 @@ namespace Norsavex.RCI.AppInWinlogon
 
             // WaitAny returns the lowest signalled index, so stop at index 0 wins over pending
             // work. Only index 1, a queued action, keeps the loop going.
-            while (WaitHandle.WaitAny(new WaitHandle[] { stop, hasMehtod }) > 0)
+            while (WaitHandle.WaitAny(new WaitHandle[] { stop, hasMethod }) > 0)
             {
                 while (this.methods.Count > 0)
                 {
@@ -137,7 +137,7 @@ namespace Norsavex.RCI.AppInWinlogon
 
                 // Cleared only after the queue is drained, so a later Invoke sets it again and
                 // wakes the worker.
-                this.hasMehtod.Reset();
+                this.hasMethod.Reset();
             }
         }
         /// <summary>

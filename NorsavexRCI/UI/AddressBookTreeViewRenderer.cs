@@ -36,7 +36,7 @@ namespace Norsavex.RCI.UI
 			if( context.CanDraw )
 			{
 				WindowsTreeViewRenderer.RenderTreeViewNodeBackground( context, node, props );
-				this.RenderTreeViewNodeForegroudImpl( context, node, props );
+				this.RenderTreeViewNodeForegroundImpl( context, node, props );
 			}
 		}
 
@@ -45,9 +45,9 @@ namespace Norsavex.RCI.UI
 			WindowsTreeViewRenderer.RenderTreeViewNodeBackground( context, node, props );
 		}		
 
-		void ITreeViewRenderer.RenderTreeViewNodeForegroud( DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props )
+		void ITreeViewRenderer.RenderTreeViewNodeForeground( DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props )
 		{
-			this.RenderTreeViewNodeForegroudImpl( context, node, props );
+			this.RenderTreeViewNodeForegroundImpl( context, node, props );
 		}
 
 		void ITreeViewRenderer.RenderTreeViewNodeGlyph( DrawingContext context, TreeViewNodeState nodeState )
@@ -55,7 +55,7 @@ namespace Norsavex.RCI.UI
 			WindowsTreeViewRenderer.RenderTreeViewNodeGlyph( context, nodeState );
 		}
 
-		private void RenderTreeViewNodeForegroudImpl( DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props )
+		private void RenderTreeViewNodeForegroundImpl( DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props )
 		{
 			int buttonWidth = this.ButtonWidth;
 			var textRect = WindowsTreeViewRenderer.CalcTextRect( node, context.Rect, props.Offset, buttonWidth, props.ItemHeight, props.Style.ShowRootLines );

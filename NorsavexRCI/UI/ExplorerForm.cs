@@ -81,10 +81,10 @@ namespace Norsavex.RCI.UI
 
         public long Total { get; private set; }
 
-        long sended;
-        public long Sended
+        long sent;
+        public long Sent
         {
-            get { return sended; }
+            get { return sent; }
         }
 
         int progress;
@@ -117,12 +117,12 @@ namespace Norsavex.RCI.UI
 
         public void Add(int value)
         {
-            sended += value;
+            sent += value;
             if (Total != 0)
             {
                 // Multiplying by 100 before dividing keeps integer precision: 512 of 2048 bytes
                 // gives 25. A zero Total skips the update and leaves Progress at its last value.
-                Progress = (int)(100 * sended / Total);
+                Progress = (int)(100 * sent / Total);
             }
         }
 
@@ -138,7 +138,7 @@ namespace Norsavex.RCI.UI
         }
 
         /// <summary>
-        /// Init resets Count, Total and Progress but keeps Sended and the created paths.
+        /// Init resets Count, Total and Progress but keeps Sent and the created paths.
         /// </summary>
         public void Init(int count, long total)
         {

@@ -67,7 +67,7 @@ namespace Norsavex.RCI.UI
 
         string GetCurrentCaptionCore()
         {
-            return string.Format(RESX.ProgressPattern, Shared.Bytes2String(fileProgress.Sended), Shared.Bytes2String(fileProgress.Total));
+            return string.Format(RESX.ProgressPattern, Shared.Bytes2String(fileProgress.Sent), Shared.Bytes2String(fileProgress.Total));
         }
 
         public void OnFormClosing(object sender, FormClosingEventArgs e)

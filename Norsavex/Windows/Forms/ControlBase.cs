@@ -871,7 +871,7 @@ namespace Norsavex.Windows.Forms
 			ResumeLayout(true);
 		}
 
-		protected Boolean IsBinded(String name)
+		protected Boolean IsBound(String name)
 		{
 			return null != bindings.Get(name);
 		}

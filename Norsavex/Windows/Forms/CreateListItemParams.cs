@@ -31,7 +31,7 @@ namespace Norsavex.Windows.Forms
         /// The font and formatter are read once, so later changes on the control are not seen here.
         /// </summary>
         public Font Font => font ?? (font = control.Font);
-        private IFormatter Formater => formatter ?? (formatter = control.FormatterImpl ?? FormatterImpl.Default);
+        private IFormatter Formatter => formatter ?? (formatter = control.FormatterImpl ?? FormatterImpl.Default);
 
         public Size Measure(object obj)
         {
@@ -47,7 +47,7 @@ namespace Norsavex.Windows.Forms
 
         public string Format(object obj)
         {
-            return this.Formater.Format(obj);
+            return this.Formatter.Format(obj);
         }
 
         #region Disposable code

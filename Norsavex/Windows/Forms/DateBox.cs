@@ -100,7 +100,7 @@ namespace Norsavex.Windows.Forms
             get { return 9; }
         }
 
-        protected override bool ShoundChangedReadonlyBackground
+        protected override bool ShouldChangeReadonlyBackground
         {
             get { return OsHelper.IsWinXp; }
         }
@@ -673,7 +673,7 @@ namespace Norsavex.Windows.Forms
 
         private sealed class DropDownMonthCalendar : MonthCalendar
         {
-            private const int RecflectScroll = 9302;
+            private const int ReflectScroll = 9302;
             private const int ScrollMonthTimeout = 400;
             private static readonly DropDownHint ForClassic = DropDownHint.Empty;
 
@@ -878,7 +878,7 @@ namespace Norsavex.Windows.Forms
 
                             break;
                         }
-                    case RecflectScroll:
+                    case ReflectScroll:
                         this.ScrollMonth();
                         break;
                     default:
@@ -936,7 +936,7 @@ namespace Norsavex.Windows.Forms
 
             private static void TimerCallback(object state)
             {
-                NativeMethods.PostMessage((IWin32Window)state, RecflectScroll);
+                NativeMethods.PostMessage((IWin32Window)state, ReflectScroll);
             }
         }
     }

@@ -839,7 +839,7 @@ namespace Norsavex.Windows.Forms
 		{
 			//  Construção necessária para forçar o recalculo das propriedade
 			//  IsCurrentCellDirty.
-			InvalidateCurrenctCell();
+			InvalidateCurrentCell();
 
 			base.OnGotFocus(e);
 		}
@@ -850,7 +850,7 @@ namespace Norsavex.Windows.Forms
 
 			//  Construção necessária para forçar o recalculo das propriedade
 			//  IsCurrentCellDirty.
-			InvalidateCurrenctCell();
+			InvalidateCurrentCell();
 		}
 
 		/// <summary>
@@ -995,7 +995,7 @@ namespace Norsavex.Windows.Forms
 			// Reuses the connection from the ItemsSource binding when it points at the same
 			// source. Otherwise a new one is created, or, when ItemsSource is null, the internal
 			// Items list is used.
-			Connection = GetConectionFromBindings() ?? CreateConnection();
+			Connection = GetConnectionFromBindings() ?? CreateConnection();
 		}
 
 		/// <summary>
@@ -1032,7 +1032,7 @@ namespace Norsavex.Windows.Forms
 			SelectionMode = base.ReadOnly ? SelectionMode.FullRowSelect : SelectionMode.CellSelect;
 		}
 
-		private IEnumerablePropertyConnection GetConectionFromBindings()
+		private IEnumerablePropertyConnection GetConnectionFromBindings()
 		{
 			var oldBinding = GetBinding("ItemsSource");
 
@@ -1094,7 +1094,7 @@ namespace Norsavex.Windows.Forms
 
 		#region Control fix
 
-		private void InvalidateCurrenctCell()
+		private void InvalidateCurrentCell()
 		{
 			var cell = CurrentCell;
 			if (cell != null)

@@ -11,7 +11,7 @@ namespace Norsavex.Windows.Forms {
         /// <summary>
         /// Background and foreground are split; RenderTreeViewNode draws both.
         /// </summary>
-        void RenderTreeViewNodeForegroud(DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props);
+        void RenderTreeViewNodeForeground(DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props);
 
         void RenderTreeViewNode(DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props);
 

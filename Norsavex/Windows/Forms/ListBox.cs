@@ -275,7 +275,7 @@ namespace Norsavex.Windows.Forms
 
 		public Boolean ShouldSerializeItemSpacing()
 		{
-			return PropertyStore.IsOverridedProperty(store, ItemSpacingKey);
+			return PropertyStore.IsOverriddenProperty(store, ItemSpacingKey);
 		}
 
 		public void ResetItemSpacing()
@@ -370,7 +370,7 @@ namespace Norsavex.Windows.Forms
 				try
 				{
 					// Spacing follows the font only until it has been set explicitly.
-					if (!PropertyStore.IsOverridedProperty(store, ItemSpacingKey))
+					if (!PropertyStore.IsOverriddenProperty(store, ItemSpacingKey))
 						ItemSpacing = Tools.CalculateListBoxItemSpacing(prevFont);
 				}
 				finally

@@ -280,12 +280,12 @@ namespace Norsavex.Windows.Forms
 		/// A binding's connection wins only when it points at the current ItemsSource; otherwise a
 		/// direct connection is built.
 		/// </summary>
-		protected virtual IEnumerablePropertyConnection GetEnumerablePropertyConnection() { return this.GetConectionFromBindings() ?? this.CreateConnection(); }
+		protected virtual IEnumerablePropertyConnection GetEnumerablePropertyConnection() { return this.GetConnectionFromBindings() ?? this.CreateConnection(); }
 		private IEnumerablePropertyConnection CreateConnection() { return this.itemsSource == null ? this.defaultConnection : Norsavex.ComponentModel.BindingContext.CreateEnumerablePropertyConnection(this.itemsSource); }
 
 		protected void UpdateConnection() { this.Connection	= this.GetEnumerablePropertyConnection(); }
 
-		private IEnumerablePropertyConnection GetConectionFromBindings()
+		private IEnumerablePropertyConnection GetConnectionFromBindings()
 		{
 			var bind	= this.GetBinding("ItemsSource");
 			if(bind == null) return null;

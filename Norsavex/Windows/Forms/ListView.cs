@@ -560,9 +560,9 @@ namespace Norsavex.Windows.Forms
             itemsView.ShowProgress(lockScroll);
         }
 
-        public void HideProgress(bool unlockScrol = false)
+        public void HideProgress(bool unlockScroll = false)
         {
-            itemsView.HideProgress(unlockScrol);
+            itemsView.HideProgress(unlockScroll);
         }
 
         public void EnsureVisible(int? indexToView = null)
@@ -2875,7 +2875,7 @@ namespace Norsavex.Windows.Forms
                     // counter never goes below zero.
                     if (loading > 0 && Interlocked.Decrement(ref loading) == 0)
                     {
-                        store.HideProgress(gragCookie.ScrollLocked, gragCookie.ShoulScroll);
+                        store.HideProgress(gragCookie.ScrollLocked, gragCookie.ShouldScroll);
                     }
                 }
 
@@ -2965,7 +2965,7 @@ namespace Norsavex.Windows.Forms
                     /// Always false, so hiding the progress indicator never scrolls to the active
                     /// row.
                     /// </summary>
-                    public bool ShoulScroll(int? index)
+                    public bool ShouldScroll(int? index)
                     {
                         return false;
                     }
@@ -3696,13 +3696,13 @@ namespace Norsavex.Windows.Forms
                 }
             }
 
-            public void HideProgress(bool unlockScrol = false)
+            public void HideProgress(bool unlockScroll = false)
             {
                 if (progressCounter > 0)
                 {
                     if (--progressCounter == 0)
                     {
-                        if (unlockScrol)
+                        if (unlockScroll)
                         {
                             scrollView.Unlock();
                         }
@@ -3750,7 +3750,7 @@ namespace Norsavex.Windows.Forms
                     // Hot, active and anchor indices pointing at the removed row are cleared
                     // before the row vanishes, so none of them points at a row that no longer
                     // exists.
-                    CoerceHotActiveAndAncorItems(index);
+                    CoerceHotActiveAndAnchorItems(index);
 
                     var itemHeight = ItemHeight;
                     var itemHeight1 = itemHeight - 1;
@@ -3814,7 +3814,7 @@ namespace Norsavex.Windows.Forms
                     ScrollView.SetPosition(scrollView, Point.Empty, false);
                 }
 
-                CoerceHotActiveAndAncorItems(null);
+                CoerceHotActiveAndAnchorItems(null);
 
                 UpdateContentSize();
                 Invalidate();
@@ -4817,7 +4817,7 @@ namespace Norsavex.Windows.Forms
             /// A null argument resets all three indices. An index resets only the ones that point
             /// at it.
             /// </summary>
-            private void CoerceHotActiveAndAncorItems(int? test)
+            private void CoerceHotActiveAndAnchorItems(int? test)
             {
                 if (test == null || test == anchorIndex)
                 {

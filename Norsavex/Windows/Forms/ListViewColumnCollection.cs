@@ -68,7 +68,7 @@ namespace Norsavex.Windows.Forms
         /// While a source is set, Add, Remove and Clear through ICollection throw; only the source
         /// may change the columns.
         /// </summary>
-        private bool ConectedToSource => columnsSource != null;
+        private bool ConnectedToSource => columnsSource != null;
 
         private ListViewColumn FindBy(ListViewColumnPrototype prototype)
         {
@@ -176,7 +176,7 @@ namespace Norsavex.Windows.Forms
 
         void ICollection<ListViewColumn>.Add(ListViewColumn item)
         {
-            if (ConectedToSource)
+            if (ConnectedToSource)
                 throw new InvalidOperationException();
 
             AddCore(item);
@@ -184,7 +184,7 @@ namespace Norsavex.Windows.Forms
 
         void ICollection<ListViewColumn>.Clear()
         {
-            if (ConectedToSource)
+            if (ConnectedToSource)
                 throw new InvalidOperationException();
 
             ClearCore();
@@ -205,11 +205,11 @@ namespace Norsavex.Windows.Forms
         /// <summary>
         /// Reports read-only exactly while the guards in Add, Remove and Clear would throw.
         /// </summary>
-        bool ICollection<ListViewColumn>.IsReadOnly => ConectedToSource;
+        bool ICollection<ListViewColumn>.IsReadOnly => ConnectedToSource;
 
         bool ICollection<ListViewColumn>.Remove(ListViewColumn item)
         {
-            if (ConectedToSource)
+            if (ConnectedToSource)
                 throw new InvalidOperationException();
 
             return RemoveCore(item);

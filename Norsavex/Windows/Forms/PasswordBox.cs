@@ -14,7 +14,7 @@ namespace Norsavex.Windows.Forms {
     [ToolboxBitmap(typeof(TextBox), "Images.PasswordBox.bmp")]
     public sealed class PasswordBox : TextBoxBase {
         private const string HasValueString = "**********";
-        private const bool HidePasswordLenghtDefault = true;
+        private const bool HidePasswordLengthDefault = true;
 
         private static readonly EventKey ValueChangedKey = new EventKey(nameof(ValueChanged));
 
@@ -27,7 +27,7 @@ namespace Norsavex.Windows.Forms {
         /// Инициализирует новый экземпляр класса <see cref="PasswordBox"/>.
         /// </summary>
         public PasswordBox() {
-            this.HidePasswordLenght = HidePasswordLenghtDefault;
+            this.HidePasswordLength = HidePasswordLengthDefault;
         }
 
         #region Properties
@@ -36,8 +36,8 @@ namespace Norsavex.Windows.Forms {
         /// Получает или задаёт признак сокрытия длины пароля. Отключение скрытия длины рекомендуется для первоначального ввода пароля, а затем включить скрытие,
         /// для защиты длины пароля, если необходимо отображения его на экране.
         /// </summary>
-        [DefaultValue(HidePasswordLenghtDefault)]
-        public bool HidePasswordLenght { get; set; }
+        [DefaultValue(HidePasswordLengthDefault)]
+        public bool HidePasswordLength { get; set; }
 
         /// <summary>
         /// Получает или задаёт пароль.
@@ -153,7 +153,7 @@ namespace Norsavex.Windows.Forms {
                     // Nothing to mask: an empty value set in code clears the shown text.
                     base.Text = String.Empty;
                 }
-                else if(HidePasswordLenght) {
+                else if(HidePasswordLength) {
                     // A fixed ten-star placeholder so the password length cannot be seen.
                     base.Text = FocusWithIn ? String.Empty : PasswordBox.HasValueString;
                 }

@@ -179,8 +179,8 @@ namespace Norsavex.Windows.Forms
 				BackgroundImage = bitmap;
 				return;
 			}
-			IWin32Window screeWindow = NativeMethods.ScreeWindow;
-			using (DeviceContext deviceContext = NativeMethods.GetDeviceContext(screeWindow))
+			IWin32Window screenWindow = NativeMethods.ScreenWindow;
+			using (DeviceContext deviceContext = NativeMethods.GetDeviceContext(screenWindow))
 			{
 				try
 				{
@@ -209,7 +209,7 @@ namespace Norsavex.Windows.Forms
 				}
 				finally
 				{
-					deviceContext.Release(screeWindow);
+					deviceContext.Release(screenWindow);
 				}
 			}
 		}

@@ -30,7 +30,7 @@ namespace Norsavex.Windows.Forms {
          }
       }
 
-      private bool IsOverridedProperty(AppearanceKey key) => store.ContainsKey(key);
+      private bool IsOverriddenProperty(AppearanceKey key) => store.ContainsKey(key);
 
       private void ResetProperty(AppearanceKey key) => store.Remove(key);
 
@@ -46,7 +46,7 @@ namespace Norsavex.Windows.Forms {
 
       public static void Unlock(PropertyStore store) => store?.Unlock();
 
-      public static bool IsOverridedProperty(PropertyStore store, AppearanceKey key) => store != null && store.IsOverridedProperty(key);
+      public static bool IsOverriddenProperty(PropertyStore store, AppearanceKey key) => store != null && store.IsOverriddenProperty(key);
 
       public static void OverrideProperty(PropertyStore store, AppearanceKey key, object? value) => store?.OverrideProperty(key, value);
 

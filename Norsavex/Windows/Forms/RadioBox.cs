@@ -183,7 +183,7 @@ namespace Norsavex.Windows.Forms
 
             try
             {
-                if(!PropertyStore.IsOverridedProperty(store, SpacingKey)) {
+                if(!PropertyStore.IsOverriddenProperty(store, SpacingKey)) {
                     Spacing = Tools
                         .CalculateStateButtonSpacing(font);}
             }

@@ -618,7 +618,7 @@ namespace Norsavex.Windows.Forms
             if(m.Msg == Win32.Messages.MouseWheel)
             {
                 var p = new Point(SignedLoWord(m.LParam), SignedHiWord(m.LParam));
-                p = Win32.MapPoint(Win32.ScreeWindow, target, p);
+                p = Win32.MapPoint(Win32.ScreenWindow, target, p);
 
                 return new HandledMouseEventArgs(
                     Control.MouseButtons, 0, p.X, p.Y, SignedHiWord(m.WParam));

@@ -102,7 +102,7 @@ namespace Norsavex.Windows.Forms
                     inner.ReadOnly = value;
                 else if (IsHandleCreated)
                     NativeMethods.SendMessage(this, NativeMethods.EM_SETREADONLY, new IntPtr(value ? 1 : 0), IntPtr.Zero);
-                if (ShoundChangedReadonlyBackground)
+                if (ShouldChangeReadonlyBackground)
                     BackColor = value ? SystemColors.Control : SystemColors.Window;
                 ChangeState(TextBoxState.ReadOnly, value);
                 OnIsReadOnlyChanged();
@@ -216,7 +216,7 @@ namespace Norsavex.Windows.Forms
         /// <summary>
         /// Whether a read-only box is drawn on the control colour instead of the window colour.
         /// </summary>
-        protected virtual bool ShoundChangedReadonlyBackground
+        protected virtual bool ShouldChangeReadonlyBackground
         {
             get { return true; }
         }

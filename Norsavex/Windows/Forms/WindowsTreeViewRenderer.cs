@@ -142,7 +142,7 @@ namespace Norsavex.Windows.Forms
             }
         }
 
-        private void RenderTreeViewNodeForegroudImpl(DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props)
+        private void RenderTreeViewNodeForegroundImpl(DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props)
         {
             var buttonWidth = this.renderer.ButtonWidth;
             TreeViewStyle style = props.Style;
@@ -334,7 +334,7 @@ namespace Norsavex.Windows.Forms
             {
                 // The background goes first because the foreground text is drawn over it.
                 this.RenderTreeViewNodeBackgroundImpl(context, node, props);
-                this.RenderTreeViewNodeForegroudImpl(context, node, props);
+                this.RenderTreeViewNodeForegroundImpl(context, node, props);
             }
         }
 
@@ -343,9 +343,9 @@ namespace Norsavex.Windows.Forms
             this.RenderTreeViewNodeBackgroundImpl(context, node, props);
         }
 
-        void ITreeViewRenderer.RenderTreeViewNodeForegroud(DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props)
+        void ITreeViewRenderer.RenderTreeViewNodeForeground(DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props)
         {
-            this.RenderTreeViewNodeForegroudImpl(context, node, props);
+            this.RenderTreeViewNodeForegroundImpl(context, node, props);
         }
 
         void ITreeViewRenderer.RenderBackground(DrawingContext context, ITreeView view)
@@ -442,9 +442,9 @@ namespace Norsavex.Windows.Forms
             WindowsTreeViewRenderer.Current.RenderTreeViewNodeBackground(context, node, props);
         }
 
-        public static void RenderTreeViewNodeForegroud(DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props)
+        public static void RenderTreeViewNodeForeground(DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props)
         {
-            WindowsTreeViewRenderer.Current.RenderTreeViewNodeForegroud(context, node, props);
+            WindowsTreeViewRenderer.Current.RenderTreeViewNodeForeground(context, node, props);
         }
 
         public static void RenderBackground(DrawingContext context, ITreeView view)
