@@ -18,10 +18,10 @@ namespace Norsavex
         public static int ToNumber(this string text)
         {
             var result = 0;
-            var trimed = text.Trim();
-            for (int i = 0; i != trimed.Length; ++i)
+            var trimmed = text.Trim();
+            for (int i = 0; i != trimmed.Length; ++i)
             {
-                var digit = trimed[i];
+                var digit = trimmed[i];
                 if (!char.IsDigit(digit)) { break; }
                 result *= 10; result += (digit - '0');
             }

@@ -349,11 +349,11 @@ namespace Norsavex.RCI
              wpar == NativeMethods.WM_KEYDOWN || wpar == NativeMethods.WM_KEYUP)
          {
             var ptr = (NativeMethods.KBDLLHOOKSTRUCT*)lParam;
-            var kk = (Keys)(int)ptr->vkCode;
+            var key = (Keys)(int)ptr->vkCode;
             bool isDown = wpar == NativeMethods.WM_SYSKEYDOWN || wpar == NativeMethods.WM_KEYDOWN;
 
             // The release of Ctrl+F12 and the keys listed as input keys stop here.
-            if (ProcessKey(kk, isDown, ModifierKeys, Keyboard.GetKeyboardState()))
+            if (ProcessKey(key, isDown, ModifierKeys, Keyboard.GetKeyboardState()))
             {
                return NativeMethods.True;
             }
@@ -363,33 +363,33 @@ namespace Norsavex.RCI
       }
 
       /// <summary>
-      /// Sends one key press or release to the remote side; km are the modifiers held and
+      /// Sends one key press or release to the remote side; modifiers are the modifier keys held and
       /// keyboardState the keys down at that moment. True if the key must not be processed
       /// locally as well.
       /// </summary>
-      private bool ProcessKey(Keys kk, bool isDown, Keys km, byte[] keyboardState)
+      private bool ProcessKey(Keys key, bool isDown, Keys modifiers, byte[] keyboardState)
       {
             bool hotkeyHandled = false;
 
             if (!isDown)
             {
-               var ldl = ToggleInputLanguage.Current;
+               var toggle = ToggleInputLanguage.Current;
 
                // A release that completes the local layout-switch shortcut is sent as a layout
                // change instead of a plain key-up.
-               if (ldl.ShouldSwitchInputLanguage(kk, keyboardState))
+               if (toggle.ShouldSwitchInputLanguage(key, keyboardState))
                {
-                  send(new KeyboardEvent(kk, (ChangeLayoutHotKey)ldl.HotKey));
+                  send(new KeyboardEvent(key, (ChangeLayoutHotKey)toggle.HotKey));
                   hotkeyHandled = true;
                }
 
                // Ctrl+F12, without Shift or Alt, toggles full screen on release and is swallowed;
                // the matching press is also marked handled so the remote side never sees either
                // half.
-               if (kk == Keys.F12 
-                   && (km & Keys.Control) == Keys.Control
-                   && (km & Keys.Shift) != Keys.Shift
-                   && (km & Keys.Alt) != Keys.Alt)
+               if (key == Keys.F12 
+                   && (modifiers & Keys.Control) == Keys.Control
+                   && (modifiers & Keys.Shift) != Keys.Shift
+                   && (modifiers & Keys.Alt) != Keys.Alt)
                {
                   ToggleViewMode();
                   return true;
@@ -397,10 +397,10 @@ namespace Norsavex.RCI
             }
             else
             {
-               if (kk == Keys.F12
-                   && (km & Keys.Control) == Keys.Control
-                   && (km & Keys.Shift) != Keys.Shift
-                   && (km & Keys.Alt) != Keys.Alt)
+               if (key == Keys.F12
+                   && (modifiers & Keys.Control) == Keys.Control
+                   && (modifiers & Keys.Shift) != Keys.Shift
+                   && (modifiers & Keys.Alt) != Keys.Alt)
                {
                   hotkeyHandled = true;
                }
@@ -408,12 +408,12 @@ namespace Norsavex.RCI
 
             if (!hotkeyHandled)
             {
-               send(new KeyboardEvent(kk, isDown));
+               send(new KeyboardEvent(key, isDown));
             }
 
             // Keys listed as input keys are kept from local processing once sent; others continue
             // down the hook chain as well.
-            return Keyboard.IsInputKeys(kk);
+            return Keyboard.IsInputKeys(key);
       }
 
       Rectangle IHeaderOwner.ClientRectangle

@@ -125,12 +125,12 @@ namespace Norsavex.ComponentModel {
                 private readonly Connection owner;
                 private readonly IPropertyConnection value;
                 private IEnumerablePropertyConnection enumerablePropertyConnection;
-                private Boolean binded;
+                private Boolean bound;
 
                 public Connector(IConnectionProvider provider, Connection owner) {
                     this.owner = owner;
                     this.value = provider.GetPropertyConnection();
-                    // Run before Bind, so binded is false and no list events are wired yet.
+                    // Run before Bind, so bound is false and no list events are wired yet.
                     this.EnumerablePropertyConnection = this.Value as IEnumerablePropertyConnection;
                 }
 
@@ -159,23 +159,23 @@ namespace Norsavex.ComponentModel {
 
                 public void Bind() {
                     this.value.ValueChanged += this.PropertyValueChanged;
-                    // binded must be true before wiring list events, because the wiring step
+                    // bound must be true before wiring list events, because the wiring step
                     // checks it.
-                    this.binded = true;
+                    this.bound = true;
                     this.WireEnumerableConnectionEvents(true);
                 }
 
                 public void Unbind() {
-                    // List events are unwired first, while binded is still true.
+                    // List events are unwired first, while bound is still true.
                     this.WireEnumerableConnectionEvents(false);
-                    this.binded = false;
+                    this.bound = false;
                     this.value.ValueChanged -= this.PropertyValueChanged;
                 }
 
                 private void WireEnumerableConnectionEvents(Boolean wire) {
                     IEnumerablePropertyConnection connection = this.EnumerablePropertyConnection;
                     // Nothing is wired while unbound; Bind wires the list later.
-                    if (connection == null || !this.binded) {
+                    if (connection == null || !this.bound) {
                         return;
                     }
 

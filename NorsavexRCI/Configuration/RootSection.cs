@@ -69,10 +69,10 @@ namespace Norsavex.RCI.Configuration
     public static TConfig Create<TConfig>(CommandLineArguments arguments, Stream stream) where TConfig : RootSection
     {
       // Disposing the reader also closes the stream passed in.
-      using (var sw = new StreamReader(stream))
+      using (var reader = new StreamReader(stream))
       {
         var js = new JsonSerializer();
-        var cfg = (TConfig)js.Deserialize(sw, typeof(TConfig));
+        var cfg = (TConfig)js.Deserialize(reader, typeof(TConfig));
         cfg.Init(arguments);
         return cfg;
       }

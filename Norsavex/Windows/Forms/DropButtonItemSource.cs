@@ -29,9 +29,9 @@ namespace Norsavex.Windows.Forms
 		/// <summary>
 		/// The child array is passed straight to the list; an empty call gives an empty drop-down.
 		/// </summary>
-		public DropButtonItemSource(string text, Image image, IButtonItemRenderer renderer, params ItemSource[] childs)
+		public DropButtonItemSource(string text, Image image, IButtonItemRenderer renderer, params ItemSource[] children)
 		{
-			this.items = new Norsavex.Collections.Generic.ObservableList<ItemSource>(childs);
+			this.items = new Norsavex.Collections.Generic.ObservableList<ItemSource>(children);
 			this.image = image;
 			this.text = text;
 			CustomRenderer = renderer;
@@ -40,9 +40,9 @@ namespace Norsavex.Windows.Forms
 		/// <summary>
 		/// Takes only image and text from the key; key shortcuts are not used by drop-down buttons.
 		/// </summary>
-		public DropButtonItemSource(CommandKey key, IButtonItemRenderer renderer, params ItemSource[] childs)
+		public DropButtonItemSource(CommandKey key, IButtonItemRenderer renderer, params ItemSource[] children)
 		{
-			this.items = new Norsavex.Collections.Generic.ObservableList<ItemSource>(childs);
+			this.items = new Norsavex.Collections.Generic.ObservableList<ItemSource>(children);
 			this.image = key.Image;
 			this.text  = key.Text;
 			CustomRenderer = renderer;

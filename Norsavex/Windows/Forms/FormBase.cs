@@ -210,9 +210,9 @@ namespace Norsavex.Windows.Forms
 		/// <summary>
 		/// Services are registered before the layout is read, because InitializeLayout and the
 		/// markup reach them through GetService. isSizeable is set directly, so the border style is
-		/// left as the Form default. When layoutOwer is false, the base layout engine is used.
+		/// left as the Form default. When layoutOwner is false, the base layout engine is used.
 		/// </summary>
-		protected FormBase(ILayoutDataProvider layoutDataProvider, bool layoutOwer)
+		protected FormBase(ILayoutDataProvider layoutDataProvider, bool layoutOwner)
 		{
 			this.serviceProvider = new ServiceProviderImpl();
 
@@ -227,7 +227,7 @@ namespace Norsavex.Windows.Forms
 			this.serviceProvider.AddService(this, typeof(IFindChildService));
 			this.serviceProvider.AddService(this.hintProvider = new HintProviderImpl(), typeof(IHintProvider));
 
-			if (layoutOwer)
+			if (layoutOwner)
 				this.layoutEngine = new LayoutEngine(this);
 
 			this.appearanceImpl = new AppearanceImpl(this);

@@ -50,8 +50,8 @@ namespace Norsavex.Windows.Forms {
         /// A submenu entry with no handler, so Run always returns false for it; the image is left
         /// null.
         /// </summary>
-        public MenuItemSource(string text, params ItemSource[] childs) {
-            items = new ObservableList<ItemSource>(childs);
+        public MenuItemSource(string text, params ItemSource[] children) {
+            items = new ObservableList<ItemSource>(children);
             enabled = true;
             shortcut = System.Windows.Forms.Keys.None;
             this.text = text;

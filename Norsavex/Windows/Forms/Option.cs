@@ -48,10 +48,10 @@ namespace Norsavex.Windows.Forms
 			}
 			protected override void SetItem(int index, Option item)
 			{
-				var oit = this[index];
+				var oldItem = this[index];
 				this.props[index] = item.StableObject;
 				base.SetItem(index, item);
-				oit.Parent = null;
+				oldItem.Parent = null;
 				item.Parent = this.owner;
 			}
 		}

@@ -365,7 +365,7 @@ namespace Norsavex.Windows.Forms
         /// </summary>
         private sealed class DataContext : NotifyPropertyChangedImpl
         {
-            private readonly IServiceProvider servieProvider;
+            private readonly IServiceProvider serviceProvider;
             private readonly List<PrintQueueDataContext> printQueues;
             private PrintQueueDataContext printQueue;
             private readonly int pageCount;
@@ -376,9 +376,9 @@ namespace Norsavex.Windows.Forms
             private readonly ICommandController okCommand;
             private readonly ICommandController propCommand;
 
-            public DataContext(PrintDialogSettings settings, IServiceProvider servieProvider)
+            public DataContext(PrintDialogSettings settings, IServiceProvider serviceProvider)
             {
-                this.servieProvider = servieProvider;
+                this.serviceProvider = serviceProvider;
                 this.printQueues = new List<PrintQueueDataContext>();
 
                 // The printer whose name matches the default printer, ignoring case, starts out
@@ -405,7 +405,7 @@ namespace Norsavex.Windows.Forms
                 // reset before it becomes current.
                 this.printQueueAccessor = new Accessor<PrintQueueDataContext>(() => this.printQueue, SetPrintQueue);
 
-                var commandManager = servieProvider.GetService<ICommandControllerManager>();
+                var commandManager = serviceProvider.GetService<ICommandControllerManager>();
 
                 okCommand = commandManager[Ok];
                 propCommand = commandManager.SetHandler(PrinterCommands.Properties, ShowProperties);
@@ -436,7 +436,7 @@ namespace Norsavex.Windows.Forms
 
             private void ShowProperties(object param)
             {
-                var site = servieProvider.GetService<IWindowSite>();
+                var site = serviceProvider.GetService<IWindowSite>();
 
                 // This relies on a queue being selected. SetCommandState keeps the Properties
                 // command disabled while PrintQueue is null or not valid.

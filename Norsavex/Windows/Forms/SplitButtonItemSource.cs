@@ -24,9 +24,9 @@ namespace Norsavex.Windows.Forms {
         /// </summary>
         public SplitButtonItemSource(
             string text, Image image, System.Windows.Forms.Keys shortcut, Func<ItemSource, bool> handler,
-            IButtonItemRenderer customRenderer, params ItemSource[] childs) {
+            IButtonItemRenderer customRenderer, params ItemSource[] children) {
             this.handler = handler;
-            items = new ObservableList<ItemSource>(childs);
+            items = new ObservableList<ItemSource>(children);
             displayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
             enabled = true;
             this.image = image;
@@ -44,9 +44,9 @@ namespace Norsavex.Windows.Forms {
         /// not reflected here.
         /// </summary>
         public SplitButtonItemSource(
-            CommandKey command, Func<ItemSource, bool> handler, IButtonItemRenderer customRenderer, params ItemSource[] childs) {
+            CommandKey command, Func<ItemSource, bool> handler, IButtonItemRenderer customRenderer, params ItemSource[] children) {
             this.handler = handler;
-            items = new ObservableList<ItemSource>(childs);
+            items = new ObservableList<ItemSource>(children);
             displayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
             enabled = true;
             image = command.Image;

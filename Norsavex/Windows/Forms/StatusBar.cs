@@ -68,7 +68,7 @@ namespace Norsavex.Windows.Forms {
             public override bool Layout(object container, WF.LayoutEventArgs layoutEventArgs) {
                 var items = owner.Items;
                 var layoutItems = new System.Collections.Generic.List<LayoutItem>();
-                int totolWidth = 0;
+                int totalWidth = 0;
                 int fillingRate = 0;
                 foreach(ToolStripItem item in items) {
                     // Margins are counted in each item's width, which is why Layout subtracts them
@@ -78,7 +78,7 @@ namespace Norsavex.Windows.Forms {
                     if(strategy.Filling) {
                         fillingRate += strategy.Weight;
                     }
-                    totolWidth += size.Width;
+                    totalWidth += size.Width;
                     layoutItems.Add(new LayoutItem(item, size, strategy));
                 }
 
@@ -87,7 +87,7 @@ namespace Norsavex.Windows.Forms {
                 // Integer division drops the remainder, so up to fillingRate-1 pixels stay unused.
                 // Example: 500 width, 20 padding, 380 fixed and weight 3 give 33 per weight unit.
                 // If items overflow, this goes negative and filling items shrink.
-                int fillWidth = (fillingRate > 0) ? (owner.Width - owner.Padding.Horizontal - totolWidth) / fillingRate : 0;
+                int fillWidth = (fillingRate > 0) ? (owner.Width - owner.Padding.Horizontal - totalWidth) / fillingRate : 0;
                 foreach(var item in layoutItems) {
                     x += item.Layout(x, height, fillWidth);
                 }

@@ -303,7 +303,7 @@ namespace Norsavex.Windows.Forms {
 				foreach (Cell cell in band.SpannedCells) {
 					int autoSizedMinSize = 0;
 					int span = band.GetCellSpan (cell);
-					int count = 0, maxSplittedValue = 0, totalParts = 0;
+					int count = 0, maxSplitValue = 0, totalParts = 0;
 					for (int i = 0; i < span; i ++) {
 						T targetBand = bands [bandIndex + i];
 						LayoutSizeStrategy bandSizeStrategy = targetBand.LayoutSizeStrategy;
@@ -316,8 +316,8 @@ namespace Norsavex.Windows.Forms {
 							int parts = bandSizeStrategy.Value;
 							int sizePart = targetBand.LayoutSize / parts;
 							totalParts += parts;
-							if (maxSplittedValue < sizePart) {
-								maxSplittedValue = sizePart;
+							if (maxSplitValue < sizePart) {
+								maxSplitValue = sizePart;
 							}
 							count++;
 							break;
@@ -325,21 +325,21 @@ namespace Norsavex.Windows.Forms {
 					}
 					// The extra is the cell size minus auto bands, minus percent bands at the
 					// largest unit, minus inner spacing. Zero or less means nothing is added.
-					int totalSplittedValue = band.GetLayoutSize (cell.LayoutSize) - autoSizedMinSize - totalParts * maxSplittedValue - (span - 1) * spacing;
-					if (totalSplittedValue >= 0) {
+					int totalSplitValue = band.GetLayoutSize (cell.LayoutSize) - autoSizedMinSize - totalParts * maxSplitValue - (span - 1) * spacing;
+					if (totalSplitValue >= 0) {
 						int totalAppliedValue = 0;
 						if (count > 0) {
 							int counter = count;
 							// Each percent band gets the per-weight share times its weight, and
 							// the last one takes the remainder so the parts add up to the extra.
-							int quantumSum = totalSplittedValue / totalParts;
+							int quantumSum = totalSplitValue / totalParts;
 							for (int i = 0; i < span; i ++) {
 								T targetBand = bands [bandIndex + i];
 								LayoutSizeStrategy bandSizeStrategy = targetBand.LayoutSizeStrategy;
 								if (bandSizeStrategy.Type == LayoutSizeType.Percent) {
 									counter--;
 									if (counter == 0) {
-										targetBand.IncreaseLayoutSize (totalSplittedValue - totalAppliedValue);
+										targetBand.IncreaseLayoutSize (totalSplitValue - totalAppliedValue);
 									} else {
 										int quantum = quantumSum * bandSizeStrategy.Value;
 										targetBand.IncreaseLayoutSize (quantum);
@@ -350,13 +350,13 @@ namespace Norsavex.Windows.Forms {
 						} else {
 							// With no percent bands the extra is split evenly. With extra 10 over
 							// 3 bands they get 3, 3 and 4.
-							int quantum = totalSplittedValue / span;
+							int quantum = totalSplitValue / span;
 							int counter = span;
 							for (int i = 0; i < span; i ++) {
 								T targetBand = bands [bandIndex + i];
 								counter--;
 								if (counter == 0) {
-									targetBand.IncreaseLayoutSize (totalSplittedValue - totalAppliedValue);
+									targetBand.IncreaseLayoutSize (totalSplitValue - totalAppliedValue);
 								} else {
 									targetBand.IncreaseLayoutSize (quantum);
 									totalAppliedValue += quantum;

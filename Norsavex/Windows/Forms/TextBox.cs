@@ -278,9 +278,8 @@ namespace Norsavex.Windows.Forms
         {
             bool isMultiline = this.IsMultiline;
 
-            // Tab is accepted only by single-line boxes; in multiline mode Tab is left to move
-            // focus.
-            bool acceptsTab = !isMultiline;
+            // Only single-line boxes scroll horizontally as text is typed; multiline boxes wrap.
+            bool autoHorizontalScroll = !isMultiline;
 
             bool multiline = isMultiline;
             // EsWantReturn is always set, so Return in a multiline box adds a line instead of
@@ -305,7 +304,7 @@ namespace Norsavex.Windows.Forms
             }
 
             // The first argument is true when there is no border.
-            return new EditPreferences((!this.HasBorder), acceptsTab, multiline, extraStyle, 0);
+            return new EditPreferences((!this.HasBorder), autoHorizontalScroll, multiline, extraStyle, 0);
         }
 
         /// <summary>

@@ -722,11 +722,11 @@ namespace Norsavex.Windows.Forms {
                     }
                     layoutItems.Add(new LayoutItem(item, itemPreferredSize, itemLayoutStrategy));
                 }
-                bool hasGirp = owner.GripStyle == ToolStripGripStyle.Visible;
+                bool hasGrip = owner.GripStyle == ToolStripGripStyle.Visible;
                 int spareWidth = owner.Width - owner.Padding.Horizontal;
                 ToolStripButton grip = StripHelper.GripInternal(owner);
                 int gripWidth = StripHelper.GripThickness + grip.Margin.Horizontal;
-                if (hasGirp) {
+                if (hasGrip) {
                     spareWidth -= gripWidth;
                 }
                 // Space for the overflow button is reserved when the content is too wide, and also
@@ -757,7 +757,7 @@ namespace Norsavex.Windows.Forms {
                 }
                 int x = 0;
                 int height = owner.Height;
-                if (hasGirp) {
+                if (hasGrip) {
                     Padding margin = grip.Margin;
                     StripHelper.SetBounds(grip, x + margin.Left, 0, gripWidth - margin.Horizontal, height);
                     x += gripWidth;

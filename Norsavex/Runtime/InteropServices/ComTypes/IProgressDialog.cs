@@ -23,7 +23,7 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
 				IntPtr parent,
 				IntPtr enableModless,
 				ProgressDialogOperations flags,
-				IntPtr resevered);
+				IntPtr reserved);
 
 		void StopProgressDialog();
 
@@ -46,11 +46,11 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
 
 		void SetProgressLong (ulong completed, ulong total);
 
-		void SetMessage (uint line, string text, bool compactPath, IntPtr resevered);
+		void SetMessage (uint line, string text, bool compactPath, IntPtr reserved);
 
-		void SetCancelMessage (string text, IntPtr resevered);
+		void SetCancelMessage (string text, IntPtr reserved);
 
-		void Timer (ProgressDialogTimerAction action, IntPtr resevered);
+		void Timer (ProgressDialogTimerAction action, IntPtr reserved);
 	}
 
 	#endregion
