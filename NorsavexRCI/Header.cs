@@ -27,7 +27,7 @@ namespace Norsavex.RCI
       /// </summary>
       private const int ToggleMessage = 1044;
       private const int ShowToolTipMessage = 1045;
-      private static readonly Size DefaultSizeValue = new Size(400, 5);
+      private static readonly Size DefaultSizeValue = new Size(WidthDefaultValue, CollapsedHeight);
       private const int WidthDefaultValue = 400;
       private const int CollapsedHeight = 5;
 

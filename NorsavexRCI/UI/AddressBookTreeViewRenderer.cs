@@ -88,7 +88,7 @@ namespace Norsavex.RCI.UI
 				// Centred vertically: with a row height of 20 and a glyph height of 13, the top is
 				// (20-13)>>1 = 3.
 				Rectangle checkBoxRect = new Rectangle( x + itemSpacing, rect.Y + ( ( rect.Height - size.Height ) >> 1 ), size.Width, size.Height );
-				WindowsCheckBoxRenderer.RenderGlyph( context.Create( clip: checkBoxRect ), ( ICheckBox )node );
+				WindowsCheckBoxRenderer.RenderGlyph( context.Create( clip: checkBoxRect ), node );
 				x += size.Width + doubleItemSpacing;
 			}
 

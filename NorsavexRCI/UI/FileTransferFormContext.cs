@@ -187,7 +187,7 @@ namespace Norsavex.RCI.UI
             {
                 if (t.IsFaulted)
                     ShowError(t.Exception.InnerException.Message);
-                ((IDirectoryChangesListener)panel).NotifyChange(type, old, @new);
+                panel.NotifyChange(type, old, @new);
             }, TaskContinuationOptions.ExecuteSynchronously);
         }
 

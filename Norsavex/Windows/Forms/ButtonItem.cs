@@ -264,7 +264,7 @@ namespace Norsavex.Windows.Forms
                     Image = source.Image;
                     ShortcutKeys = source.Shortcut;
                     ShortcutString = source.ShortcutString;
-                    SizeStrategy = ((ItemSource)source).SizeStrategy;
+                    SizeStrategy = source.SizeStrategy;
                     Overflow = source.Overflow;
                     Text = source.Text;
                     TextImageRelation = source.TextImageRelation;
@@ -433,7 +433,7 @@ namespace Norsavex.Windows.Forms
                 source.ImageChanged += SourceImageChanged;
                 source.IsCheckedChanged += SourceIsCheckedChanged;
                 source.ShortcutChanged += SourceShortcutChanged;
-                ((ItemSource)source).SizeStrategyChanged += SourceSizeStrategyChanged;
+                source.SizeStrategyChanged += SourceSizeStrategyChanged;
                 source.OverflowChanged += SourceOverflowChanged;
                 source.TextChanged += SourceTextChanged;
                 source.TextImageRelationChanged += SourceTextImageRelationChanged;
@@ -446,7 +446,7 @@ namespace Norsavex.Windows.Forms
                 source.ImageChanged -= SourceImageChanged;
                 source.IsCheckedChanged -= SourceIsCheckedChanged;
                 source.ShortcutChanged -= SourceShortcutChanged;
-                ((ItemSource)source).SizeStrategyChanged -= SourceSizeStrategyChanged;
+                source.SizeStrategyChanged -= SourceSizeStrategyChanged;
                 source.OverflowChanged -= SourceOverflowChanged;
                 source.TextChanged -= SourceTextChanged;
                 source.TextImageRelationChanged -= SourceTextImageRelationChanged;
@@ -538,7 +538,7 @@ namespace Norsavex.Windows.Forms
         {
             // Changing the size strategy forces a full host layout, not just a preferred-size
             // notice.
-            SizeStrategy = ((ItemSource)source).SizeStrategy;
+            SizeStrategy = source.SizeStrategy;
             StripHelper.HostPerformLayout(this);
         }
 

@@ -101,8 +101,7 @@ namespace Norsavex.Windows.Forms
 					Interlocked.Decrement(ref invokeCount);
 					try
 					{
-						object invocationResult = this.form.EndInvoke(result);
-						return invocationResult;
+						return this.form.EndInvoke(result);
 					}
 					finally
 					{
@@ -126,8 +125,7 @@ namespace Norsavex.Windows.Forms
 					Interlocked.Increment(ref invokeCount);
 					try
 			{
-						var invocationResult = this.form.Invoke(method, args);
-						return invocationResult;
+						return this.form.Invoke(method, args);
 					}
 					finally
 					{

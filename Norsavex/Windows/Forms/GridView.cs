@@ -779,7 +779,7 @@ namespace Norsavex.Windows.Forms
 
 			if (!e.Cancel)
 			{
-				((IList)Connection).RemoveAt(e.Row.Index);
+				Connection.RemoveAt(e.Row.Index);
 			}
 		}
 

@@ -190,7 +190,7 @@ namespace Norsavex.Windows.Forms {
                     Enabled = source.Enabled;
                     Image = source.Image;
                     ShortcutKeys = source.Shortcut;
-                    SizeStrategy = ((ItemSource)source).SizeStrategy;
+                    SizeStrategy = source.SizeStrategy;
                     Overflow = source.Overflow;
                     Text = source.Text;
                     TextImageRelation = source.TextImageRelation;
@@ -282,7 +282,7 @@ namespace Norsavex.Windows.Forms {
                 source.EnabledChanged += SourceEnabledChanged;
                 source.ImageChanged += SourceImageChanged;
                 source.ShortcutChanged += SourceShortcutChanged;
-                ((ItemSource)source).SizeStrategyChanged += SourceSizeStrategyChanged;
+                source.SizeStrategyChanged += SourceSizeStrategyChanged;
                 source.OverflowChanged += SourceOverflowChanged;
                 source.TextChanged += SourceTextChanged;
                 source.TextImageRelationChanged += SourceTextImageRelationChanged;
@@ -291,7 +291,7 @@ namespace Norsavex.Windows.Forms {
                 source.EnabledChanged -= SourceEnabledChanged;
                 source.ImageChanged -= SourceImageChanged;
                 source.ShortcutChanged -= SourceShortcutChanged;
-                ((ItemSource)source).SizeStrategyChanged -= SourceSizeStrategyChanged;
+                source.SizeStrategyChanged -= SourceSizeStrategyChanged;
                 source.OverflowChanged -= SourceOverflowChanged;
                 source.TextChanged -= SourceTextChanged;
                 source.TextImageRelationChanged -= SourceTextImageRelationChanged;
@@ -425,7 +425,7 @@ namespace Norsavex.Windows.Forms {
         }
 
         private void SourceSizeStrategyChanged(object sender, EventArgs e) {
-            SizeStrategy = ((ItemSource)source).SizeStrategy;
+            SizeStrategy = source.SizeStrategy;
             StripHelper.HostPerformLayout(this);
         }
 

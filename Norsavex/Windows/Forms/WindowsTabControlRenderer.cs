@@ -276,8 +276,7 @@ namespace Norsavex.Windows.Forms {
                // available here.
                VisualStyleRenderer renderer = GetRenderer(element);
                using Graphics graphics = Graphics.FromHwnd(IntPtr.Zero);
-               Padding margins = NativeMethods.GetThemeMargins(renderer, graphics, MarginProperty.SizingMargins);
-               return margins;
+               return NativeMethods.GetThemeMargins(renderer, graphics, MarginProperty.SizingMargins);
             }
          }
 
