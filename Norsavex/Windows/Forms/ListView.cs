@@ -895,10 +895,10 @@ namespace Norsavex.Windows.Forms
             // own border.
             switch (m.Msg)
             {
-                case 0x0083:
+                case WindowMessage.NcCalcSize:
                     OnNcCalcSize(ref m);
                     break;
-                case 0x0085:
+                case WindowMessage.NcPaint:
                     OnNcPaint(ref m);
                     break;
                 default:
@@ -1078,7 +1078,7 @@ namespace Norsavex.Windows.Forms
                 region = Region.FromHrgn(m.WParam);
             }
 
-            var windowRect = NativeMethods.GetWindowRect((IWin32Window)this);
+            var windowRect = NativeMethods.GetWindowRect(this);
             var bounds = new Rectangle(Point.Empty, windowRect.Size);
             var deviceContext = NativeMethods.GetDeviceContext(this);
             try
@@ -2731,8 +2731,8 @@ namespace Norsavex.Windows.Forms
                 /// </summary>
                 protected override void EndGetItemsAsync(Cookie cookie)
                 {
-                    var gragCookie = (VirtualListViewCookie)cookie;
-                    store.InvalidateItems(gragCookie.ShouldForceLoad ? store.ViewRange : gragCookie.Range);
+                    var listViewCookie = (VirtualListViewCookie)cookie;
+                    store.InvalidateItems(listViewCookie.ShouldForceLoad ? store.ViewRange : listViewCookie.Range);
                     HideProgress(cookie);
                 }
 
@@ -2795,7 +2795,7 @@ namespace Norsavex.Windows.Forms
                     if (!e.Cancelled && e.Error == null)
                     {
                         var result = e.Result;
-                        var gragCookie = (VirtualListViewCookie)e.UserState;
+                        var listViewCookie = (VirtualListViewCookie)e.UserState;
                         if (resetCookie != null && resetCookie.HasSelection)
                         {
                             var items = result.Items;
@@ -2806,7 +2806,7 @@ namespace Norsavex.Windows.Forms
                                 {
                                     if (resetCookie.IsItemSelected(items[index]))
                                     {
-                                        var itemIndex = gragCookie.Range.From + index;
+                                        var itemIndex = listViewCookie.Range.From + index;
                                         store.AddToSelection(itemIndex);
                                         resetCookie.ActiveIndex = itemIndex;
                                     }
@@ -2816,10 +2816,10 @@ namespace Norsavex.Windows.Forms
                                 // Restoring stops until the visible rows' frames are loaded, and
                                 // an incomplete view forces the whole view to be repainted when
                                 // the load ends.
-                                gragCookie.ShouldForceLoad = !IsFrameLoaded(viewRange.To) || !IsFrameLoaded(viewRange.From);
+                                listViewCookie.ShouldForceLoad = !IsFrameLoaded(viewRange.To) || !IsFrameLoaded(viewRange.From);
                             }
 
-                            if (!gragCookie.ShouldForceLoad)
+                            if (!listViewCookie.ShouldForceLoad)
                             {
                                 var activeIndex = resetCookie.ActiveIndex;
                                 if (activeIndex != null)
@@ -2870,12 +2870,12 @@ namespace Norsavex.Windows.Forms
 
                 private void HideProgress(Cookie cookie)
                 {
-                    var gragCookie = (VirtualListViewCookie)cookie;
+                    var listViewCookie = (VirtualListViewCookie)cookie;
                     // The check on loading guards against an end without a matching begin, so the
                     // counter never goes below zero.
                     if (loading > 0 && Interlocked.Decrement(ref loading) == 0)
                     {
-                        store.HideProgress(gragCookie.ScrollLocked, gragCookie.ShouldScroll);
+                        store.HideProgress(listViewCookie.ScrollLocked, listViewCookie.ShouldScroll);
                     }
                 }
 
@@ -3094,8 +3094,8 @@ namespace Norsavex.Windows.Forms
                             while (current != null)
                             {
                                 var to = current.Range.To;
-                                var fsync = true;
-                                while (rangeIndex <= to && fsync && !aborted)
+                                var allPresent = true;
+                                while (rangeIndex <= to && allPresent && !aborted)
                                 {
                                     object val;
                                     if (accessor.TryGetItem(rangeIndex, out val))
@@ -3105,7 +3105,7 @@ namespace Norsavex.Windows.Forms
                                     }
                                     else
                                     {
-                                        fsync = false;
+                                        allPresent = false;
                                     }
                                 }
 
@@ -3114,7 +3114,7 @@ namespace Norsavex.Windows.Forms
                                     accessor.Cleanup();
                                     return;
                                 }
-                                else if (fsync)
+                                else if (allPresent)
                                 {
                                     current = Node.Next(current);
                                     if (current != null)
@@ -3716,10 +3716,10 @@ namespace Norsavex.Windows.Forms
                 if (!store.IsVirtualMode)
                 {
                     var itemHeight = ItemHeight;
-                    var itemHeight1 = itemHeight - 1;
+                    var stride = itemHeight - 1;
 
                     var size = scrollView.ContentSize;
-                    size.Height += itemHeight1;
+                    size.Height += stride;
                     scrollView.ContentSize = size;
 
                     var positionY = ScrollView.GetPositionY(scrollView, true);
@@ -3727,7 +3727,7 @@ namespace Norsavex.Windows.Forms
                     // Only the area from the inserted row down moves. A row below the viewport
                     // changes nothing visible, and a row above the top repaints the whole client
                     // area.
-                    var topPoint = index * itemHeight1 - positionY;
+                    var topPoint = index * stride - positionY;
                     var rect = ClientRectangle;
 
                     if (topPoint > rect.Height)
@@ -3753,10 +3753,10 @@ namespace Norsavex.Windows.Forms
                     CoerceHotActiveAndAnchorItems(index);
 
                     var itemHeight = ItemHeight;
-                    var itemHeight1 = itemHeight - 1;
+                    var stride = itemHeight - 1;
 
                     var size = scrollView.ContentSize;
-                    size.Height -= itemHeight1;
+                    size.Height -= stride;
                     scrollView.ContentSize = size;
 
                     var positionY = ScrollView.GetPositionY(scrollView, true);
@@ -3765,9 +3765,9 @@ namespace Norsavex.Windows.Forms
                     // If the remaining content still overflows the view, only the area from the
                     // removed row down is repainted. Otherwise the whole client area is repainted,
                     // because the rows have shrunk up into view.
-                    if (store.Count * itemHeight1 - positionY > rect.Height)
+                    if (store.Count * stride - positionY > rect.Height)
                     {
-                        var topPoint = index * itemHeight1 - positionY;
+                        var topPoint = index * stride - positionY;
                         if (topPoint > rect.Height)
                         {
                             return;
@@ -3857,15 +3857,15 @@ namespace Norsavex.Windows.Forms
                 }
 
                 var itemHeight = ItemHeight;
-                var itemHeight1 = itemHeight - 1;
+                var stride = itemHeight - 1;
                 var offset = ScrollView.GetPositionY(scrollView, true);
                 var client = scrollView.ViewSize;
 
                 // The band is widened by one pixel above and below so the shared border lines with
                 // the neighbouring rows are repainted too. With stride 19, offset 0 and row 2, top
                 // is 37 and bottom is 58.
-                var top = from * itemHeight1 - offset - 1;
-                var bottom = (to + 1) * itemHeight1 - offset + 1;
+                var top = from * stride - offset - 1;
+                var bottom = (to + 1) * stride - offset + 1;
 
                 // Rows wholly above or below the viewport need no repaint.
                 if (bottom < 0 || top > client.Height)
@@ -3873,16 +3873,16 @@ namespace Norsavex.Windows.Forms
                     return;
                 }
 
-                var r = new Rectangle(0, top, client.Width, bottom - top);
+                var band = new Rectangle(0, top, client.Width, bottom - top);
                 // Selection and check changes can arrive on a loader thread in virtual mode, so
                 // invalidation is marshalled to the UI thread.
                 if (InvokeRequired)
                 {
-                    Invoke(new Action<Rectangle?>(InvalidateView), r);
+                    Invoke(new Action<Rectangle?>(InvalidateView), band);
                 }
                 else
                 {
-                    InvalidateView(r);
+                    InvalidateView(band);
                 }
             }
 
@@ -4018,10 +4018,10 @@ namespace Norsavex.Windows.Forms
                     if (absPointY >= 0)
                     {
                         var itemHeight = ItemHeight - 1;
-                        var o = store;
+                        var provider = store;
                         // A row counts only if its object is present, so unloaded virtual rows are
                         // not hit.
-                        return (index = absPointY / itemHeight) >= 0 && index < o.Count && o.MouseVisible(index);
+                        return (index = absPointY / itemHeight) >= 0 && index < provider.Count && provider.MouseVisible(index);
                     }
                 }
 
@@ -4137,11 +4137,11 @@ namespace Norsavex.Windows.Forms
                 var shiftOn = (keyData & Keys.Shift) > 0;
                 var ctrlOn = (keyData & Keys.Control) > 0;
                 // Shift and Ctrl are stripped so the same switch handles plain and modified keys.
-                var wichKey = keyData & ~(Keys.Shift | Keys.Control);
+                var whichKey = keyData & ~(Keys.Shift | Keys.Control);
 
                 if (itemsCount > 0)
                 {
-                    switch (wichKey)
+                    switch (whichKey)
                     {
                         case Keys.Left:
                         case Keys.Right:
@@ -4195,24 +4195,24 @@ namespace Norsavex.Windows.Forms
                             return true;
                         case Keys.End:
                         case Keys.Home:
-                            index = wichKey == Keys.Home ? 0 : itemsCount - 1;
+                            index = whichKey == Keys.Home ? 0 : itemsCount - 1;
                             break;
                         case Keys.Up:
                         case Keys.Down:
-                            index = ActiveIndex.GetValueOrDefault() + (wichKey == Keys.Up ? -1 : 1);
+                            index = ActiveIndex.GetValueOrDefault() + (whichKey == Keys.Up ? -1 : 1);
                             break;
                         case Keys.PageUp:
                         case Keys.PageDown:
                             var viewRange = GetViewRange(true);
                             var activeIndex = ActiveIndex.GetValueOrDefault();
-                            var newIndex = wichKey == Keys.PageUp ? viewRange.From : viewRange.To;
+                            var newIndex = whichKey == Keys.PageUp ? viewRange.From : viewRange.To;
                             if (newIndex == activeIndex)
                             {
                                 // When the active row is already at the page edge, it moves by a
                                 // page worth of rows. With a view of 200 pixels and stride 19,
                                 // that is 200 / 19 - 1 = 9 rows.
                                 var count = scrollView.ViewSize.Height / (ItemHeight - 1) - 1;
-                                index = activeIndex + (wichKey == Keys.PageUp ? -count : count);
+                                index = activeIndex + (whichKey == Keys.PageUp ? -count : count);
                             }
                             else
                             {
@@ -4446,14 +4446,14 @@ namespace Norsavex.Windows.Forms
 
                     if (isLeft && labelEditInfo != null && SupportLabelEdit)
                     {
-                        var hti1 = (HitTestInfo)(labelEditInfo.Info);
+                        var pressHti = (HitTestInfo)(labelEditInfo.Info);
                         var cell = hti.CellAddress;
-                        if (cell.HasValue && Equals(cell, hti1.CellAddress))
+                        if (cell.HasValue && Equals(cell, pressHti.CellAddress))
                         {
                             // Editing needs both press and release in the first column's text
                             // area, the delay test in CheckDelay to pass, and this row to be the
                             // only selected one.
-                            if (cell.Value.X == 0 && hti.Area == ListViewCellArea.Text && hti1.Area == ListViewCellArea.Text && labelEditInfo.CheckDelay())
+                            if (cell.Value.X == 0 && hti.Area == ListViewCellArea.Text && pressHti.Area == ListViewCellArea.Text && labelEditInfo.CheckDelay())
                             {
                                 if (provider.ContainsInSelection(cell.Value.Y) && provider.Selected.Count == 1)
                                 {
@@ -4669,17 +4669,17 @@ namespace Norsavex.Windows.Forms
 
             private void AssignHotIndex(HitTestInfo hti)
             {
-                var nIndex = hti.NullableIndex;
-                HotIndex = nIndex;
+                var index = hti.NullableIndex;
+                HotIndex = index;
                 switch (hti.Area)
                 {
                     case ListViewCellArea.Check:
-                        ChangeItemState(nIndex, ListViewItemState.HotCheck, true);
+                        ChangeItemState(index, ListViewItemState.HotCheck, true);
                         break;
                     case ListViewCellArea.Image:
                     case ListViewCellArea.Text:
                     case ListViewCellArea.NoWhere:
-                        ChangeItemState(nIndex, ListViewItemState.HotCheck, false);
+                        ChangeItemState(index, ListViewItemState.HotCheck, false);
                         break;
                 }
             }
@@ -4744,12 +4744,12 @@ namespace Norsavex.Windows.Forms
                 if (index != null)
                 {
                     var provider = store;
-                    var index1 = index.Value;
+                    var itemIndex = index.Value;
                     // Out-of-range indices are ignored. Repaint happens only when the renderer
                     // says the state change is visible.
-                    if (index1 >= 0 && index1 < provider.Count && provider.SetItemState(index1, state, include))
+                    if (itemIndex >= 0 && itemIndex < provider.Count && provider.SetItemState(itemIndex, state, include))
                     {
-                        InvalidateItems(index1, index1);
+                        InvalidateItems(itemIndex, itemIndex);
                     }
                 }
             }
@@ -5534,15 +5534,15 @@ namespace Norsavex.Windows.Forms
 
             public bool TranslateMessageToFilter(ref Message msg)
             {
-                var h = first;
-                while (h != null)
+                var header = first;
+                while (header != null)
                 {
                     bool result;
-                    if (h.TryTranslateMessageToFilter(ref msg, out result))
+                    if (header.TryTranslateMessageToFilter(ref msg, out result))
                     {
                         return result;
                     }
-                    h = h.Next;
+                    header = header.Next;
                 }
                 return false;
             }
@@ -5773,10 +5773,10 @@ namespace Norsavex.Windows.Forms
 
                     if (!pinRectangle.Contains(point))
                     {
-                        var hd = GetHeader(point);
-                        if (hd != null && owner.AllowColumnReorder)
+                        var header = GetHeader(point);
+                        if (header != null && owner.AllowColumnReorder)
                         {
-                            return new Reorderer(this, hd);
+                            return new Reorderer(this, header);
                         }
                     }
                 }
@@ -6589,9 +6589,9 @@ namespace Norsavex.Windows.Forms
 
                                 var bounds = WindowsListViewRenderer.CalculateHeaderButtonBounds(item.Bounds);
                                 var header = item.header;
-                                var p1 = header.PointToScreen(new Point(bounds.X, bounds.Bottom));
+                                var dropPoint = header.PointToScreen(new Point(bounds.X, bounds.Bottom));
                                 var size = ctrl.GetPreferredSize(Size.Empty);
-                                var rect = DropDownService.CreateDropBounds(header, p1, size, bounds.Height);
+                                var rect = DropDownService.CreateDropBounds(header, dropPoint, size, bounds.Height);
 
                                 dropDown.Show(null, ctrl, new DropDownHint(rect));
                             }
@@ -6609,12 +6609,12 @@ namespace Norsavex.Windows.Forms
                             // Messages in this range are forwarded to the drop-down's control, so
                             // it receives them while focus stays on the list. Result true tells
                             // the caller the message was consumed.
-                            if (msg.Msg >= 0x0100 && msg.Msg <= 0x0109)
+                            if (msg.Msg >= WindowMessage.KeyFirst && msg.Msg <= 0x0109)
                             {
                                 var target = ctrl.WindowTarget;
 
-                                var msg1 = Message.Create(ctrl.Handle, msg.Msg, msg.WParam, msg.LParam);
-                                target.OnMessage(ref msg1);
+                                var forwardedMsg = Message.Create(ctrl.Handle, msg.Msg, msg.WParam, msg.LParam);
+                                target.OnMessage(ref forwardedMsg);
                                 result = true;
                             }
                         }
@@ -6739,28 +6739,28 @@ namespace Norsavex.Windows.Forms
                             bitmap = new Bitmap(size.Width, size.Height, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
                             using (var graphics = Graphics.FromImage(bitmap))
                             {
-                                var h = graphics.GetHdc();
+                                var hdc = graphics.GetHdc();
 
                                 try
                                 {
-                                    using (var graphics1 = Graphics.FromHdc(h))
+                                    using (var hdcGraphics = Graphics.FromHdc(hdc))
                                     {
-                                        graphics1.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
-                                        graphics1.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
+                                        hdcGraphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
+                                        hdcGraphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
 
                                         var rectangle = new Rectangle(Point.Empty, size);
 
-                                        graphics1.FillRectangle(SystemBrushes.Window, rectangle);
+                                        hdcGraphics.FillRectangle(SystemBrushes.Window, rectangle);
 
                                         var renderer = Renderer;
 
-                                        renderer.RenderHeaderBackground(new DrawingContext(graphics1, rectangle, rectangle));
-                                        renderer.RenderHeader(new DrawingContext(graphics1, rectangle, rectangle), item);
+                                        renderer.RenderHeaderBackground(new DrawingContext(hdcGraphics, rectangle, rectangle));
+                                        renderer.RenderHeader(new DrawingContext(hdcGraphics, rectangle, rectangle), item);
                                     }
                                 }
                                 finally
                                 {
-                                    graphics.ReleaseHdc(h);
+                                    graphics.ReleaseHdc(hdc);
                                 }
                             }
                         }
