@@ -136,10 +136,10 @@ namespace Norsavex.Windows.Forms
                     return false;
                 }
 
-                var hme = e as HandledMouseEventArgs;
-                if(hme != null)
+                var handledArgs = e as HandledMouseEventArgs;
+                if(handledArgs != null)
                 {
-                    hme.Handled = true;
+                    handledArgs.Handled = true;
                 }
 
                 return true;
@@ -196,14 +196,14 @@ namespace Norsavex.Windows.Forms
                     return ScrollVertical(Win32.ScrollBarCommand.PageDown, 0);
                     
                 case Keys.Home:
-                    bool sh = ScrollHorizontal(Win32.ScrollBarCommand.Top, 0);
-                    bool sv = ScrollVertical(Win32.ScrollBarCommand.Top, 0);
-                    return sh || sv;
+                    bool scrolledLeft = ScrollHorizontal(Win32.ScrollBarCommand.Top, 0);
+                    bool scrolledTop = ScrollVertical(Win32.ScrollBarCommand.Top, 0);
+                    return scrolledLeft || scrolledTop;
                     
                 case Keys.End:
-                    bool eh = ScrollHorizontal(Win32.ScrollBarCommand.Bottom, 0);
-                    bool ev = ScrollVertical(Win32.ScrollBarCommand.Bottom, 0);
-                    return eh || ev;
+                    bool scrolledRight = ScrollHorizontal(Win32.ScrollBarCommand.Bottom, 0);
+                    bool scrolledBottom = ScrollVertical(Win32.ScrollBarCommand.Bottom, 0);
+                    return scrolledRight || scrolledBottom;
             }
 
             return false;          
@@ -278,8 +278,8 @@ namespace Norsavex.Windows.Forms
                             (mouseOver || !CheckMouseOver) && 
                             CanMouseScroll)
                         {
-                            var mm = HandledMouseEventArgsFromMessage(this, m);
-                            m.Result = ProcessMouseWheel(mm) ?
+                            var wheelArgs = HandledMouseEventArgsFromMessage(this, m);
+                            m.Result = ProcessMouseWheel(wheelArgs) ?
                                 ProcessedResult : IntPtr.Zero;
                         }
                         else
@@ -386,8 +386,8 @@ namespace Norsavex.Windows.Forms
             // visible, so the client size cannot change.
             if(curHScroll ^ horizontalScrollInfo.HasScroll && !disableNoHScroll)
             {
-                int hsh = SystemInformation.HorizontalScrollBarHeight;
-                viewSize.Height += horizontalScrollInfo.HasScroll ? -hsh : hsh;
+                int scrollBarHeight = SystemInformation.HorizontalScrollBarHeight;
+                viewSize.Height += horizontalScrollInfo.HasScroll ? -scrollBarHeight : scrollBarHeight;
             }
 
             Win32.ScrollInfo verticalScrollInfo = Win32.ScrollInfo.Create(
@@ -396,8 +396,8 @@ namespace Norsavex.Windows.Forms
             
             if(curVScroll ^ verticalScrollInfo.HasScroll && !disableNoVScroll)
             {
-                int vsw = SystemInformation.VerticalScrollBarWidth;
-                viewSize.Width += verticalScrollInfo.HasScroll ? -vsw : vsw;
+                int scrollBarWidth = SystemInformation.VerticalScrollBarWidth;
+                viewSize.Width += verticalScrollInfo.HasScroll ? -scrollBarWidth : scrollBarWidth;
 
                 horizontalScrollInfo = Win32.ScrollInfo.Create(
                     enableHScroll ? size.Width : 0, viewSize.Width, disableNoHScroll
@@ -405,8 +405,8 @@ namespace Norsavex.Windows.Forms
 
                 if(curHScroll ^ horizontalScrollInfo.HasScroll && !disableNoHScroll)
                 {
-                    int hsh = SystemInformation.HorizontalScrollBarHeight;
-                    viewSize.Height += horizontalScrollInfo.HasScroll ? -hsh : hsh;
+                    int scrollBarHeight = SystemInformation.HorizontalScrollBarHeight;
+                    viewSize.Height += horizontalScrollInfo.HasScroll ? -scrollBarHeight : scrollBarHeight;
 
                     // Third pass. Bars that are already decided are not re-evaluated again, which
                     // keeps the loop from oscillating.
@@ -761,39 +761,39 @@ namespace Norsavex.Windows.Forms
         /// </summary>
         public static void EnsureVisible(ScrollView scrollView, IScrollElementInformation information)
         {
-            int idx = information.Index;
-            int hght = information.ItemHeight;
+            int index = information.Index;
+            int itemHeight = information.ItemHeight;
 
-            int dlt = information.Overlapped;
+            int overlapped = information.Overlapped;
 
-            int y0 = idx * (hght - dlt);
-            int scrlPos = GetPositionY(scrollView);
+            int itemTop = index * (itemHeight - overlapped);
+            int position = GetPositionY(scrollView);
             
-            Size scrlSize = scrollView.ViewSize;
+            Size viewSize = scrollView.ViewSize;
             Padding padding = GetPadding(scrollView);
 
             // top margin
-            if(idx == 0)
+            if(index == 0)
             {
-                y0 -= padding.Top;
+                itemTop -= padding.Top;
             }
             // bottom margin
             else
-            if(padding.Bottom > 0 && idx == information.Count - 1)
+            if(padding.Bottom > 0 && index == information.Count - 1)
             {
-                y0 += padding.Bottom;
+                itemTop += padding.Bottom;
             }
 
             // is visible
             bool visible = 
-                scrlPos <= y0 && y0 + hght <= scrlPos + scrlSize.Height;
+                position <= itemTop && itemTop + itemHeight <= position + viewSize.Height;
 
             if(!visible)
             {
                 // Aligns the row to the top edge when it lies above the view, and to the bottom
                 // edge otherwise.
-                SetPositionY(scrollView, (scrlPos > y0) ?
-                    y0 : (y0 + hght - scrlSize.Height), true);
+                SetPositionY(scrollView, (position > itemTop) ?
+                    itemTop : (itemTop + itemHeight - viewSize.Height), true);
             }
         }
 
@@ -803,7 +803,7 @@ namespace Norsavex.Windows.Forms
         /// </summary>
         public static bool CheckHorizontalOffset(ScrollView scrollView, int x, bool fullRowSelect)
         {
-            Point scrlPos = GetPosition(scrollView, true);
+            Point position = GetPosition(scrollView, true);
 
             Padding padding = GetPadding(scrollView);
 
@@ -812,7 +812,7 @@ namespace Norsavex.Windows.Forms
 
             int maxWidth = fullRowSelect ? viewWidth : contentWidth;
 
-            return x >= -scrlPos.X && maxWidth - scrlPos.X >= x;
+            return x >= -position.X && maxWidth - position.X >= x;
         }
 
         /// <summary>
