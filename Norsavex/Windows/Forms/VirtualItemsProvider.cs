@@ -130,12 +130,12 @@ namespace Norsavex.Windows.Forms {
             this.frames.Clear();
             this.count = total;
 
-            Frame f = new Frame(offset, this, items);
+            Frame newFrame = new Frame(offset, this, items);
 
-            this.frames.Add(f);
+            this.frames.Add(newFrame);
 
             if (items == null) {
-                f.BeginLoad();
+                newFrame.BeginLoad();
             }
         }
 
@@ -150,20 +150,20 @@ namespace Norsavex.Windows.Forms {
         /// aligned to FrameSize.
         /// </summary>
         protected Frame GetFrame(int index, bool create = true) {
-            Frame f = this.frames.FirstOrDefault(obj => obj.Contains(index));
+            Frame frame = this.frames.FirstOrDefault(obj => obj.Contains(index));
 
-            if (f == null && create) {
+            if (frame == null && create) {
                 int size = this.FrameSize;
                 // Adding to a full buffer returns the evicted frame, which must be cleaned so its
                 // event handlers are removed.
-                Frame frame = this.frames.Add(f = new Frame(index / size * size, this, null));
+                Frame evicted = this.frames.Add(frame = new Frame(index / size * size, this, null));
 
-                if (frame != null) {
-                    frame.Cleanup();
+                if (evicted != null) {
+                    evicted.Cleanup();
                 }
             }
 
-            return f;
+            return frame;
         }
 
         protected void Load(Frame frame) {
@@ -264,8 +264,8 @@ namespace Norsavex.Windows.Forms {
 
                 if (this.loaded == LoadedValue) {
                     for (int i = 0; i < this.items.Length; i++) {
-                        TItemContainer tit = this.items[i];
-                        this.WireEvents(tit);
+                        TItemContainer container = this.items[i];
+                        this.WireEvents(container);
                     }
                 }
             }
@@ -287,21 +287,21 @@ namespace Norsavex.Windows.Forms {
                     this.BeginLoad();
                 }
 
-                var p = this.provider;
+                var provider = this.provider;
 
-                TItemContainer tic;
+                TItemContainer container;
 
                 // Lock on the array because slots are filled both here and from load completions.
                 lock (this.items) {
-                    tic = this.items[index];
-                    if (tic == null && p != null) {
+                    container = this.items[index];
+                    if (container == null && provider != null) {
                         // Placeholder container for an empty slot, filled later by EndLoad; not
                         // created once the frame is cleaned up.
-                        this.items[index] = tic = p.CreateItemContainer();
+                        this.items[index] = container = provider.CreateItemContainer();
                     }
                 }
 
-                return tic;
+                return container;
             }
 
             internal bool Contains(int index) {
@@ -309,13 +309,13 @@ namespace Norsavex.Windows.Forms {
             }
 
             internal void BeginLoad() {
-                var p = this.provider;
+                var provider = this.provider;
 
                 // A frame already loaded or loading, or detached by Cleanup, issues no new
                 // request.
-                if (!this.Loaded && !this.Loading && p != null) {
+                if (!this.Loaded && !this.Loading && provider != null) {
                     Interlocked.Exchange(ref this.loaded, LoadingValue);
-                    p.BeginGetItemsAsync(p.CreateGetItemsAsyncCookie(this));
+                    provider.BeginGetItemsAsync(provider.CreateGetItemsAsyncCookie(this));
                 }
             }
 
@@ -323,9 +323,9 @@ namespace Norsavex.Windows.Forms {
                 Interlocked.Exchange(ref this.loaded, cancel ? NotLoadedValue : LoadedValue);
 
                 if (!cancel) {
-                    var p = this.provider;
+                    var provider = this.provider;
 
-                    if (p != null && array != null) {
+                    if (provider != null && array != null) {
                         lock (this.items) {
                             for (int i = 0, j = array.Length; i < j; i++) {
                                 object obj = array[i];
@@ -335,7 +335,7 @@ namespace Norsavex.Windows.Forms {
                                 // Existing placeholders are updated in place so references already
                                 // handed out see the loaded object.
                                 if (this.items[i] == null) {
-                                    this.items[i] = p.CreateItemContainer(obj);
+                                    this.items[i] = provider.CreateItemContainer(obj);
                                 } else {
                                     this.items[i].Obj = obj;
                                 }
@@ -347,8 +347,8 @@ namespace Norsavex.Windows.Forms {
 
             internal void Cleanup() {
                 if (this.loaded == LoadedValue) {
-                    foreach (TItemContainer lvi in this.items) {
-                        this.WireEvents(lvi, false);
+                    foreach (TItemContainer container in this.items) {
+                        this.WireEvents(container, false);
                     }
                 }
 
@@ -362,19 +362,19 @@ namespace Norsavex.Windows.Forms {
                     return;
                 }
 
-                object o = obj;
+                object underlying = obj;
 
                 // Containers are unwrapped so handlers attach to the underlying object, not the
                 // container.
                 if (obj is IVirtualItem v) {
-                    o = v.Obj;
+                    underlying = v.Obj;
                 }
 
-                if (o is INotifyPropertyChanged) {
+                if (underlying is INotifyPropertyChanged) {
                     if (wire) {
-                        (o as INotifyPropertyChanged).PropertyChanged += this.ItemPropertyChanged;
+                        (underlying as INotifyPropertyChanged).PropertyChanged += this.ItemPropertyChanged;
                     } else {
-                        (o as INotifyPropertyChanged).PropertyChanged -= this.ItemPropertyChanged;
+                        (underlying as INotifyPropertyChanged).PropertyChanged -= this.ItemPropertyChanged;
                     }
                 }
             }
@@ -382,9 +382,9 @@ namespace Norsavex.Windows.Forms {
             private bool TryGetIndexOf(object item, out int index) {
                 if (this.items != null) {
                     for (int i = 0, j = this.items.Length; i < j; i++) {
-                        TItemContainer cnt = this.items[i];
+                        TItemContainer container = this.items[i];
 
-                        if (cnt != null && object.Equals(cnt.Obj, item)) {
+                        if (container != null && object.Equals(container.Obj, item)) {
                             // Converts the slot back to an absolute row index by adding the frame
                             // start.
                             index = this.Range.From + i;
