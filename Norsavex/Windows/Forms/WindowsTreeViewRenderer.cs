@@ -57,86 +57,86 @@ namespace Norsavex.Windows.Forms
                 {
                     this.renderer.RenderNodeBackground(context.Create(rect), node, style, props);
                 }
-                // num is 1 for rows flagged Even and 0 otherwise. It decides the dot parity used
+                // evenRow is 1 for rows flagged Even and 0 otherwise. It decides the dot parity used
                 // for y below.
-                int num = (nodeFlags & NodeFlags.Even) > (NodeFlags) 0 ? 1 : 0;
-                Rectangle rect2 = context.Rect;
-                Rectangle rect3 = new Rectangle(rect2.X + offset, rect2.Y, buttonWidth, rect2.Height);
+                int evenRow = (nodeFlags & NodeFlags.Even) > (NodeFlags) 0 ? 1 : 0;
+                Rectangle rowRect = context.Rect;
+                Rectangle buttonRect = new Rectangle(rowRect.X + offset, rowRect.Y, buttonWidth, rowRect.Height);
                 // Centre of this node's button column. With a button width of 19, the centre is 19
                 // >> 1 = 9 pixels right of the column's left edge.
-                int num2 = rect3.X + (rect3.Width >> 1);
+                int centerX = buttonRect.X + (buttonRect.Width >> 1);
                 // Snaps the top of the connecting lines to a row parity so the 1-on, 1-off dotted
                 // pattern lines up across rows. For example, top 20 with the Even flag gives (1 +
                 // 20) & 1 = 1, so y is 21; without the flag, (0 + 20) & 1 = 0, so y stays 20.
-                int y = rect3.Top + ((num + rect3.Top) & 1);
+                int y = buttonRect.Top + ((evenRow + buttonRect.Top) & 1);
                 // For a selected full-row node, the ancestor lines are redrawn over the selection
                 // fill just painted. Without this, the fill would hide the vertical lines that
                 // pass through the row.
                 if (style.FullRowSelect && style.ShowLines && node.NodeState.IsSelected)
                 {
-                    ITreeViewNode node2 = node.Parent;
-                    int num3 = num2;
+                    ITreeViewNode ancestor = node.Parent;
+                    int ancestorX = centerX;
                     Pen linePen = WindowsTreeViewRenderer.LinePen;
-                    int num4 = y + itemHeight;
-                    while (node2 != null)
+                    int ancestorBottom = y + itemHeight;
+                    while (ancestor != null)
                     {
                         // Each ancestor's vertical line sits one button width further left than
                         // its child's.
-                        num3 -= buttonWidth;
+                        ancestorX -= buttonWidth;
                         // An ancestor that is the last among its siblings has no line continuing
                         // below it. Positions at or left of the row's left edge are skipped, so
                         // nothing is drawn outside the row.
-                        if (!node2.IsLast && (rect2.X < num3))
+                        if (!ancestor.IsLast && (rowRect.X < ancestorX))
                         {
-                            context.DrawLine(linePen, num3, y, num3, num4);
+                            context.DrawLine(linePen, ancestorX, y, ancestorX, ancestorBottom);
                         }
-                        node2 = node2.Parent;
+                        ancestor = ancestor.Parent;
                     }
                 }
                 // Root nodes get a glyph and lines only when root lines are shown. This matches
                 // the extra button-width offset used in CalcBackRect and CalcTextRect.
                 if (!node.IsRoot || style.ShowRootLines)
                 {
-                    int num5 = y + (itemHeight >> 1);
-                    Rectangle empty = Rectangle.Empty;
+                    int middleY = y + (itemHeight >> 1);
+                    Rectangle glyphRect = Rectangle.Empty;
                     if (node.HasChildren && style.ShowPlusMinus)
                     {
                         Size size = this.GetGlyphSize(context);
                         // Centres the glyph on the column centre and the row middle. For example,
                         // a 9x9 glyph at centre (9, 30) starts at (5, 26).
-                        empty = new Rectangle(new Point(num2 - (size.Width >> 1), num5 - (size.Height >> 1)), size);
-                        this.RenderGlyphCore(context.Create(empty), node.NodeState);
+                        glyphRect = new Rectangle(new Point(centerX - (size.Width >> 1), middleY - (size.Height >> 1)), size);
+                        this.RenderGlyphCore(context.Create(glyphRect), node.NodeState);
                     }
                     if (style.ShowLines)
                     {
                         // The glyph is drawn before the lines, and its area is then cut from the
                         // clip. This keeps the lines from crossing the glyph. The excluded area
                         // also affects any later drawing on this context.
-                        if (node.HasChildren && !empty.IsEmpty)
+                        if (node.HasChildren && !glyphRect.IsEmpty)
                         {
-                            context.ExcludeClip(empty);
+                            context.ExcludeClip(glyphRect);
                         }
-                        int right = rect3.Right;
+                        int right = buttonRect.Right;
                         // Moves the horizontal line's row to the same parity as y so its dots meet
                         // the vertical line's dots. For example, y 21 with item height 18 gives 21
-                        // + 9 = 30; with num 1, (30 + 1) & 1 = 1, so it becomes 29.
-                        num5 -= (num5 + num) & 1;
-                        int bottom = rect3.Bottom;
+                        // + 9 = 30; with evenRow 1, (30 + 1) & 1 = 1, so it becomes 29.
+                        middleY -= (middleY + evenRow) & 1;
+                        int bottom = buttonRect.Bottom;
                         // With the Last flag, the vertical line starts at the row middle instead
                         // of the top.
                         if ((nodeFlags & NodeFlags.Last) > (NodeFlags) 0)
                         {
-                            y = num5;
+                            y = middleY;
                         }
                         // With the LastInParent flag, the vertical line stops at the row middle,
                         // so it does not run on into the rows below.
                         if ((nodeFlags & NodeFlags.LastInParent) > (NodeFlags) 0)
                         {
-                            bottom = num5;
+                            bottom = middleY;
                         }
-                        Pen pen2 = WindowsTreeViewRenderer.LinePen;
-                        context.DrawLine(pen2, num2, num5, right, num5);
-                        context.DrawLine(pen2, num2, y, num2, bottom);
+                        Pen linePen = WindowsTreeViewRenderer.LinePen;
+                        context.DrawLine(linePen, centerX, middleY, right, middleY);
+                        context.DrawLine(linePen, centerX, y, centerX, bottom);
                     }
                 }
             }
@@ -165,34 +165,34 @@ namespace Norsavex.Windows.Forms
             {
                 return new Rectangle(rect.X, rect.Y, rect.Width, props.ItemHeight);
             }
-            int num = props.Offset;
+            int offset = props.Offset;
             if (!node.IsRoot || style.ShowRootLines)
             {
-                num += buttonWidth;
+                offset += buttonWidth;
             }
             int textWidth = node.TextWidth;
-            int width = props.CheckBoxSize.Width;
+            int checkBoxWidth = props.CheckBoxSize.Width;
             // Each check box and each icon is padded by the item spacing on both sides.
-            int num4 = props.ItemSpacing << 1;
-            if (width > 0)
+            int doubleSpacing = props.ItemSpacing << 1;
+            if (checkBoxWidth > 0)
             {
-                // Example: with a check box width of 13 and a spacing of 2, num5 = 13 + 4 = 17.
+                // Example: with a check box width of 13 and a spacing of 2, checkBoxSpace = 13 + 4 = 17.
                 // The rectangle moves right by 17 and its width shrinks by 17, so TextWidth is
                 // taken to include the check box and icon.
-                int num5 = width + num4;
-                num += num5;
-                textWidth -= num5;
+                int checkBoxSpace = checkBoxWidth + doubleSpacing;
+                offset += checkBoxSpace;
+                textWidth -= checkBoxSpace;
             }
             int glyphWidth = props.GlyphWidth;
             if (glyphWidth > 0)
             {
-                int num7 = glyphWidth + num4;
-                num += num7;
-                textWidth -= num7;
+                int glyphSpace = glyphWidth + doubleSpacing;
+                offset += glyphSpace;
+                textWidth -= glyphSpace;
             }
             // Math.Min keeps the rectangle inside the row when the text is wider than the space
             // left. Either width can be zero or negative when the indent reaches past the row.
-            return new Rectangle(rect.X + num, rect.Y, Math.Min(rect.Width - num, textWidth), props.ItemHeight);
+            return new Rectangle(rect.X + offset, rect.Y, Math.Min(rect.Width - offset, textWidth), props.ItemHeight);
         }
 
         /// <summary>
@@ -243,39 +243,39 @@ namespace Norsavex.Windows.Forms
                 Rectangle rect = context.Rect;
                 int x = rect.X;
                 int itemSpacing = props.ItemSpacing;
-                int num2 = itemSpacing << 1;
+                int doubleSpacing = itemSpacing << 1;
                 if (style.CheckBoxes)
                 {
                     Size glyphSize = WindowsCheckBoxRenderer.GlyphSize;
                     // Centres the check box vertically. It sits one spacing in from x, and x then
                     // advances by its width plus two spacings.
-                    Rectangle rectangle5 = new Rectangle(x + itemSpacing, rect.Y + ((rect.Height - glyphSize.Height) >> 1), glyphSize.Width, glyphSize.Height);
-                    WindowsCheckBoxRenderer.RenderGlyph(context.Create(rectangle5), node);
-                    x += glyphSize.Width + num2;
+                    Rectangle checkBoxRect = new Rectangle(x + itemSpacing, rect.Y + ((rect.Height - glyphSize.Height) >> 1), glyphSize.Width, glyphSize.Height);
+                    WindowsCheckBoxRenderer.RenderGlyph(context.Create(checkBoxRect), node);
+                    x += glyphSize.Width + doubleSpacing;
                 }
                 TreeViewNodeState nodeState = node.NodeState;
-                Color defaultColor = ControlBase.DefaultColor;
+                Color textColor = ControlBase.DefaultColor;
                 bool isSelected = nodeState.IsSelected;
                 bool focused = (props.Flags & NodeFlags.Focused) > (NodeFlags) 0;
                 // The highlight text colour is used only when the node is selected and its row has
                 // focus. An unfocused selection keeps the default colour.
                 if ((canHighlight && isSelected) && focused)
                 {
-                    defaultColor = SystemColors.HighlightText;
+                    textColor = SystemColors.HighlightText;
                 }
                 // A null font in props falls back to the system message box font.
                 Font font = props.Font ?? SystemFonts.MessageBoxFont;
-                Font font2 = null;
+                Font underlineFont = null;
                 if ((canHot && style.HotTracking) && nodeState.IsHotText)
                 {
                     // The underlined font is created for this draw alone and disposed in the
                     // finally block below. The font from props is never disposed here.
-                    font2 = new Font(font, font.Style | FontStyle.Underline);
+                    underlineFont = new Font(font, font.Style | FontStyle.Underline);
                     // Selected hot text keeps its selection colour, so it stays readable on the
                     // highlight.
                     if (!isSelected)
                     {
-                        defaultColor = SystemColors.HotTrack;
+                        textColor = SystemColors.HotTrack;
                     }
                 }
                 ITreeViewNodeGlyphRenderer glyphRenderer = props.GlyphRenderer;
@@ -285,30 +285,30 @@ namespace Norsavex.Windows.Forms
                     Rectangle glyphRect = new Rectangle(x + itemSpacing, rect.Y + ((rect.Height - glyphSize.Height) >> 1), glyphSize.Width, glyphSize.Height);
                     // The icon is given the current text colour, so it can match selected or hot
                     // text.
-                    glyphRenderer.Render(context, node, defaultColor, glyphRect);
-                    x += glyphSize.Width + num2;
+                    glyphRenderer.Render(context, node, textColor, glyphRect);
+                    x += glyphSize.Width + doubleSpacing;
                 }
-                // rect2 spans from x to the right edge and is used for the focus rectangle. rect3
+                // focusRect spans from x to the right edge and is used for the focus rectangle. textRect
                 // is inset by one spacing and is used for the text.
-                Rectangle rect2 = new Rectangle(x, rect.Y, rect.Right - x, rect.Height);
-                Rectangle rect3 = new Rectangle(x + itemSpacing, rect.Y, (rect.Right - x) - itemSpacing, rect.Height);
+                Rectangle focusRect = new Rectangle(x, rect.Y, rect.Right - x, rect.Height);
+                Rectangle textRect = new Rectangle(x + itemSpacing, rect.Y, (rect.Right - x) - itemSpacing, rect.Height);
                 try
                 {
                     // The node is cast to IButton for its text, so every node passed in must
                     // implement IButton or the cast throws.
-                    context.RenderText(((IButton) node).Text, font2 ?? font, System.Drawing.ContentAlignment.MiddleLeft, defaultColor, null, rect3, null, TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine | TextFormatFlags.TextBoxControl | TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.PreserveGraphicsTranslateTransform | TextFormatFlags.NoPadding, null);
+                    context.RenderText(((IButton) node).Text, underlineFont ?? font, System.Drawing.ContentAlignment.MiddleLeft, textColor, null, textRect, null, TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine | TextFormatFlags.TextBoxControl | TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.PreserveGraphicsTranslateTransform | TextFormatFlags.NoPadding, null);
                 }
                 finally
                 {
-                    if (font2 != null)
+                    if (underlineFont != null)
                     {
-                        font2.Dispose();
+                        underlineFont.Dispose();
                     }
                 }
                 // In full-row mode no focus rectangle is drawn around the text.
                 if ((canFocus && isSelected && focused) && !style.FullRowSelect)
                 {
-                    context.RenderFocusRect(rect2, 0, 0);
+                    context.RenderFocusRect(focusRect, 0, 0);
                 }
             }
         }
@@ -324,8 +324,8 @@ namespace Norsavex.Windows.Forms
         {
             Size glyphSize = this.GetGlyphSize(context);
             Rectangle rect = context.Rect;
-            Rectangle rect2 = new Rectangle(new Point(rect.X + ((rect.Width - glyphSize.Width) >> 1), rect.Y + ((rect.Height - glyphSize.Height) >> 1)), glyphSize);
-            this.RenderGlyphCore(context.Create(rect2), nodeState);
+            Rectangle glyphRect = new Rectangle(new Point(rect.X + ((rect.Width - glyphSize.Width) >> 1), rect.Y + ((rect.Height - glyphSize.Height) >> 1)), glyphSize);
+            this.RenderGlyphCore(context.Create(glyphRect), nodeState);
         }
 
         void ITreeViewRenderer.RenderTreeViewNode(DrawingContext context, ITreeViewNode node, TreeViewNodeRenderProps props)
@@ -404,24 +404,24 @@ namespace Norsavex.Windows.Forms
 
         /// <summary>
         /// If setting DashPattern throws, the finally block disposes the half-built pen. Once it
-        /// succeeds, pen2 is cleared so the returned pen is not disposed.
+        /// succeeds, tempPen is cleared so the returned pen is not disposed.
         /// </summary>
         private static Pen CreateLinePen()
         {
             Pen pen;
-            Pen pen2 = new Pen(WindowsTreeViewRenderer.LineColor, 1f);
+            Pen tempPen = new Pen(WindowsTreeViewRenderer.LineColor, 1f);
             try
             {
                 // A 1-pixel dash and a 1-pixel gap give the dotted tree lines.
-                pen2.DashPattern = new float[] { 1f, 1f };
-                pen = pen2;
-                pen2 = null;
+                tempPen.DashPattern = new float[] { 1f, 1f };
+                pen = tempPen;
+                tempPen = null;
             }
             finally
             {
-                if (pen2 != null)
+                if (tempPen != null)
                 {
-                    pen2.Dispose();
+                    tempPen.Dispose();
                 }
             }
             return pen;
@@ -510,21 +510,21 @@ namespace Norsavex.Windows.Forms
             void WindowsTreeViewRenderer.IPartRenderer.RenderNodeGlyph(DrawingContext context, TreeViewNodeState nodeState)
             {
                 Rectangle rect = context.Rect;
-                int num = rect.Height >> 1;
+                int halfHeight = rect.Height >> 1;
                 Pen crossPen = WindowsTreeViewRenderer.ClassicPartRenderer.CrossPen;
                 // Half the pen width, rounded down, beyond the first pixel. It extends the end of
                 // each arm so a wider centred pen still reaches symmetrically. For a 1-pixel pen,
                 // this is 0.
-                int num2 = (((int) crossPen.Width) - 1) >> 1;
+                int armExtension = (((int) crossPen.Width) - 1) >> 1;
                 context.FillRectangle(SystemBrushes.Window, null);
                 context.DrawRectangle(WindowsTreeViewRenderer.ClassicPartRenderer.BoxPen, null, false);
                 // The horizontal arm is always drawn, giving a minus. The vertical arm below is
                 // added only for collapsed nodes, turning it into a plus.
-                context.DrawLine(crossPen, rect.Left + 2, rect.Y + num, (rect.Right - 2) + num2, rect.Y + num);
+                context.DrawLine(crossPen, rect.Left + 2, rect.Y + halfHeight, (rect.Right - 2) + armExtension, rect.Y + halfHeight);
                 if (!nodeState.IsExpanded)
                 {
-                    int num3 = rect.Width >> 1;
-                    context.DrawLine(crossPen, rect.X + num3, rect.Top + 2, rect.X + num3, (rect.Bottom - 2) + num2);
+                    int halfWidth = rect.Width >> 1;
+                    context.DrawLine(crossPen, rect.X + halfWidth, rect.Top + 2, rect.X + halfWidth, (rect.Bottom - 2) + armExtension);
                 }
             }
 
