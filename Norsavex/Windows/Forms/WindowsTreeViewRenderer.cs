@@ -59,7 +59,7 @@ namespace Norsavex.Windows.Forms
                 }
                 // evenRow is 1 for rows flagged Even and 0 otherwise. It decides the dot parity used
                 // for y below.
-                int evenRow = (nodeFlags & NodeFlags.Even) > (NodeFlags) 0 ? 1 : 0;
+                int evenRow = (nodeFlags & NodeFlags.Even) > 0 ? 1 : 0;
                 Rectangle rowRect = context.Rect;
                 Rectangle buttonRect = new Rectangle(rowRect.X + offset, rowRect.Y, buttonWidth, rowRect.Height);
                 // Centre of this node's button column. With a button width of 19, the centre is 19
@@ -124,13 +124,13 @@ namespace Norsavex.Windows.Forms
                         int bottom = buttonRect.Bottom;
                         // With the Last flag, the vertical line starts at the row middle instead
                         // of the top.
-                        if ((nodeFlags & NodeFlags.Last) > (NodeFlags) 0)
+                        if ((nodeFlags & NodeFlags.Last) > 0)
                         {
                             y = middleY;
                         }
                         // With the LastInParent flag, the vertical line stops at the row middle,
                         // so it does not run on into the rows below.
-                        if ((nodeFlags & NodeFlags.LastInParent) > (NodeFlags) 0)
+                        if ((nodeFlags & NodeFlags.LastInParent) > 0)
                         {
                             bottom = middleY;
                         }
@@ -256,7 +256,7 @@ namespace Norsavex.Windows.Forms
                 TreeViewNodeState nodeState = node.NodeState;
                 Color textColor = ControlBase.DefaultColor;
                 bool isSelected = nodeState.IsSelected;
-                bool focused = (props.Flags & NodeFlags.Focused) > (NodeFlags) 0;
+                bool focused = (props.Flags & NodeFlags.Focused) > 0;
                 // The highlight text colour is used only when the node is selected and its row has
                 // focus. An unfocused selection keeps the default colour.
                 if ((canHighlight && isSelected) && focused)
@@ -294,9 +294,7 @@ namespace Norsavex.Windows.Forms
                 Rectangle textRect = new Rectangle(x + itemSpacing, rect.Y, (rect.Right - x) - itemSpacing, rect.Height);
                 try
                 {
-                    // The node is cast to IButton for its text, so every node passed in must
-                    // implement IButton or the cast throws.
-                    context.RenderText(((IButton) node).Text, underlineFont ?? font, System.Drawing.ContentAlignment.MiddleLeft, textColor, null, textRect, null, TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine | TextFormatFlags.TextBoxControl | TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.PreserveGraphicsTranslateTransform | TextFormatFlags.NoPadding, null);
+                    context.RenderText(node.Text, underlineFont ?? font, System.Drawing.ContentAlignment.MiddleLeft, textColor, null, textRect, null, TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine | TextFormatFlags.TextBoxControl | TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.PreserveGraphicsTranslateTransform | TextFormatFlags.NoPadding, null);
                 }
                 finally
                 {
@@ -498,7 +496,7 @@ namespace Norsavex.Windows.Forms
 
             void WindowsTreeViewRenderer.IPartRenderer.RenderNodeBackground(DrawingContext context, ITreeViewNode node, TreeViewStyle style, TreeViewNodeRenderProps props)
             {
-                bool focused = (props.Flags & NodeFlags.Focused) > (NodeFlags) 0;
+                bool focused = (props.Flags & NodeFlags.Focused) > 0;
                 WindowsTreeViewRenderer.RenderNodeBackground(context, node, style.HideSelection, focused);
             }
 
@@ -541,7 +539,7 @@ namespace Norsavex.Windows.Forms
                 {
                     width++;
                 }
-                return new Pen(Color.Black, (float) width) { Alignment = PenAlignment.Center };
+                return new Pen(Color.Black, width) { Alignment = PenAlignment.Center };
             }
 
             private static Size CalculateGlyphSize()
@@ -575,12 +573,12 @@ namespace Norsavex.Windows.Forms
 
             void IPartRenderer.RenderNodeBackground(DrawingContext context, ITreeViewNode node, TreeViewStyle style, TreeViewNodeRenderProps props)
             {
-                bool focused = (props.Flags & NodeFlags.Focused) > (NodeFlags) 0;
+                bool focused = (props.Flags & NodeFlags.Focused) > 0;
                 // Themed item backgrounds are used only when every state element is defined.
                 // Otherwise the plain system-colour fill is used.
                 if (Theme.ItemBackgroundSupported)
                 {
-                    VisualStyleElement itemBackground = Theme.GetItemBackground(node.NodeState, style.HotTracking, (props.Flags & NodeFlags.Disabled) > (NodeFlags) 0, focused);
+                    VisualStyleElement itemBackground = Theme.GetItemBackground(node.NodeState, style.HotTracking, (props.Flags & NodeFlags.Disabled) > 0, focused);
                     if (itemBackground != null)
                     {
                         VisualStyleRenderer renderer = base.GetRenderer(itemBackground);
@@ -737,10 +735,10 @@ namespace Norsavex.Windows.Forms
 
             void IPartRenderer.RenderNodeBackground(DrawingContext context, ITreeViewNode node, TreeViewStyle style, TreeViewNodeRenderProps props)
             {
-                bool focused = (props.Flags & NodeFlags.Focused) > (NodeFlags) 0;
+                bool focused = (props.Flags & NodeFlags.Focused) > 0;
                 if (Theme.ItemBackgroundSupported)
                 {
-                    VisualStyleElement itemBackground = Theme.GetItemBackground(node.NodeState, style.HotTracking, (props.Flags & NodeFlags.Disabled) > (NodeFlags) 0, focused);
+                    VisualStyleElement itemBackground = Theme.GetItemBackground(node.NodeState, style.HotTracking, (props.Flags & NodeFlags.Disabled) > 0, focused);
                     if (itemBackground != null)
                     {
                         VisualStyleRenderer renderer = base.GetRenderer(itemBackground);
@@ -889,10 +887,10 @@ namespace Norsavex.Windows.Forms
 
             void IPartRenderer.RenderNodeBackground(DrawingContext context, ITreeViewNode node, TreeViewStyle style, TreeViewNodeRenderProps props)
             {
-                bool focused = (props.Flags & NodeFlags.Focused) > (NodeFlags) 0;
+                bool focused = (props.Flags & NodeFlags.Focused) > 0;
                 if (Theme.ItemBackgroundSupported)
                 {
-                    VisualStyleElement itemBackground = Theme.GetItemBackground(node.NodeState, style.HotTracking, (props.Flags & NodeFlags.Disabled) > (NodeFlags) 0, focused);
+                    VisualStyleElement itemBackground = Theme.GetItemBackground(node.NodeState, style.HotTracking, (props.Flags & NodeFlags.Disabled) > 0, focused);
                     if (itemBackground != null)
                     {
                         VisualStyleRenderer renderer = base.GetRenderer(itemBackground);
