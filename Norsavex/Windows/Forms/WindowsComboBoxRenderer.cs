@@ -56,9 +56,9 @@ namespace Norsavex.Windows.Forms {
         void IComboBoxRenderer.RenderForeground(DrawingContext drawingContext, IComboBox comboBox) {
             if (comboBox.Style == ComboBoxStyle.DropDownList) {
                 Rectangle rect = drawingContext.Rect;
-                DrawingContext drawingContext2 = drawingContext.Create(CalculateTextBounds(rect));
-                if (drawingContext2.CanDraw) {
-                    renderer.RenderText(drawingContext2, comboBox);
+                DrawingContext textContext = drawingContext.Create(CalculateTextBounds(rect));
+                if (textContext.CanDraw) {
+                    renderer.RenderText(textContext, comboBox);
                 }
             }
         }
@@ -73,14 +73,14 @@ namespace Norsavex.Windows.Forms {
             }
             Rectangle rect = drawingContext.Rect;
             // The button area is based on the full control rectangle, not the text area.
-            DrawingContext drawingContext2 = drawingContext.Create(CalculateButtonBounds(rect));
-            if (drawingContext2.CanDraw) {
-                renderer.RenderButton(drawingContext2, comboBox);
+            DrawingContext buttonContext = drawingContext.Create(CalculateButtonBounds(rect));
+            if (buttonContext.CanDraw) {
+                renderer.RenderButton(buttonContext, comboBox);
             }
             if (comboBox.Style == ComboBoxStyle.DropDownList) {
-                DrawingContext drawingContext3 = drawingContext.Create(CalculateTextBounds(rect));
-                if (drawingContext3.CanDraw) {
-                    renderer.RenderText(drawingContext3, comboBox);
+                DrawingContext textContext = drawingContext.Create(CalculateTextBounds(rect));
+                if (textContext.CanDraw) {
+                    renderer.RenderText(textContext, comboBox);
                 }
             }
         }
@@ -179,16 +179,16 @@ namespace Norsavex.Windows.Forms {
             }
 
             void IPartRenderer.RenderBackground(DrawingContext drawingContext, IComboBox comboBox) {
-                var vse = Theme.GetBackground(comboBox);
-                var vsr = GetRenderer(vse);
+                var element = Theme.GetBackground(comboBox);
+                var renderer = GetRenderer(element);
                 var customControl = comboBox as Control;
                 // The parent's background is drawn first only when the combo box is a real
                 // Control, because a themed part can be partly transparent; without it the corners
                 // would show whatever was painted before.
                 if (customControl != null) {
-                    drawingContext.DrawParentBackground(vsr, customControl);
+                    drawingContext.DrawParentBackground(renderer, customControl);
                 }
-                drawingContext.DrawBackground(vsr);
+                drawingContext.DrawBackground(renderer);
             }
 
             Rectangle IPartRenderer.CalculateButtonBounds(Rectangle rect, int width) {
@@ -198,9 +198,9 @@ namespace Norsavex.Windows.Forms {
             }
 
             void IPartRenderer.RenderButton(DrawingContext drawingContext, IComboBox comboBox) {
-                var vse = Theme.GetButton(comboBox);
-                var vsr = GetRenderer(vse);
-                drawingContext.DrawBackground(vsr);
+                var element = Theme.GetButton(comboBox);
+                var renderer = GetRenderer(element);
+                drawingContext.DrawBackground(renderer);
             }
 
             void IPartRenderer.RenderText(DrawingContext drawingContext, IComboBox comboBox) {
@@ -315,13 +315,13 @@ namespace Norsavex.Windows.Forms {
             }
 
             void IPartRenderer.RenderBackground(DrawingContext drawingContext, IComboBox comboBox) {
-                var vse = Theme.GetBackground(comboBox.State);
-                var vsr = GetRenderer(vse);
+                var element = Theme.GetBackground(comboBox.State);
+                var renderer = GetRenderer(element);
                 var customControl = comboBox as Control;
                 if (customControl != null) {
-                    drawingContext.DrawParentBackground(vsr, customControl);
+                    drawingContext.DrawParentBackground(renderer, customControl);
                 }
-                drawingContext.DrawBackground(vsr);
+                drawingContext.DrawBackground(renderer);
             }
 
             Rectangle IPartRenderer.CalculateButtonBounds(Rectangle rect, int width) {
@@ -334,9 +334,9 @@ namespace Norsavex.Windows.Forms {
             }
 
             void IPartRenderer.RenderButton(DrawingContext drawingContext, IComboBox comboBox) {
-                var vse = Theme.GetButton(comboBox);
-                var vsr = GetRenderer(vse);
-                drawingContext.DrawBackground(vsr);
+                var element = Theme.GetButton(comboBox);
+                var renderer = GetRenderer(element);
+                drawingContext.DrawBackground(renderer);
             }
 
             void IPartRenderer.RenderText(DrawingContext drawingContext, IComboBox comboBox) {
