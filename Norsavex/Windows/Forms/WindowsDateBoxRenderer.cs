@@ -204,50 +204,50 @@ namespace Norsavex.Windows.Forms {
                 private static class Background {
                     private const int Part = 2;
 
-                    private const int Normal = 1;
-                    private const int Hot = 2;
-                    private const int Focused = 3;
-                    private const int Disabled = 4;
+                    private const int NormalState = 1;
+                    private const int HotState = 2;
+                    private const int FocusedState = 3;
+                    private const int DisabledState = 4;
 
-                    private static readonly VisualStyleElement Normal2 = VisualStyleElement.CreateElement(Class, Part, Normal);
-                    private static readonly VisualStyleElement Hot2 = VisualStyleElement.CreateElement(Class, Part, Hot);
-                    private static readonly VisualStyleElement Focused2 = VisualStyleElement.CreateElement(Class, Part, Focused);
-                    private static readonly VisualStyleElement Disabled2 = VisualStyleElement.CreateElement(Class, Part, Disabled);
+                    private static readonly VisualStyleElement Normal = VisualStyleElement.CreateElement(Class, Part, NormalState);
+                    private static readonly VisualStyleElement Hot = VisualStyleElement.CreateElement(Class, Part, HotState);
+                    private static readonly VisualStyleElement Focused = VisualStyleElement.CreateElement(Class, Part, FocusedState);
+                    private static readonly VisualStyleElement Disabled = VisualStyleElement.CreateElement(Class, Part, DisabledState);
 
                     public static VisualStyleElement Get(DateBoxState state) {
                         if(state.IsDisabled)
-                            return Disabled2;
+                            return Disabled;
                         if(state.IsFocused)
-                            return Focused2;
+                            return Focused;
                         if(state.IsHot || state.IsButtonHot)
-                            return Hot2;
-                        return Normal2;
+                            return Hot;
+                        return Normal;
                     }
                 }
 
                 private static class Button {
                     private const int Part = 3;
 
-                    private const int Normal = 1;
-                    private const int Hot = 2;
-                    private const int Pressed = 3;
-                    private const int Disabled = 4;
+                    private const int NormalState = 1;
+                    private const int HotState = 2;
+                    private const int PressedState = 3;
+                    private const int DisabledState = 4;
 
-                    private static readonly VisualStyleElement Normal2 = VisualStyleElement.CreateElement(Class, Part, Normal);
-                    private static readonly VisualStyleElement Hot2 = VisualStyleElement.CreateElement(Class, Part, Hot);
-                    private static readonly VisualStyleElement Pressed2 = VisualStyleElement.CreateElement(Class, Part, Pressed);
-                    private static readonly VisualStyleElement Disabled2 = VisualStyleElement.CreateElement(Class, Part, Disabled);
+                    private static readonly VisualStyleElement Normal = VisualStyleElement.CreateElement(Class, Part, NormalState);
+                    private static readonly VisualStyleElement Hot = VisualStyleElement.CreateElement(Class, Part, HotState);
+                    private static readonly VisualStyleElement Pressed = VisualStyleElement.CreateElement(Class, Part, PressedState);
+                    private static readonly VisualStyleElement Disabled = VisualStyleElement.CreateElement(Class, Part, DisabledState);
 
                     public static VisualStyleElement Get(DateBoxState state) {
                         if(state.IsDisabled)
-                            return Disabled2;
+                            return Disabled;
                         if(state.IsPressed || state.IsOpened)
-                            return Pressed2;
+                            return Pressed;
                         // Reads inverted from the XP version, but gives the same order: disabled,
                         // pressed or opened, normal, then hot.
                         if(!state.IsButtonHot)
-                            return Normal2;
-                        return Hot2;
+                            return Normal;
+                        return Hot;
                     }
                 }
 
