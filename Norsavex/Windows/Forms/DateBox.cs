@@ -8,7 +8,6 @@ using Norsavex.Drawing;
 using Norsavex.Text;
 using Point = System.Drawing.Point;
 using Size = System.Drawing.Size;
-using MonthCalendar2 = System.Windows.Forms.MonthCalendar;
 using MouseEventArgs = System.Windows.Forms.MouseEventArgs;
 using Message = System.Windows.Forms.Message;
 
@@ -35,13 +34,13 @@ namespace Norsavex.Windows.Forms
         private readonly DateParser parser;
 
 #pragma warning disable CA2213 // Disposable fields should be disposed
-        private DropDownMonthCalendar ctrl;
+        private DropDownMonthCalendar calendar;
 #pragma warning restore CA2213 // Disposable fields should be disposed
 
         private bool lockTextChanged;
         private IDateBoxRenderer renderer;
         private DateBoxState state;
-        private DateTime? stock;
+        private DateTime? savedValue;
         private DateTime? value;
 
         private bool lockValueChanged;
@@ -131,15 +130,15 @@ namespace Norsavex.Windows.Forms
             // through its window target, so arrow keys and similar keys move the calendar
             // selection instead of the caret. Returning true stops the message from reaching the
             // text box itself.
-            if (this.ctrl == null || msg.Msg < WindowMessage.KeyFirst ||
+            if (this.calendar == null || msg.Msg < WindowMessage.KeyFirst ||
                 msg.Msg > 0x0109)
             {
                 return false;
             }
 
-            IWindowTarget target = this.ctrl.WindowTarget;
+            IWindowTarget target = this.calendar.WindowTarget;
             Message m = Message.Create(
-                this.ctrl.Handle, msg.Msg, msg.WParam, msg.LParam);
+                this.calendar.Handle, msg.Msg, msg.WParam, msg.LParam);
             target.OnMessage(ref m);
             return true;
         }
@@ -197,7 +196,7 @@ namespace Norsavex.Windows.Forms
             else
                 this.BeginInvoke(new Action(() =>
                 {
-                    if (this.ctrl != null && !this.ctrl.ContainsFocus && !this.ContainsFocus)
+                    if (this.calendar != null && !this.calendar.ContainsFocus && !this.ContainsFocus)
                         this.CloseDropDown();
                 }));
             this.ChangeState(DateBoxState.Focused, false);
@@ -206,23 +205,23 @@ namespace Norsavex.Windows.Forms
 
         protected override void OnMouseEnterImpl(EventArgs e)
         {
-            bool value
+            bool overButton
                 = this.CalculateButtonBounds().Contains(
                     this.PointToClient(MousePosition));
             this.ChangeState(DateBoxState.Hot, true);
-            this.ChangeState(DateBoxState.ButtonHot, value);
-            this.Cursor = value ? Cursors.Default : Cursors.IBeam;
+            this.ChangeState(DateBoxState.ButtonHot, overButton);
+            this.Cursor = overButton ? Cursors.Default : Cursors.IBeam;
             base.OnMouseEnterImpl(e);
         }
 
         protected override void OnMouseMoveImpl(MouseEventArgs e)
         {
             var rect = new Rectangle(Point.Empty, this.Size);
-            Point p = e.Location;
-            bool value = this.CalculateButtonBounds().Contains(p);
-            this.ChangeState(DateBoxState.Hot, rect.Contains(p));
-            this.ChangeState(DateBoxState.ButtonHot, value);
-            this.Cursor = value ? Cursors.Default : Cursors.IBeam;
+            Point location = e.Location;
+            bool overButton = this.CalculateButtonBounds().Contains(location);
+            this.ChangeState(DateBoxState.Hot, rect.Contains(location));
+            this.ChangeState(DateBoxState.ButtonHot, overButton);
+            this.Cursor = overButton ? Cursors.Default : Cursors.IBeam;
             base.OnMouseMoveImpl(e);
         }
 
@@ -266,7 +265,7 @@ namespace Norsavex.Windows.Forms
                 // null. Passing sync=false keeps the user's partial text instead of reformatting
                 // it while they type.
                 this.SetValueInternal(
-                    this.parser.TryParse(this.Text, out DateTime dt) ? dt : default(DateTime?),
+                    this.parser.TryParse(this.Text, out DateTime date) ? date : default(DateTime?),
                     false);
             }
 
@@ -352,12 +351,12 @@ namespace Norsavex.Windows.Forms
             // Disposing the calendar here also disposes its drop-down host and its scroll timer.
             // The selected date has to be read before the using block ends. The field is cleared
             // so that later calls see no calendar open.
-            using (this.ctrl)
+            using (this.calendar)
             {
                 newValue = selected
-                    ? (DateTime?) this.ctrl.SelectionStart
-                    : this.stock;
-                this.ctrl = null;
+                    ? (DateTime?) this.calendar.SelectionStart
+                    : this.savedValue;
+                this.calendar = null;
             }
 
             // Assigning Value while lockValueChanged is still set updates the text without raising
@@ -368,7 +367,7 @@ namespace Norsavex.Windows.Forms
             this.Value = newValue;
             this.lockValueChanged = false;
 
-            if (this.stock != this.Value)
+            if (this.savedValue != this.Value)
             {
                 this.OnValueChangedInternal();
             }
@@ -388,11 +387,11 @@ namespace Norsavex.Windows.Forms
                     using (Graphics g = dc.ToGraphics())
                     {
                         g.SetClip(rect);
-                        var rect2 = (NativeMethods.Rect) rect;
+                        var inputArea = (NativeMethods.Rect) rect;
                         // The input area is excluded from the clip, so the renderer paints only
                         // the border and button, not the text the edit control draws.
-                        this.ExcludeInputArea(&rect2);
-                        g.ExcludeClip((Rectangle) rect2);
+                        this.ExcludeInputArea(&inputArea);
+                        g.ExcludeClip((Rectangle) inputArea);
                         this.CurrentRenderer.Render(
                             new DrawingContext(g, rect, rect), this);
                     }
@@ -462,7 +461,7 @@ namespace Norsavex.Windows.Forms
                 // open. Alt+Up with the calendar closed is still swallowed.
                 case Keys.Up | Keys.Alt:
                 case Keys.Down | Keys.Alt:
-                    if (this.ctrl == null)
+                    if (this.calendar == null)
                     {
                         if (keyData == (Keys.Down | Keys.Alt))
                         {
@@ -490,11 +489,11 @@ namespace Norsavex.Windows.Forms
 
         private void OnValueChangedInternal()
         {
-            if (this.ctrl != null)
+            if (this.calendar != null)
             {
                 // While the calendar is open, it follows the value, and a null value shows today's
                 // date.
-                this.ctrl.SelectionStart = this.Value ?? DateTime.Now.Date;
+                this.calendar.SelectionStart = this.Value ?? DateTime.Now.Date;
             }
 
             if (!this.lockValueChanged)
@@ -526,11 +525,11 @@ namespace Norsavex.Windows.Forms
             return true;
         }
 
-        private void StateChanged(DateBoxState old, DateBoxState @new)
+        private void StateChanged(DateBoxState oldState, DateBoxState newState)
         {
             // The renderer decides, from the flags that changed, whether the frame needs
             // repainting, so hover changes that it does not draw cost no repaint.
-            if (this.CurrentRenderer.ShouldInvalidate(old ^ @new))
+            if (this.CurrentRenderer.ShouldInvalidate(oldState ^ newState))
             {
                 NativeMethods.InvalidateNonClient(this);
             }
@@ -598,13 +597,13 @@ namespace Norsavex.Windows.Forms
                 return false;
             }
 
-            string text1 = this.Value.Value.ToShortDateString();
-            if (this.Text == text1)
+            string shortDate = this.Value.Value.ToShortDateString();
+            if (this.Text == shortDate)
             {
                 return false;
             }
 
-            this.SetTextInternal(text1);
+            this.SetTextInternal(shortDate);
 
             return true;
         }
@@ -616,9 +615,9 @@ namespace Norsavex.Windows.Forms
                 return false;
             }
 
-            string text1 = this.Text;
+            string text = this.Text;
 
-            if (string.IsNullOrEmpty(text1))
+            if (string.IsNullOrEmpty(text))
             {
                 return false;
             }
@@ -626,9 +625,9 @@ namespace Norsavex.Windows.Forms
             // The parser completes partial input, such as a missing month or year, into a full
             // date. The text is then rewritten in short date format. The return value reports
             // whether the text changed.
-            if (this.parser.TryGetSuggest(text1, out DateTime dt))
+            if (this.parser.TryGetSuggest(text, out DateTime suggestion))
             {
-                this.SetValueInternal(dt, false);
+                this.SetValueInternal(suggestion, false);
                 if (this.SyncValueText())
                 {
                     return true;
@@ -642,22 +641,22 @@ namespace Norsavex.Windows.Forms
         {
             this.ChangeState(DateBoxState.Opened, true);
             // While the calendar is open, every selection change is pushed into Value, but
-            // ValueChanged is held back. The current value is saved in stock so that Escape or
+            // ValueChanged is held back. The current value is saved in savedValue so that Escape or
             // closing without a selection can restore it.
             this.lockValueChanged = true;
-            this.stock = this.Value;
-            this.ctrl = new DropDownMonthCalendar(this);
-            this.ctrl.DropDown(this);
+            this.savedValue = this.Value;
+            this.calendar = new DropDownMonthCalendar(this);
+            this.calendar.DropDown(this);
         }
 
         private bool CloseDropDown(object cookie = null)
         {
-            if (this.ctrl == null)
+            if (this.calendar == null)
             {
                 return false;
             }
 
-            this.ctrl.Close(cookie);
+            this.calendar.Close(cookie);
             return true;
         }
 
@@ -743,7 +742,7 @@ namespace Norsavex.Windows.Forms
                 try
                 {
                     this.timer.Dispose();
-                    ((IDisposable) this.dropDown).Dispose();
+                    this.dropDown.Dispose();
                 }
                 finally
                 {
@@ -782,33 +781,33 @@ namespace Norsavex.Windows.Forms
                             using (Graphics graphics =
                                 Graphics.FromHwnd(this.Handle))
                             {
-                                Rectangle rect1 = this.ClientRectangle;
-                                --rect1.Width;
-                                --rect1.Height;
+                                Rectangle frame = this.ClientRectangle;
+                                --frame.Width;
+                                --frame.Height;
                                 graphics.DrawRectangle(
-                                    SystemPens.ControlDarkDark, rect1);
+                                    SystemPens.ControlDarkDark, frame);
                             }
                         }
 
                         break;
                     case WindowMessage.LeftButtonDown:
                         {
-                            Point ptclient = NativeMethods.ToPoint(m.LParam);
-                            MonthCalendar2.HitTestInfo hti =
-                                this.HitTest(ptclient);
-                            switch (hti.HitArea)
+                            Point clientPoint = NativeMethods.ToPoint(m.LParam);
+                            MonthCalendar.HitTestInfo hitTestInfo =
+                                this.HitTest(clientPoint);
+                            switch (hitTestInfo.HitArea)
                             {
                                 // The previous and next buttons move the selection by a whole
                                 // month instead of by the control's default scroll amount. The
                                 // click is not passed on to the base handling.
-                                case MonthCalendar2.HitArea.PrevMonthButton:
-                                case MonthCalendar2.HitArea.NextMonthButton:
+                                case MonthCalendar.HitArea.PrevMonthButton:
+                                case MonthCalendar.HitArea.NextMonthButton:
                                     DateTime selectionStart =
                                         this.SelectionStart;
                                     selectionStart =
                                         selectionStart.AddMonths(
-                                            hti.HitArea ==
-                                            MonthCalendar2.HitArea
+                                            hitTestInfo.HitArea ==
+                                            MonthCalendar.HitArea
                                                 .PrevMonthButton
                                                 ? -1
                                                 : 1);
@@ -816,8 +815,8 @@ namespace Norsavex.Windows.Forms
                                     break;
                                 default:
                                     base.WndProc(ref m);
-                                    if (hti.HitArea ==
-                                        MonthCalendar2.HitArea.Date &&
+                                    if (hitTestInfo.HitArea ==
+                                        MonthCalendar.HitArea.Date &&
                                         NativeMethods.MonthCalendar.GetView(
                                             this) ==
                                         NativeMethods.MonthCalendar.View.Month)
@@ -841,10 +840,10 @@ namespace Norsavex.Windows.Forms
                         {
                             Point point =
                                 NativeMethods.ToPoint(m.LParam);
-                            MonthCalendar2.HitTestInfo hitTest =
+                            MonthCalendar.HitTestInfo hitTest =
                                 this.HitTest(point);
                             if (hitTest.HitArea ==
-                                MonthCalendar2.HitArea.Date)
+                                MonthCalendar.HitArea.Date)
                             {
                                 this.SelectionStart = hitTest.Time;
                             }
@@ -861,7 +860,7 @@ namespace Norsavex.Windows.Forms
                             // Whether to close is decided from the hit point before the base
                             // handling processes the release. Only a release on a day in month
                             // view closes the calendar with a selection.
-                            bool num =
+                            bool shouldClose =
                                 this.ShouldClose(this.HitTest(point));
                             base.WndProc(ref m);
                             if (NativeMethods.IsCaptured(this))
@@ -870,7 +869,7 @@ namespace Norsavex.Windows.Forms
                                 this.Scrolling = false;
                             }
 
-                            if (num)
+                            if (shouldClose)
                             {
                                 this.dropDown
                                     .Close(DateBox.ValueWasSelected);
@@ -899,32 +898,32 @@ namespace Norsavex.Windows.Forms
                     return;
                 }
 
-                Rectangle rectangle = this.ClientRectangle;
-                Point pt = this.PointToClient(MousePosition);
-                if (rectangle.Contains(pt))
+                Rectangle bounds = this.ClientRectangle;
+                Point mousePoint = this.PointToClient(MousePosition);
+                if (bounds.Contains(mousePoint))
                 {
                     return;
                 }
 
                 // A pointer above or to the left of the calendar goes back a month, and any other
                 // position outside it goes forward.
-                bool flag = pt.X < rectangle.X || pt.Y < rectangle.Y;
+                bool backward = mousePoint.X < bounds.X || mousePoint.Y < bounds.Y;
                 DateTime selectionStart =
                     this.SelectionStart;
                 selectionStart =
-                    selectionStart.AddMonths(flag ? -1 : 1);
+                    selectionStart.AddMonths(backward ? -1 : 1);
                 this.SelectionStart = selectionStart;
             }
 
             private bool ShouldClose(
-                MonthCalendar2.HitTestInfo hti)
+                MonthCalendar.HitTestInfo hitTestInfo)
             {
                 bool isMonthViewMode =
                     NativeMethods.MonthCalendar.GetView(this) ==
                     NativeMethods.MonthCalendar.View.Month;
                 var cancelEventArgs =
                     new CancelEventArgs(
-                        !(hti.HitArea == MonthCalendar2.HitArea.Date &
+                        !(hitTestInfo.HitArea == MonthCalendar.HitArea.Date &
                           isMonthViewMode));
                 return !cancelEventArgs.Cancel;
             }
