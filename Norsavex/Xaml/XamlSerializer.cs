@@ -96,8 +96,8 @@ namespace Norsavex.Xaml
             IInstanceCache cache = InstanceCache.Create();
 
             // The new provider wraps the caller's provider and adds the combined type resolver.
-            ServiceProviderImpl serviceProvider0 = new ServiceProviderImpl(serviceProvider, new ServiceDescriptor(typeof(ITypeResolver), typeResolver));
-            DeserializationContext context = new DeserializationContext(cache, reader.Prefix, reader.LocalName, serviceProvider0);
+            ServiceProviderImpl contextServices = new ServiceProviderImpl(serviceProvider, new ServiceDescriptor(typeof(ITypeResolver), typeResolver));
+            DeserializationContext context = new DeserializationContext(cache, reader.Prefix, reader.LocalName, contextServices);
 
             // Begin and End bracket the whole read. End is not reached if the deserialization
             // throws.
@@ -132,10 +132,10 @@ namespace Norsavex.Xaml
             ITypeResolver typeResolver = TypeResolver.Create(mappingCollection, reader, existingResolver);
             IInstanceCache cache = InstanceCache.Create();
 
-            ServiceProviderImpl serviceProvider0 = new ServiceProviderImpl(serviceProvider, new ServiceDescriptor(typeof(ITypeResolver), typeResolver));
+            ServiceProviderImpl contextServices = new ServiceProviderImpl(serviceProvider, new ServiceDescriptor(typeof(ITypeResolver), typeResolver));
             // In this overload the root instance is supplied by the caller and filled in, instead
             // of being created from the root element name.
-            DeserializationContext context = new DeserializationContext(cache, target, serviceProvider0);
+            DeserializationContext context = new DeserializationContext(cache, target, contextServices);
 
             context.Begin();
             new XamlDeserializerHelper(reader).Deserialize(context);
