@@ -180,25 +180,25 @@ namespace Norsavex.Windows.Forms
 				return;
 			}
 			IWin32Window screenWindow = NativeMethods.ScreenWindow;
-			using (DeviceContext deviceContext = NativeMethods.GetDeviceContext(screenWindow))
+			using (DeviceContext screenContext = NativeMethods.GetDeviceContext(screenWindow))
 			{
 				try
 				{
-					using (DeviceContext deviceContext2 = deviceContext.CreateCompatible())
+					using (DeviceContext memoryContext = screenContext.CreateCompatible())
 					{
 						IntPtr hbitmap = bitmap.GetHbitmap(Color.FromArgb(0));
 						try
 						{
 							// The previously selected object is put back in finally before the
 							// bitmap is deleted, since a selected bitmap cannot be freed.
-							IntPtr hgdiobj = deviceContext2.Select(hbitmap);
+							IntPtr previousObject = memoryContext.Select(hbitmap);
 							try
 							{
-								NativeMethods.UpdateLayeredWindow(this, deviceContext, Location, bitmap.Size, deviceContext2, Point.Empty, 0, opacity, 2);
+								NativeMethods.UpdateLayeredWindow(this, screenContext, Location, bitmap.Size, memoryContext, Point.Empty, 0, opacity, 2);
 							}
 							finally
 							{
-								deviceContext2.Select(hgdiobj);
+								memoryContext.Select(previousObject);
 							}
 						}
 						finally
@@ -209,7 +209,7 @@ namespace Norsavex.Windows.Forms
 				}
 				finally
 				{
-					deviceContext.Release(screenWindow);
+					screenContext.Release(screenWindow);
 				}
 			}
 		}
@@ -229,10 +229,10 @@ namespace Norsavex.Windows.Forms
 		private void CallBack(object state)
 		{
 			// Local copy so the null check and the post use the same instance.
-			Win32WindowImpl win32WindowImpl = window;
-			if (win32WindowImpl != null)
+			Win32WindowImpl target = window;
+			if (target != null)
 			{
-				NativeMethods.PostMessage(win32WindowImpl, ReflectChangeImage, null, null);
+				NativeMethods.PostMessage(target, ReflectChangeImage, null, null);
 			}
 		}
 
@@ -302,14 +302,14 @@ namespace Norsavex.Windows.Forms
 				}
 			}
 
-			public static ParentWindow Create(IWin32Window window, ProgressWindow owner)
+			public static ParentWindow Create(IWin32Window owner, ProgressWindow progressWindow)
 			{
 				// Null when the owner is not a control hosted on a form; minimize and restore are
 				// then not tracked.
-				Form form = (window as Control)?.FindForm();
+				Form form = (owner as Control)?.FindForm();
 				if (form != null)
 				{
-					return new ParentWindow(owner, form);
+					return new ParentWindow(progressWindow, form);
 				}
 				return null;
 			}
@@ -338,10 +338,10 @@ namespace Norsavex.Windows.Forms
 				}
 			}
 
-			public static NativeWindow Create(IWin32Window window, ProgressWindow owner)
+			public static NativeWindow Create(IWin32Window owner, ProgressWindow progressWindow)
 			{
-				OwnerWindow ownerWindow = new OwnerWindow(owner);
-				ownerWindow.AssignHandle(window.Handle);
+				OwnerWindow ownerWindow = new OwnerWindow(progressWindow);
+				ownerWindow.AssignHandle(owner.Handle);
 				return ownerWindow;
 			}
 		}
