@@ -26,47 +26,47 @@ namespace Norsavex.Xaml
             this.customResolver = customResolver;
         }
 
-        private System.Type ResolveCore(string prefix, string name)
+        private System.Type ResolveCore(string xmlNamespace, string name)
         {
             // A prefix the reader does not know gives a null namespace, and so the default
             // mapping. Any other unmapped namespace throws.
-            var mapping = this.mappings[prefix];
+            var mapping = this.mappings[xmlNamespace];
             if (mapping == null)
             {
-                throw new XamlDeserializeException("Namespase {0} was not found.".Fmt(prefix));
+                throw new XamlDeserializeException("Namespase {0} was not found.".Fmt(xmlNamespace));
             }
-            var assName = mapping.AssemblyName;
-            var asm = Assemblies[assName];
-            if (asm == null)
+            var assemblyName = mapping.AssemblyName;
+            var assembly = Assemblies[assemblyName];
+            if (assembly == null)
             {
-                throw new XamlDeserializeException("Assembly {0} was not loaded.".Fmt(assName));
+                throw new XamlDeserializeException("Assembly {0} was not loaded.".Fmt(assemblyName));
             }
             var fullName = "{0}.{1}".Fmt(mapping.ClrNamespace, name);
             // GetType is told to throw when the type is missing, and it matches the name
             // case-sensitively.
-            var ret = asm.GetType(fullName, true, false);
-            if (ret == null)
+            var type = assembly.GetType(fullName, true, false);
+            if (type == null)
             {
                 throw new XamlDeserializeException("Connot find Type {0}.".Fmt(fullName));
             }
-            return ret;
+            return type;
         }
 
-        private System.Type CustomResolveCore(string prefix, string name)
+        private System.Type CustomResolveCore(string xmlNamespace, string name)
         {
             if (customResolver != null)
             {
-                return customResolver.Resolve(prefix, name);
+                return customResolver.Resolve(xmlNamespace, name);
             }
             return null;
         }
 
         System.Type ITypeResolver.Resolve(string prefix, string name)
         {
-            var ns = xmlResolver.LookupNamespace(prefix);
+            var xmlNamespace = xmlResolver.LookupNamespace(prefix);
             // The custom resolver is asked first and receives the XML namespace, not the prefix.
             // When it returns null, the mappings are used.
-            return CustomResolveCore(ns, name) ?? ResolveCore(ns, name);
+            return CustomResolveCore(xmlNamespace, name) ?? ResolveCore(xmlNamespace, name);
         }
 
         public static ITypeResolver Create(MappingCollection mappings, IXmlNamespaceResolver xmlResolver, ITypeResolver customResolver = null)
@@ -83,12 +83,12 @@ namespace Norsavex.Xaml
 
         private static Assembly GetAssemblyFromDomain(string name)
         {
-            var asses = AppDomain.CurrentDomain.GetAssemblies();
-            foreach (var ass in asses)
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            foreach (var assembly in assemblies)
             {
-                if (string.Equals(ass.GetName().Name, name, StringComparison.InvariantCultureIgnoreCase))
+                if (string.Equals(assembly.GetName().Name, name, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    return ass;
+                    return assembly;
                 }
             }
             return null;
