@@ -50,32 +50,32 @@ namespace Norsavex.Xaml
                 // The search starts at begin but may find an '=' in a later part; only one at or
                 // before end splits key from value. Only the first '=' splits, so "A=B=C" gives
                 // key "A" and value "B=C".
-                var eq = text.IndexOf('=', begin);
+                var separatorIndex = text.IndexOf('=', begin);
                 var key = String.Empty;
-                string val;
-                if (begin <= eq && eq <= end)
+                string value;
+                if (begin <= separatorIndex && separatorIndex <= end)
                 {
-                    key = text.Substring(begin, eq - begin);
-                    val = text.Substring(eq + 1, end - eq - 1);
+                    key = text.Substring(begin, separatorIndex - begin);
+                    value = text.Substring(separatorIndex + 1, end - separatorIndex - 1);
                 }
                 else
                 {
-                    val = text.Substring(begin, end - begin);
+                    value = text.Substring(begin, end - begin);
                 }
-                return new KeyValue(key.Trim(), val.Trim());
+                return new KeyValue(key.Trim(), value.Trim());
             }
         }
 
         class Parser
         {
             private readonly string text;
-            private readonly int len;
+            private readonly int length;
             private int index;
 
             public Parser(string text)
             {
                 this.text = text;
-                len = text.Length;
+                length = text.Length;
                 index = -1;
             }
 
@@ -88,25 +88,25 @@ namespace Norsavex.Xaml
             {
                 index++;
                 var begin = index;
-                var bs = 0;
-                var cont = true;
-                while (index < len && cont)
+                var braceDepth = 0;
+                var inPart = true;
+                while (index < length && inPart)
                 {
                     var ch = text[index];
                     switch (ch)
                     {
                         case '{':
-                            bs++;
+                            braceDepth++;
                             index++;
                             break;
                         case '}':
-                            bs--;
+                            braceDepth--;
                             index++;
                             break;
                         case ',':
-                            if (bs == 0)
+                            if (braceDepth == 0)
                             {
-                                cont = false;
+                                inPart = false;
                             }
                             else
                             {
@@ -121,7 +121,7 @@ namespace Norsavex.Xaml
 
                 // A doubled comma yields an empty part, which sets Default to null. A single
                 // trailing comma yields nothing.
-                if (index < len || begin < index)
+                if (index < length || begin < index)
                 {
                     part = new Part(begin, index);
                     return true;
@@ -145,60 +145,60 @@ namespace Norsavex.Xaml
         }
 
         /// <summary>
-        /// Every getter returns tacite when the key is missing. The typed getters also return it
+        /// Every getter returns defaultValue when the key is missing. The typed getters also return it
         /// when the text does not parse.
         /// </summary>
-        public string GetString(string key, string tacite = null)
+        public string GetString(string key, string defaultValue = null)
         {
             string value;
             if (values.TryGetValue(key, out value))
             {
                 return value;
             }
-            return tacite;
+            return defaultValue;
         }
 
-        public TEnum GetEnum<TEnum>(string key, TEnum tacite = default)
+        public TEnum GetEnum<TEnum>(string key, TEnum defaultValue = default)
         {
             string value;
             if (values.TryGetValue(key, out value))
             {
-                object val;
-                var result = EnumParser.TryParse(typeof(TEnum), value, out val);
-                return result ? (TEnum)val : tacite;
+                object parsed;
+                var result = EnumParser.TryParse(typeof(TEnum), value, out parsed);
+                return result ? (TEnum)parsed : defaultValue;
             }
-            return tacite;
+            return defaultValue;
         }
 
-        public bool GetBool(string key, bool tacite = false)
+        public bool GetBool(string key, bool defaultValue = false)
         {
             string value;
             if (values.TryGetValue(key, out value))
             {
-                bool val;
-                var result = bool.TryParse(value, out val);
-                return result ? val : tacite;
+                bool parsed;
+                var result = bool.TryParse(value, out parsed);
+                return result ? parsed : defaultValue;
             }
-            return tacite;
+            return defaultValue;
         }
 
-        public int GetInt(string key, int tacite = 0)
+        public int GetInt(string key, int defaultValue = 0)
         {
             string value;
             if (values.TryGetValue(key, out value))
             {
-                int val;
-                var result = int.TryParse(value, out val);
-                return result ? val : tacite;
+                int parsed;
+                var result = int.TryParse(value, out parsed);
+                return result ? parsed : defaultValue;
             }
-            return tacite;
+            return defaultValue;
         }
 
         /// <summary>
-        /// A present key wins even when its value is null. tacite is parsed only when the key is
-        /// absent and tacite is non-empty.
+        /// A present key wins even when its value is null. defaultValue is parsed only when the key is
+        /// absent and defaultValue is non-empty.
         /// </summary>
-        public MarkupExtension GetMarkupExtension(string key, string tacite = null)
+        public MarkupExtension GetMarkupExtension(string key, string defaultValue = null)
         {
             string value;
             if (values.TryGetValue(key, out value))
@@ -206,9 +206,9 @@ namespace Norsavex.Xaml
                 return MarkupExtension.Create(value);
             }
 
-            if (!string.IsNullOrEmpty(tacite))
+            if (!string.IsNullOrEmpty(defaultValue))
             {
-                return MarkupExtension.Create(tacite);
+                return MarkupExtension.Create(defaultValue);
             }
             return null;
         }
