@@ -21,7 +21,7 @@ namespace Norsavex.Collections.Generic {
         /// This is default(TItem), used as the missing old or new item in Insert and Delete event
         /// args.
         /// </summary>
-        private readonly TItem tacite;
+        private readonly TItem noItem;
         private int lockCounter;
 
         #endregion private datas
@@ -30,7 +30,7 @@ namespace Norsavex.Collections.Generic {
 
         public ObservableList() {
             items = new System.Collections.Generic.List<TItem>();
-            tacite = default(TItem);
+            noItem = default(TItem);
         }
 
         public ObservableList(Func<TItem> creator)
@@ -143,13 +143,13 @@ namespace Norsavex.Collections.Generic {
         protected virtual void SetCore(TItem item, int index) {
             this.Check();
 
-            TItem old = items[index];
+            TItem oldItem = items[index];
             // Assigning an equal item raises no event and leaves the handlers as they are.
-            if (!object.Equals(old, item)) {
+            if (!object.Equals(oldItem, item)) {
                 items[index] = item;
-                WireEvent(old, false);
+                WireEvent(oldItem, false);
                 WireEvent(item, true);
-                OnChanged(new ObservableEnumerableChangedEventArgs(ObservableEnumerableChangedType.SetItem, index, -1, old, item));
+                OnChanged(new ObservableEnumerableChangedEventArgs(ObservableEnumerableChangedType.SetItem, index, -1, oldItem, item));
             }
         }
 
@@ -160,7 +160,7 @@ namespace Norsavex.Collections.Generic {
             // raises ItemChanged twice.
             items.Insert(index, item);
             WireEvent(item, true);
-            OnChanged(new ObservableEnumerableChangedEventArgs(ObservableEnumerableChangedType.InsertItem, -1, index, tacite, item));
+            OnChanged(new ObservableEnumerableChangedEventArgs(ObservableEnumerableChangedType.InsertItem, -1, index, noItem, item));
         }
 
         protected virtual bool RemoveCore(TItem item, int index) {
@@ -171,7 +171,7 @@ namespace Norsavex.Collections.Generic {
             if (index >= 0 && index < items.Count) {
                 items.RemoveAt(index);
                 WireEvent(item, false);
-                OnChanged(new ObservableEnumerableChangedEventArgs(ObservableEnumerableChangedType.DeleteItem, index, -1, item, tacite));
+                OnChanged(new ObservableEnumerableChangedEventArgs(ObservableEnumerableChangedType.DeleteItem, index, -1, item, noItem));
                 return true;
             }
 
