@@ -182,11 +182,11 @@ namespace Norsavex.Windows.Forms
 					throw new InvalidEnumArgumentException();
 				if (visibility != value)
 				{
-					Visibility tacite = visibility;
+					Visibility oldVisibility = visibility;
 					visibility = value;
 					Visible = Visibility.Visible == value;
 					OnVisibilityChanged(EventArgs.Empty);
-					if (Visibility.Collapsed == tacite
+					if (Visibility.Collapsed == oldVisibility
 						|| Visibility.Collapsed == value)
 						OnLayoutSizeChanged(EventArgs.Empty);
 				}
@@ -1174,11 +1174,11 @@ namespace Norsavex.Windows.Forms
 		/// A size of zero falls back to the template size, so a zero override never produces a font
 		/// of size zero.
 		/// </summary>
-		private static Single GetFontSize(Single? size, Single tacite)
+		private static Single GetFontSize(Single? size, Single templateSize)
 		{
-			Single result = size ?? tacite;
+			Single result = size ?? templateSize;
 			if (Math.Abs(result) < Single.Epsilon)
-				return tacite;
+				return templateSize;
 			return result;
 		}
 
@@ -1215,8 +1215,8 @@ namespace Norsavex.Windows.Forms
 			// The position is computed twice. The first pass uses the size before activation, and
 			// the second uses the size measured after the tip is active, because the bubble size
 			// can change once it is shown.
-			Size preferedSize = window.GetWindowRect().Size;
-			Size size = OsHelper.IsVistaOrLater ? window.GetBubbleSize(info) : preferedSize;
+			Size preferredSize = window.GetWindowRect().Size;
+			Size size = OsHelper.IsVistaOrLater ? window.GetBubbleSize(info) : preferredSize;
 			window.TrackPosition = CalculateToolTipPoint(hint, size);
 			window.TrackActivate(true, info);
 			size = OsHelper.IsVistaOrLater ? window.GetBubbleSize(info) : window.GetWindowRect().Size;
