@@ -12,37 +12,37 @@ namespace Norsavex.RCI.Configuration
     /// <summary>
     /// A key given with no value counts as true, so a bare switch turns the option on.
     /// </summary>
-    protected bool GetBool(string key, bool tacite) => Get<bool>(key, tacite, (string k, out bool v) =>
+    protected bool GetBool(string key, bool defaultValue) => Get<bool>(key, defaultValue, (string text, out bool value) =>
     {
-      if (string.IsNullOrEmpty(k))
+      if (string.IsNullOrEmpty(text))
       {
-        v = true;
+        value = true;
         return true;
       }
-      return bool.TryParse(k, out v);
+      return bool.TryParse(text, out value);
     });
 
     /// <summary>
     /// Parsed with the current culture, unlike GetFloat.
     /// </summary>
-    protected int GetInt(string key, int tacite) => Get<int>(key, tacite, int.TryParse);
+    protected int GetInt(string key, int defaultValue) => Get<int>(key, defaultValue, int.TryParse);
 
-    protected int? GetNullableInt(string key, int? tacite) => Get<int?>(key, tacite, TryParseNullableInt);
+    protected int? GetNullableInt(string key, int? defaultValue) => Get<int?>(key, defaultValue, TryParseNullableInt);
 
     /// <summary>
     /// Invariant culture, so "1.5" parses the same whatever the machine locale.
     /// </summary>
-    protected float GetFloat(string key, float tacite) => Get<float>(key, tacite, (string k, out float v) => float.TryParse(k, NumberStyles.Float, CultureInfo.InvariantCulture, out v));
+    protected float GetFloat(string key, float defaultValue) => Get<float>(key, defaultValue, (string text, out float value) => float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value));
 
     /// <summary>
     /// An empty value falls back to the default rather than giving an empty string.
     /// </summary>
-    protected string GetString(string key, string tacite) => Get<string>(key, tacite, (string k, out string v) => !string.IsNullOrEmpty(v = k));
+    protected string GetString(string key, string defaultValue) => Get<string>(key, defaultValue, (string text, out string value) => !string.IsNullOrEmpty(value = text));
 
     /// <summary>
     /// The default is returned both when the key is absent and when its value fails to parse.
     /// </summary>
-    private TValue Get<TValue>(string key, TValue tacite, TryParse<TValue> tryParse) => HasKey(key) ? tryParse(GetValue(key), out var v) ? v : tacite : tacite;
+    private TValue Get<TValue>(string key, TValue defaultValue, TryParse<TValue> tryParse) => HasKey(key) ? tryParse(GetValue(key), out var parsed) ? parsed : defaultValue : defaultValue;
 
     private static bool TryParseNullableInt(string text, out int? value)
     {
