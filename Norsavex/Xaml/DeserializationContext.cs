@@ -100,7 +100,7 @@ namespace Norsavex.Xaml
         /// </summary>
         public Resource GetResource(object key)
         {
-            for (var current = (DeserializationContext)this; current != null; current = current.parent)
+            for (var current = this; current != null; current = current.parent)
             {
                 // GetServiceCore is used per level, so nothing found here is copied into this
                 // context's service cache.
