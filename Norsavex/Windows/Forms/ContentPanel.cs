@@ -1,4 +1,3 @@
-using OcRedux = Norsavex;
 using System.Windows.Forms;
 
 namespace Norsavex.Windows.Forms

@@ -1,14 +1,13 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
-using OcRedux = Norsavex;
 
 namespace Norsavex.Windows.Forms
 {
     /// <summary>
     /// Provides cached information about a ContentPanel.
     /// </summary>
-    public sealed class ContentPanelInformation : OcRedux.ComponentModel.Entity, IContentPanelInformation
+    public sealed class ContentPanelInformation : Norsavex.ComponentModel.Entity, IContentPanelInformation
     {
         #region Default Values
         /// <summary>
@@ -67,7 +66,7 @@ namespace Norsavex.Windows.Forms
             get => canCollapse;
             // CompareExchange assigns only when the value differs; CanCollapse and
             // DistanceToCollapse raise no change event.
-            set => CompareExchange(ref canCollapse, value, OcRedux.Comparand.Compare);
+            set => CompareExchange(ref canCollapse, value, Norsavex.Comparand.Compare);
         }
 
         public int CollapsedSize
@@ -75,19 +74,19 @@ namespace Norsavex.Windows.Forms
             get => collapsedSize;
             // A change raises the event registered under CollapsedSizeChanged; an equal value
             // raises nothing.
-            set => CompareExchange(ref collapsedSize, value, OcRedux.Comparand.Compare, SplitPanelEventKeys.CollapsedSizeChanged);
+            set => CompareExchange(ref collapsedSize, value, Norsavex.Comparand.Compare, SplitPanelEventKeys.CollapsedSizeChanged);
         }
 
         public int DistanceToCollapse
         {
             get => distanceToCollapse;
-            set => CompareExchange(ref distanceToCollapse, value, OcRedux.Comparand.Compare);
+            set => CompareExchange(ref distanceToCollapse, value, Norsavex.Comparand.Compare);
         }
 
         public Size MinimumSize
         {
             get => minimumSize;
-            set => CompareExchange(ref minimumSize, value, OcRedux.Comparand.Compare, SplitPanelEventKeys.MinimumSizeChanged);
+            set => CompareExchange(ref minimumSize, value, Norsavex.Comparand.Compare, SplitPanelEventKeys.MinimumSizeChanged);
         }
         #endregion Properties
 
