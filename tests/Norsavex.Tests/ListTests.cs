@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Norsavex.ComponentModel;
 using Norsavex.Windows.Forms;
@@ -20,6 +21,7 @@ namespace Norsavex.Tests
             public int Age { get; set; }
             public DateTime Born { get; set; }
             public bool Active { get; set; }
+            public bool? Checked { get; set; }
             public string Fixed => "x";
         }
 
@@ -276,6 +278,18 @@ namespace Norsavex.Tests
                 grid.Rows[0].Cells[3].Value = true;
                 var item = items[0];
                 Assert.Equal(new object[] { "Anna", 32, new DateTime(1990, 5, 6), true }, new object[] { item.Name, item.Age, item.Born, item.Active });
+                // Clicks on a nullable check cell go through all three states.
+                grid.Columns.Add(new BooleanColumn { DataPropertyName = "Checked", AllowNull = true });
+                var glyph = grid.GetCellDisplayRectangle(4, 0, false);
+                var click = new MouseEventArgs(MouseButtons.Left, 1, glyph.X + glyph.Width / 2, glyph.Y + glyph.Height / 2, 0);
+                var seen = new List<bool?>();
+                for (int i = 0; i < 4; i++)
+                {
+                    typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { click });
+                    grid.EndEdit();
+                    seen.Add(item.Checked);
+                }
+                Assert.Equal(new bool?[] { false, true, null, false }, seen);
             }
             finally
             {

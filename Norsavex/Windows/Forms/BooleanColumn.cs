@@ -111,13 +111,13 @@ namespace Norsavex.Windows.Forms
 			protected override object GetFormattedValue(object value, int rowIndex, ref DataGridViewCellStyle cellStyle, System.ComponentModel.TypeConverter valueTypeConverter, System.ComponentModel.TypeConverter formattedValueTypeConverter, DataGridViewDataErrorContexts context) => value;
 
 			/// <summary>
-			/// Cycle: null or false goes to true; true goes to false, or to null when AllowNull is
-			/// set.
+			/// Cycle: false goes to true; true goes to false, or to null when AllowNull is set; null
+			/// goes to false when AllowNull is set, else to true.
 			/// </summary>
 			private bool? NextValue(bool? value)
 			{
 				if (!value.HasValue)
-					return true;
+					return (OwningColumn as BooleanColumn)?.AllowNull == false;
 				if (value == false)
 					return true;
 
@@ -133,8 +133,8 @@ namespace Norsavex.Windows.Forms
 				if (grid == null || ReadOnly)
 					return;
 
-				// Unbox yields a plain bool, so a null value is passed on as a non-null bool.
-				bool current = BooleanBoxes.Unbox(GetValue(rowIndex));
+				// Anything but a bool, DBNull included, is passed on as null.
+				bool? current = GetValue(rowIndex) as bool?;
 				bool? next = NextValue(current);
 				SetValue(rowIndex, next);
 				// Marks the cell dirty so the grid commits the toggled value.
