@@ -45,31 +45,34 @@ namespace Norsavex.Runtime.InteropServices.ComTypes {
     }
 
     [ComImport]
+    /// <summary>
+    /// Each side's setter takes the vtable slot before its getter, as in the native interface.
+    /// </summary>
     [Guid("3050f4a3-98b5-11cf-bb82-00aa00bdce0b")]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface IHTMLRect {
         [DispId(1001)]
         int Left {
-            get;
             set;
+            get;
         }
 
         [DispId(1002)]
         int Top {
-            get;
             set;
+            get;
         }
 
         [DispId(1003)]
         int Right {
-            get;
             set;
+            get;
         }
 
         [DispId(1004)]
         int Bottom {
-            get;
             set;
+            get;
         }
     }
 

@@ -32,15 +32,15 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
             string ToString();
 
             /// <summary>
-            /// Length getter and setter share DispId 1500; each accessor still takes its own vtable
-            /// slot in declared order.
+            /// Length setter and getter share DispId 1500; each accessor still takes its own vtable
+            /// slot in declared order, the setter first as in the native interface.
             /// </summary>
             int Length
         {
             [DispId(1500)]
-                get;
-            [DispId(1500)]
                 set;
+            [DispId(1500)]
+                get;
         }
 
         /// <summary>
