@@ -27,7 +27,7 @@ namespace Norsavex.Runtime.InteropServices.ComTypes
 		/// </summary>
 		[PreserveSig]
 		int GetUnitType(
-					[MarshalAs(UnmanagedType.I4)] out int clsid,            
+					out Guid clsid,            
 					[MarshalAs(UnmanagedType.I4)] out int plId
 					);
 
