@@ -157,6 +157,31 @@ namespace Norsavex.Tests
             }
         }
 
+        private sealed class DropDownConsumer : IDropDownConsumer
+        {
+            public int Closed;
+            public void NotifyClose(object cookie) => Closed++;
+        }
+
+        [Fact]
+        public void DropDownOpensAgainAfterThePopUpClosedItself()
+        {
+            var consumer = new DropDownConsumer();
+            using (var owner = new Form())
+            using (var drop = DropDownService.Create(consumer))
+            {
+                owner.Show();
+                var first = new System.Windows.Forms.ListBox();
+                drop.Show(owner, first, DropDownHint.Empty);
+                // An outside click or loss of activation closes the pop-up form itself.
+                first.FindForm().Close();
+                Assert.Equal(1, consumer.Closed);
+                var second = new System.Windows.Forms.ListBox();
+                drop.Show(owner, second, DropDownHint.Empty);
+                Assert.True(second.FindForm()?.Visible);
+            }
+        }
+
         [Fact]
         public void DateBoxKeepsUnreadableTextWithoutValue()
         {

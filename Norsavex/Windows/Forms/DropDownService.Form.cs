@@ -79,10 +79,11 @@ namespace Norsavex.Windows.Forms
 
             /// <summary>
             /// Service Close, outside click and loss of activation all reach the consumer through
-            /// here.
+            /// here, and leave the service free for the next Show.
             /// </summary>
             protected override void OnFormClosed(FormClosedEventArgs e)
             {
+                service.form = null;
                 service.NotifyClose();
             }
 
