@@ -44,10 +44,10 @@ namespace Norsavex.Runtime.InteropServices.ComTypes {
         object Item([In][MarshalAs(UnmanagedType.Struct)] ref object pvarIndex);
     }
 
-    [ComImport]
     /// <summary>
     /// Each side's setter takes the vtable slot before its getter, as in the native interface.
     /// </summary>
+    [ComImport]
     [Guid("3050f4a3-98b5-11cf-bb82-00aa00bdce0b")]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface IHTMLRect {
